@@ -33,7 +33,7 @@ namespace QuaviZa
         public const string DIFFICULTY_CODE = @"(^)难度系数";
         public const string CHARACTERISTIC_CODE = @"(^)题目特点";
 
-        public static object wApp;                              //wApp是Word应用程序对象
+        public static dynamic wApp;                              //wApp是Word应用程序对象
         public static XmlDocument xmldoc;                       //配置文件
         public static string paper_id;                          //试题试卷业务id
         public static string paper_name;                        //试题试卷名称

@@ -108,4 +108,10 @@ namespace QuaviZa
         public ArrayList alistChildren;           //children:  bean的序列
     }
 
+    //题目Word主体部分的信息：参考答案信息加上题型
+    public class SubjectInfo : ReferAnswerSubjectInfo
+    {
+        public string tTopic;                     //题型
+    }
+
 }

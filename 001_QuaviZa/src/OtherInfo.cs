@@ -25,3 +25,17 @@ namespace QuaviZa
         }
     }
 }
+
+namespace QuaviZa.Entity
+{
+    //题型信息：OtherInfo加上题型对应的xml节点
+    public class TopicInfo : OtherInfo
+    {
+        public System.Xml.XmlElement tXml;
+    }
+
+    //按tCount升序比较
+    public class AscTopicInfo : AscOtherInfo
+    {
+    }
+}

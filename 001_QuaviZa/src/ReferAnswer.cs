@@ -122,7 +122,7 @@ namespace QuaviZa
             };
             // Output files are overwritten on every run. savePath is created first because
             // BuildDocument writes straight into it.
-            DocumentBuilder.BuildDocument(wordArrSource, savePath + "\\topicInfo.docx");
+            DocumentBuilder.BuildDocument(wordArrSource, savePath + "/topicInfo.docx");
             //参考答案部分
             int seBegin = xInfo.findNumber - 1;
             // DocumentBuilder's Source takes a zero-based start element and a count, not an end
@@ -134,10 +134,10 @@ namespace QuaviZa
             {
                 new Source(new WmlDocument(filePath), seBegin, seEnd, true)
             };
-            DocumentBuilder.BuildDocument(wordArrSource2, savePath + "\\referAnswer.docx");
+            DocumentBuilder.BuildDocument(wordArrSource2, savePath + "/referAnswer.docx");
 
             //分离参考文档里的答案
-            SplitReferAnswer(savePath + "\\referAnswer.docx", savePath, referAnswer, referAnswerAnalysis);
+            SplitReferAnswer(savePath + "/referAnswer.docx", savePath, referAnswer, referAnswerAnalysis);
         }
 
         /// <summary>
@@ -215,9 +215,9 @@ namespace QuaviZa
                         {
                             ReferAnswerSubjectInfo yInfo = new ReferAnswerSubjectInfo();
                             yInfo = referAnswer[i + 1] as ReferAnswerSubjectInfo;
-                            if (!Directory.Exists(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode))
+                            if (!Directory.Exists(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode))
                             {
-                                Directory.CreateDirectory(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode);
+                                Directory.CreateDirectory(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode);
                             }
                             int aBegin = xInfo.tCount - 1;
                             // The segment starts at this question's marker and stops just before
@@ -228,21 +228,21 @@ namespace QuaviZa
                             {
                                 new Source(new WmlDocument(filePath), aBegin, aEnd, true)
                             };
-                            DocumentBuilder.BuildDocument(wordArrSource, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx");
-                            xInfo.tUrl = savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx";
+                            DocumentBuilder.BuildDocument(wordArrSource, savePath + "/" + xInfo.tPath + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx");
+                            xInfo.tUrl = savePath + "/" + xInfo.tPath + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx";
 
                             //第一步拆分答案--按小题拆分
                             if (!SplitReferAnswerBySmallSubject(filePath, savePath, xInfo.tUrl, xInfo, referAnswerAnalysis))
                             {
                                 //第二步拆分答案解析
-                                SplitReferAnalysis(filePath, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
+                                SplitReferAnalysis(filePath, savePath + "/" + xInfo.tPath + "/" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
                             }
                         }
                         else
                         {
-                            if (!Directory.Exists(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode))
+                            if (!Directory.Exists(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode))
                             {
-                                Directory.CreateDirectory(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode);
+                                Directory.CreateDirectory(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode);
                             }
                             int aBegin = xInfo.tCount - 1;
                             // This is the only question, so its segment runs from its marker to
@@ -252,14 +252,14 @@ namespace QuaviZa
                             {
                                 new Source(new WmlDocument(filePath), aBegin, aEnd, true)
                             };
-                            DocumentBuilder.BuildDocument(wordArrSource, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx");
-                            xInfo.tUrl = savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx";
+                            DocumentBuilder.BuildDocument(wordArrSource, savePath + "/" + xInfo.tPath + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx");
+                            xInfo.tUrl = savePath + "/" + xInfo.tPath + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx";
 
                             //第一步拆分答案--按小题拆分
                             if (!SplitReferAnswerBySmallSubject(filePath, savePath, xInfo.tUrl, xInfo, referAnswerAnalysis))
                             {
                                 //第二步拆分答案解析
-                                SplitReferAnalysis(filePath, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
+                                SplitReferAnalysis(filePath, savePath + "/" + xInfo.tPath + "/" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
                             }
                         }
                     }
@@ -267,9 +267,9 @@ namespace QuaviZa
                     {
                         ReferAnswerSubjectInfo xInfo = new ReferAnswerSubjectInfo();
                         xInfo = referAnswer[i] as ReferAnswerSubjectInfo;
-                        if (!Directory.Exists(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode))
+                        if (!Directory.Exists(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode))
                         {
-                            Directory.CreateDirectory(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode);
+                            Directory.CreateDirectory(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode);
                         }
                         int aBegin = xInfo.tCount - 1;
                         // The last question has no following marker, so its count reaches the end
@@ -280,14 +280,14 @@ namespace QuaviZa
                             {
                                 new Source(new WmlDocument(filePath), aBegin, aEnd, true)
                             };
-                        DocumentBuilder.BuildDocument(wordArrSource, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx");
-                        xInfo.tUrl = savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx";
+                        DocumentBuilder.BuildDocument(wordArrSource, savePath + "/" + xInfo.tPath + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx");
+                        xInfo.tUrl = savePath + "/" + xInfo.tPath + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx";
 
                         //第一步拆分答案--按小题拆分
                         if (!SplitReferAnswerBySmallSubject(filePath, savePath, xInfo.tUrl, xInfo, referAnswerAnalysis))
                         {
                             //第二步拆分答案解析
-                            SplitReferAnalysis(filePath, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
+                            SplitReferAnalysis(filePath, savePath + "/" + xInfo.tPath + "/" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
                         }
                     }
                     else
@@ -296,9 +296,9 @@ namespace QuaviZa
                         xInfo = referAnswer[i] as ReferAnswerSubjectInfo;
                         ReferAnswerSubjectInfo yInfo = new ReferAnswerSubjectInfo();
                         yInfo = referAnswer[i + 1] as ReferAnswerSubjectInfo;
-                        if (!Directory.Exists(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode))
+                        if (!Directory.Exists(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode))
                         {
-                            Directory.CreateDirectory(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode);
+                            Directory.CreateDirectory(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode);
                         }
                         int aBegin = xInfo.tCount - 1;
                         // Middle questions end just before the next question's marker, so no
@@ -308,14 +308,14 @@ namespace QuaviZa
                         {
                             new Source(new WmlDocument(filePath), aBegin, aEnd, true)
                         };
-                        DocumentBuilder.BuildDocument(wordArrSource, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx");
-                        xInfo.tUrl = savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx";
+                        DocumentBuilder.BuildDocument(wordArrSource, savePath + "/" + xInfo.tPath + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx");
+                        xInfo.tUrl = savePath + "/" + xInfo.tPath + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx";
 
                         //第一步拆分答案--按小题拆分
                         if (!SplitReferAnswerBySmallSubject(filePath, savePath, xInfo.tUrl, xInfo, referAnswerAnalysis))
                         {
                             //第二步拆分答案解析
-                            SplitReferAnalysis(filePath, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
+                            SplitReferAnalysis(filePath, savePath + "/" + xInfo.tPath + "/" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
                         }
                     }
                 }
@@ -383,9 +383,9 @@ namespace QuaviZa
 
                         // The sub-question folder sits under the question folder:
                         // referAnswer\subjectN\smallsubjectM.
-                        if (!Directory.Exists(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode))
+                        if (!Directory.Exists(savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode))
                         {
-                            Directory.CreateDirectory(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode);
+                            Directory.CreateDirectory(savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode);
                         }
                         if (list.Count > 1)
                         {
@@ -401,8 +401,8 @@ namespace QuaviZa
                             {
                                 new Source(new WmlDocument(document), bBegin, bEnd, true)
                             };
-                            DocumentBuilder.BuildDocument(wordArrSource, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx");
-                            xInfo.tUrl = savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx";
+                            DocumentBuilder.BuildDocument(wordArrSource, savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx");
+                            xInfo.tUrl = savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx";
                         }
                         else
                         {
@@ -414,19 +414,19 @@ namespace QuaviZa
                             {
                                 new Source(new WmlDocument(document), bBegin, bEnd, true)
                             };
-                            DocumentBuilder.BuildDocument(wordArrSource, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx");
-                            xInfo.tUrl = savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx";
+                            DocumentBuilder.BuildDocument(wordArrSource, savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx");
+                            xInfo.tUrl = savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx";
                         }
                         //第二步拆分答案解析
-                        SplitReferAnalysis(filePath, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
+                        SplitReferAnalysis(filePath, savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
                     }
                     else if (i == (list.Count - 1) && i != 0)
                     {
                         ReferAnswerSubjectInfo xInfo = new ReferAnswerSubjectInfo();
                         xInfo = list[i] as ReferAnswerSubjectInfo;
-                        if (!Directory.Exists(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode))
+                        if (!Directory.Exists(savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode))
                         {
-                            Directory.CreateDirectory(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode);
+                            Directory.CreateDirectory(savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode);
                         }
                         int bBegin = xInfo.tCount - 1;
                         // The last sub-question runs to the end of the question document.
@@ -435,11 +435,11 @@ namespace QuaviZa
                         {
                             new Source(new WmlDocument(document), bBegin, bEnd, true)
                         };
-                        DocumentBuilder.BuildDocument(wordArrSource, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx");
-                        xInfo.tUrl = savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx";
+                        DocumentBuilder.BuildDocument(wordArrSource, savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx");
+                        xInfo.tUrl = savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx";
 
                         //第二步拆分答案解析
-                        SplitReferAnalysis(filePath, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
+                        SplitReferAnalysis(filePath, savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
                     }
                     else
                     {
@@ -448,9 +448,9 @@ namespace QuaviZa
                         ReferAnswerSubjectInfo yInfo = new ReferAnswerSubjectInfo();
                         yInfo = list[i + 1] as ReferAnswerSubjectInfo;
 
-                        if (!Directory.Exists(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode))
+                        if (!Directory.Exists(savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode))
                         {
-                            Directory.CreateDirectory(savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode);
+                            Directory.CreateDirectory(savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode);
                         }
                         int bBegin = xInfo.tCount - 1;
                         // Each middle sub-question ends just before the next sub-question's
@@ -460,11 +460,11 @@ namespace QuaviZa
                         {
                             new Source(new WmlDocument(document), bBegin, bEnd, true)
                         };
-                        DocumentBuilder.BuildDocument(wordArrSource, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx");
-                        xInfo.tUrl = savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode + "\\referanswer" + (i + 1).ToString() + ".docx";
+                        DocumentBuilder.BuildDocument(wordArrSource, savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx");
+                        xInfo.tUrl = savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode + "/referanswer" + (i + 1).ToString() + ".docx";
 
                         //第二步拆分答案解析
-                        SplitReferAnalysis(filePath, savePath + "\\" + xInfo.tPath + "\\" + xInfo.tEnCode + "\\" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
+                        SplitReferAnalysis(filePath, savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode, xInfo.tUrl, xInfo, referAnswerAnalysis);
                     }
                 }
 
@@ -553,11 +553,11 @@ namespace QuaviZa
                 {
                     new Source(new WmlDocument(document), saBegin, saEnd, true)
                 };
-                DocumentBuilder.BuildDocument(wordArrSourceA, savePath + "\\answer.docx");
+                DocumentBuilder.BuildDocument(wordArrSourceA, savePath + "/answer.docx");
                 // The answer-only document replaces the caller's tUrl, which pointed at the
                 // combined answer-and-analysis document. Later lookups by CheckReferAnswer then
                 // return the file without the analysis.
-                si.tUrl = savePath + "\\answer.docx";
+                si.tUrl = savePath + "/answer.docx";
 
                 //analysis部分
                 int sbBegin = yInfo.tCount - 1;
@@ -568,8 +568,8 @@ namespace QuaviZa
                 {
                     new Source(new WmlDocument(document), sbBegin, sbEnd, true)
                 };
-                DocumentBuilder.BuildDocument(wordArrSourceB, savePath + "\\analysis.docx");
-                yInfo.tUrl = savePath + "\\analysis.docx";
+                DocumentBuilder.BuildDocument(wordArrSourceB, savePath + "/analysis.docx");
+                yInfo.tUrl = savePath + "/analysis.docx";
 
                 referAnswerAnalysis.Add(yInfo);
             }
@@ -782,8 +782,8 @@ namespace QuaviZa
                             {
                                 new Source(new WmlDocument(document), aBegin, aEnd, true)
                             };
-                            DocumentBuilder.BuildDocument(wordArrSource1, savePath + "\\answer.docx");
-                            string thesaurusTxtPath = savePath + "\\answer.docx";
+                            DocumentBuilder.BuildDocument(wordArrSource1, savePath + "/answer.docx");
+                            string thesaurusTxtPath = savePath + "/answer.docx";
 
                             // The pattern passed to SaveHtml is the numbered-item marker, such as
                             // "1." or "12、", with up to three digits.
@@ -802,7 +802,7 @@ namespace QuaviZa
                             // body element, the Groups value is "" and empty content is stored.
                             string subjectContentBody = regex.Match(subjectContent).Groups["body"].Value;
 
-                            string localSaveFolder = savePath + "\\";
+                            string localSaveFolder = savePath + "/";
                             // Image links are rewritten to point at the "answer.files" folder that
                             // sits next to the saved HTML.
                             string filesFolderUrl = UrlReplace.UrlConvert(localSaveFolder) + "answer" + ".files" + "/";
@@ -872,8 +872,8 @@ namespace QuaviZa
                         {
                             new Source(new WmlDocument(document), aBegin, aEnd, true)
                         };
-                        DocumentBuilder.BuildDocument(wordArrSource1, savePath + "\\answer.docx");
-                        string thesaurusTxtPath = savePath + "\\answer.docx";
+                        DocumentBuilder.BuildDocument(wordArrSource1, savePath + "/answer.docx");
+                        string thesaurusTxtPath = savePath + "/answer.docx";
 
                         string homeSubjectHtml = WordConvertHelper.SaveHtml(thesaurusTxtPath, Config.wApp, "<[0-9]{1,3}[.|．|、|。]");
 
@@ -884,7 +884,7 @@ namespace QuaviZa
                         Regex regex = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                         string subjectContentBody = regex.Match(subjectContent).Groups["body"].Value;
 
-                        string localSaveFolder = savePath + "\\";
+                        string localSaveFolder = savePath + "/";
                         string filesFolderUrl = UrlReplace.UrlConvert(localSaveFolder) + "answer" + ".files" + "/";
 
                         //移除网页中的空格
@@ -918,7 +918,7 @@ namespace QuaviZa
                             }
                             else
                             {
-                                string savePath2 = savePath + "\\answer" + reAnIndex.ToString() + ".docx";
+                                string savePath2 = savePath + "/answer" + reAnIndex.ToString() + ".docx";
                                 OpenXmlHelper.CreateWordDoc(savePath2, c.ToString().Trim());
                                 string thesaurusTxtPath2 = savePath2;
                                 string homeSubjectHtml2 = WordConvertHelper.SaveHtml(thesaurusTxtPath2, Config.wApp, "");
@@ -934,7 +934,7 @@ namespace QuaviZa
                                 Regex regex2 = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                                 string subjectContentBody2 = regex2.Match(subjectContent2).Groups["body"].Value;
 
-                                string localSaveFolder2 = savePath + "\\";
+                                string localSaveFolder2 = savePath + "/";
                                 string filesFolderUrl2 = UrlReplace.UrlConvert(localSaveFolder2) + "answer" + reAnIndex.ToString() + ".files" + "/";
 
                                 //移除网页中的空格
@@ -1037,7 +1037,7 @@ namespace QuaviZa
                             }
                             else
                             {
-                            string savePath2 = savePath + "\\answer.docx";
+                            string savePath2 = savePath + "/answer.docx";
                             // The single-choice answer.docx is a new document holding only the
                             // letter, not a copy of the original answer document.
                             OpenXmlHelper.CreateWordDoc(savePath2, retBodyTxt.ToString().Trim());
@@ -1055,7 +1055,7 @@ namespace QuaviZa
                             Regex regex2 = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                             string subjectContentBody2 = regex2.Match(subjectContent2).Groups["body"].Value;
 
-                            string localSaveFolder2 = savePath + "\\";
+                            string localSaveFolder2 = savePath + "/";
                             string filesFolderUrl2 = UrlReplace.UrlConvert(localSaveFolder2) + "answer" + ".files" + "/";
 
                             //移除网页中的空格
@@ -1103,7 +1103,7 @@ namespace QuaviZa
                             int reAnIndex = 1;
                             ArrayList alist = new ArrayList();
 
-                            string savePath2 = savePath + "\\answer.docx";
+                            string savePath2 = savePath + "/answer.docx";
                             OpenXmlHelper.CreateWordDoc(savePath2, retBodyTxt.ToString().Trim());
                             string thesaurusTxtPath2 = savePath2;
 
@@ -1117,7 +1117,7 @@ namespace QuaviZa
                             Regex regex2 = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                             string subjectContentBody2 = regex2.Match(subjectContent2).Groups["body"].Value;
 
-                            string localSaveFolder2 = savePath + "\\";
+                            string localSaveFolder2 = savePath + "/";
                             string filesFolderUrl2 = UrlReplace.UrlConvert(localSaveFolder2) + "answer" + ".files" + "/";
 
                             //移除网页中的空格
@@ -1149,7 +1149,7 @@ namespace QuaviZa
                                 }
                                 else
                                 {
-                                    string savePath3 = savePath + "\\answer" + reAnIndex.ToString() + ".docx";
+                                    string savePath3 = savePath + "/answer" + reAnIndex.ToString() + ".docx";
                                     OpenXmlHelper.CreateWordDoc(savePath3, c.ToString().Trim());
                                     string thesaurusTxtPath3 = savePath3;
                                     string homeSubjectHtml3 = WordConvertHelper.SaveHtml(thesaurusTxtPath3, Config.wApp, "");
@@ -1165,7 +1165,7 @@ namespace QuaviZa
                                     Regex regex3 = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                                     string subjectContentBody3 = regex3.Match(subjectContent3).Groups["body"].Value;
 
-                                    string localSaveFolder3 = savePath + "\\";
+                                    string localSaveFolder3 = savePath + "/";
                                     string filesFolderUrl3 = UrlReplace.UrlConvert(localSaveFolder3) + "answer" + reAnIndex.ToString() + ".files" + "/";
 
                                     //移除网页中的空格
@@ -1267,8 +1267,8 @@ namespace QuaviZa
                     {
                         new Source(new WmlDocument(document), aBegin, aEnd, true)
                     };
-                    DocumentBuilder.BuildDocument(wordArrSource1, savePath + "\\answer.docx");
-                    string thesaurusTxtPath = savePath + "\\answer.docx";
+                    DocumentBuilder.BuildDocument(wordArrSource1, savePath + "/answer.docx");
+                    string thesaurusTxtPath = savePath + "/answer.docx";
 
                     string homeSubjectHtml = WordConvertHelper.SaveHtml(thesaurusTxtPath, Config.wApp, findTxt);
                     string subjectContent = "";
@@ -1282,7 +1282,7 @@ namespace QuaviZa
                     Regex regex = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                     string subjectContentBody = regex.Match(subjectContent).Groups["body"].Value;
 
-                    string localSaveFolder = savePath + "\\";
+                    string localSaveFolder = savePath + "/";
                     string filesFolderUrl = UrlReplace.UrlConvert(localSaveFolder) + "answer" + ".files" + "/";
 
                     //移除网页中的空格
@@ -1333,8 +1333,8 @@ namespace QuaviZa
                 {
                     new Source(new WmlDocument(document), aBegin, aEnd, true)
                 };
-                DocumentBuilder.BuildDocument(wordArrSource1, savePath + "\\answer.docx");
-                string thesaurusTxtPath = savePath + "\\answer.docx";
+                DocumentBuilder.BuildDocument(wordArrSource1, savePath + "/answer.docx");
+                string thesaurusTxtPath = savePath + "/answer.docx";
 
                 string homeSubjectHtml = WordConvertHelper.SaveHtml(thesaurusTxtPath, Config.wApp, findTxt);
                 string subjectContent = "";
@@ -1348,7 +1348,7 @@ namespace QuaviZa
                 Regex regex = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                 string subjectContentBody = regex.Match(subjectContent).Groups["body"].Value;
 
-                string localSaveFolder = savePath + "\\";
+                string localSaveFolder = savePath + "/";
                 string filesFolderUrl = UrlReplace.UrlConvert(localSaveFolder) + "answer" + ".files" + "/";
 
                 //移除网页中的空格
@@ -1562,8 +1562,8 @@ namespace QuaviZa
             {
                 new Source(new WmlDocument(document), aBegin, aEnd, true)
             };
-            DocumentBuilder.BuildDocument(wordArrSource1, savePath + "\\analysis.docx");
-            string thesaurusTxtPath = savePath + "\\analysis.docx";
+            DocumentBuilder.BuildDocument(wordArrSource1, savePath + "/analysis.docx");
+            string thesaurusTxtPath = savePath + "/analysis.docx";
 
             string homeSubjectHtml = WordConvertHelper.SaveHtml(thesaurusTxtPath, Config.wApp, findTxt);
             string subjectContent = "";
@@ -1577,7 +1577,7 @@ namespace QuaviZa
             Regex regex = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
             string subjectContentBody = regex.Match(subjectContent).Groups["body"].Value;
 
-            string localSaveFolder = savePath + "\\";
+            string localSaveFolder = savePath + "/";
             string filesFolderUrl = UrlReplace.UrlConvert(localSaveFolder) + "analysis" + ".files" + "/";
 
             //移除网页中的空格

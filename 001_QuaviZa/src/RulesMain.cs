@@ -102,7 +102,7 @@ namespace QuaviZa
                     ArrayList alr = new ArrayList();
                     // With reference answers, topic headings are read from the separated
                     // topicInfo.docx, while questions are still taken from the original file.
-                    if (FindTopic(savePath + "\\topicInfo.docx", savePath, alr, xmlelem))
+                    if (FindTopic(savePath + "/topicInfo.docx", savePath, alr, xmlelem))
                     {
                         FindSubject(filePath, savePath, alr, xmlelem, al, correctAl, correctAl2);
                     }
@@ -134,7 +134,7 @@ namespace QuaviZa
             {
                 Directory.CreateDirectory(savePath);
             }
-            Config.xmldoc.Save(savePath + "\\word.xml");
+            Config.xmldoc.Save(savePath + "/word.xml");
 
             // Quits the application started in the constructor; each RulesMain instance serves one
             // split call.
@@ -171,9 +171,9 @@ namespace QuaviZa
             // Quits before word.xml is edited, as the rest of the method needs no document.
             Config.wApp.Quit(WdSaveOptions.wdDoNotSaveChanges);
 
-            // Strips the file name to get the question's folder, e.g. "a\q1\doc.docx" gives
-            // "a\q1".
-            string curDir = filePath.Replace("\\" + Path.GetFileName(filePath), "");
+            // Strips the file name to get the question's folder, e.g. "a/q1/doc.docx" gives
+            // "a/q1".
+            string curDir = filePath.Replace("/" + Path.GetFileName(filePath), "");
             string curLoadUrl = UrlReplace.UrlConvertForClient(curDir);
 
             //更新word.xml中对应试题的内容
@@ -181,7 +181,7 @@ namespace QuaviZa
             // Loading without a resolver means external DTDs or entities are never fetched.
             xdoc.XmlResolver = null;
             xdoc.Normalize();
-            xdoc.Load(savePath + "\\word.xml");
+            xdoc.Load(savePath + "/word.xml");
             XmlNodeList root = xdoc.DocumentElement.ChildNodes;
             XmlElement m_xmlRoot = xdoc.DocumentElement;
             ArrayList removeList = new ArrayList();
@@ -192,8 +192,8 @@ namespace QuaviZa
             {
                 if (xNode.Name.ToLower() == "questionurl")
                 {
-                    //如果路径匹配则添加到待删除列表中
-                    if (xNode.InnerText.Contains(curLoadUrl))
+                    //如果路径是该题文件夹或其下的小题文件夹，则添加到待删除列表中
+                    if (xNode.InnerText == curLoadUrl || xNode.InnerText.StartsWith(curLoadUrl + "/"))
                     {
                         // Nodes are collected and removed afterwards, because removing them while
                         // enumerating the child list would disturb the loop.
@@ -247,7 +247,7 @@ namespace QuaviZa
             }
             // The file is written in the system's default ANSI encoding, which may not match the
             // utf-8 declaration that SplitMain writes.
-            XmlTextWriter tw = new XmlTextWriter(savePath + "\\word.xml", System.Text.Encoding.Default);
+            XmlTextWriter tw = new XmlTextWriter(savePath + "/word.xml", System.Text.Encoding.Default);
             tw.Formatting = Formatting.Indented;
             xdoc.Save(tw);
             tw.Close();

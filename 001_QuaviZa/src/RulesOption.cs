@@ -98,8 +98,8 @@ namespace QuaviZa
                 {
                     new Source(new WmlDocument(document), start, end, true),
                 };
-                DocumentBuilder.BuildDocument(sources, savePath + "\\title.docx");
-                string fpath = savePath + "\\title.docx";
+                DocumentBuilder.BuildDocument(sources, savePath + "/title.docx");
+                string fpath = savePath + "/title.docx";
                 RulesTitle.SplitTitleContent(savePath, fpath, findTxt, child_title, ref qsavepath, ref txtUrl, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark);
             }
             else
@@ -143,13 +143,13 @@ namespace QuaviZa
                             {
                                 new Source(new WmlDocument(document), start, end, true),
                             };
-                            DocumentBuilder.BuildDocument(sources, savePath + "\\title.docx");
-                            string fpath = savePath + "\\title.docx";
+                            DocumentBuilder.BuildDocument(sources, savePath + "/title.docx");
+                            string fpath = savePath + "/title.docx";
 
                             //新增判断，完形-4选项
                             if (si.tTopic.ToLower() == "cloze")
                             {
-                                qsavepath = savePath + "\\";
+                                qsavepath = savePath + "/";
                                 txtUrl = "";
                                 // For a cloze with 2 or 3 markers, the title range (elements
                                 // before the first marker) is copied to A.docx and
@@ -157,14 +157,14 @@ namespace QuaviZa
                                 // the stem.
                                 if (array_sourcePoints.Count <= 3 && array_sourcePoints.Count > 1)
                                 {
-                                    if (!Directory.Exists(savePath + "\\options"))
+                                    if (!Directory.Exists(savePath + "/options"))
                                     {
-                                        Directory.CreateDirectory(savePath + "\\options");
+                                        Directory.CreateDirectory(savePath + "/options");
                                     }
-                                    DocumentBuilder.BuildDocument(sources, savePath + "\\options\\A.docx");
-                                    fpath = savePath + "\\options\\A.docx";
-                                    DocumentBuilder.BuildDocument(sources, savePath + "\\options\\Distinguish.docx");
-                                    string myPath = savePath + "\\options\\Distinguish.docx";
+                                    DocumentBuilder.BuildDocument(sources, savePath + "/options/A.docx");
+                                    fpath = savePath + "/options/A.docx";
+                                    DocumentBuilder.BuildDocument(sources, savePath + "/options/Distinguish.docx");
+                                    string myPath = savePath + "/options/Distinguish.docx";
                                     // Distinguish looks only at the runs of the first paragraph.
                                     // DistinguishOption then rebuilds the file into one paragraph
                                     // per detected option before it is split again.
@@ -172,14 +172,14 @@ namespace QuaviZa
                                     {
                                         DistinguishOption(myPath);
                                         //执行二次分割选项
-                                        DistinguishSplitOption(savePath + "\\options\\", myPath, child_options, si.tCnCode, si.tMark, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", ref alistOption, alias_code, si.tPath);
+                                        DistinguishSplitOption(savePath + "/options/", myPath, child_options, si.tCnCode, si.tMark, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", ref alistOption, alias_code, si.tPath);
                                     }
                                     else
                                     {
                                         //兼容处理，如果题干的第一个序号是A则判断为选项的处理，否则换做题干的处理。
                                         if (DistinguishA(fpath))
                                         {
-                                            SplitOptionContent(savePath + "\\options\\", fpath, "[\\(|（][0-9]{1,3}[\\)|）][.|．|、|。]*[a-zA-Z][.|．|、|。]", child_options, "A", "/" + si.tEnCode + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, "cloze", ref alistOption, alias_code, si.tPath);
+                                            SplitOptionContent(savePath + "/options/", fpath, "[\\(|（][0-9]{1,3}[\\)|）][.|．|、|。]*[a-zA-Z][.|．|、|。]", child_options, "A", "/" + si.tEnCode + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, "cloze", ref alistOption, alias_code, si.tPath);
                                         }
                                     }
                                 }
@@ -201,9 +201,9 @@ namespace QuaviZa
                                 OtherInfo nt_optInfo = new OtherInfo();
                                 nt_optInfo = array_sourcePoints[i + 1] as OtherInfo;
 
-                                if (!Directory.Exists(savePath + "\\options"))
+                                if (!Directory.Exists(savePath + "/options"))
                                 {
-                                    Directory.CreateDirectory(savePath + "\\options");
+                                    Directory.CreateDirectory(savePath + "/options");
                                 }
                                 int ctt_start = optInfo.tCount - 1;
                                 // The count is the gap between two markers. For markers at
@@ -213,17 +213,17 @@ namespace QuaviZa
                                 {
                                     new Source(new WmlDocument(document), ctt_start, ctt_end, true),
                                 };
-                                DocumentBuilder.BuildDocument(ctt_sources, savePath + "\\options\\" + optInfo.tCode + ".docx");
-                                optInfo.tUrl = savePath + "\\options\\" + optInfo.tCode + ".docx";
+                                DocumentBuilder.BuildDocument(ctt_sources, savePath + "/options/" + optInfo.tCode + ".docx");
+                                optInfo.tUrl = savePath + "/options/" + optInfo.tCode + ".docx";
 
                                 //根据标题类型执行选项的分割过程。
                                 if (si.tTopic.ToLower() == "cloze" || si.tTopic.ToLower() == "readingcomprehension" || si.tTopic.ToLower() == "compositequestion")
                                 {
-                                    SplitOptionContent(savePath + "\\options\\", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tTopic, ref alistOption, alias_code, si.tPath);
+                                    SplitOptionContent(savePath + "/options/", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tTopic, ref alistOption, alias_code, si.tPath);
                                 }
                                 else
                                 {
-                                    SplitOptionContent(savePath + "\\options\\", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tEnCode, ref alistOption, alias_code, si.tPath);
+                                    SplitOptionContent(savePath + "/options/", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tEnCode, ref alistOption, alias_code, si.tPath);
                                 }
                             }
                             else
@@ -232,9 +232,9 @@ namespace QuaviZa
                                 // checked first, because several options may sit in one paragraph.
                                 if (array_sourcePoints.Count >= 1)   //处理3.2选项的情况
                                 {
-                                    if (!Directory.Exists(savePath + "\\options"))
+                                    if (!Directory.Exists(savePath + "/options"))
                                     {
-                                        Directory.CreateDirectory(savePath + "\\options");
+                                        Directory.CreateDirectory(savePath + "/options");
                                     }
                                     int cttt_start = optInfo.tCount - 1;
                                     // The count reaches the end of the body. With 20 elements and
@@ -246,8 +246,8 @@ namespace QuaviZa
                                     {
                                         new Source(new WmlDocument(document), cttt_start, cttt_end, true),
                                     };
-                                    DocumentBuilder.BuildDocument(cttt_sources, savePath + "\\options\\Distinguish.docx");
-                                    string myPath = savePath + "\\options\\Distinguish.docx";
+                                    DocumentBuilder.BuildDocument(cttt_sources, savePath + "/options/Distinguish.docx");
+                                    string myPath = savePath + "/options/Distinguish.docx";
                                     // When more than one option is found inside that range, it is
                                     // split into per-option files here. The break then stops the
                                     // outer loop so the remaining markers are not written a second
@@ -258,11 +258,11 @@ namespace QuaviZa
                                         //执行二次分割选项
                                         if (si.tTopic.ToLower() == "cloze" || si.tTopic.ToLower() == "readingcomprehension" || si.tTopic.ToLower() == "compositequestion")
                                         {
-                                            DistinguishSplitOption(savePath + "\\options\\", myPath, child_options, si.tCnCode, si.tMark, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", ref alistOption, alias_code, si.tPath);
+                                            DistinguishSplitOption(savePath + "/options/", myPath, child_options, si.tCnCode, si.tMark, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", ref alistOption, alias_code, si.tPath);
                                         }
                                         else
                                         {
-                                            DistinguishSplitOption(savePath + "\\options\\", myPath, child_options, si.tCnCode, si.tMark, "/" + si.tPath + "/" + si.tCode + "/options/", ref alistOption, alias_code, si.tPath);
+                                            DistinguishSplitOption(savePath + "/options/", myPath, child_options, si.tCnCode, si.tMark, "/" + si.tPath + "/" + si.tCode + "/options/", ref alistOption, alias_code, si.tPath);
                                         }
                                         break;
                                     }
@@ -276,17 +276,17 @@ namespace QuaviZa
                                     // the end of the document.
                                     if (array_sourcePoints.Count == 1)
                                     {
-                                        DocumentBuilder.BuildDocument(cttt_sources, savePath + "\\options\\" + optInfo.tCode + ".docx");
-                                        optInfo.tUrl = savePath + "\\options\\" + optInfo.tCode + ".docx";
+                                        DocumentBuilder.BuildDocument(cttt_sources, savePath + "/options/" + optInfo.tCode + ".docx");
+                                        optInfo.tUrl = savePath + "/options/" + optInfo.tCode + ".docx";
                                     }
                                     else
                                     {
                                         OtherInfo nt_optInfo = new OtherInfo();
                                         nt_optInfo = array_sourcePoints[i + 1] as OtherInfo;
 
-                                        if (!Directory.Exists(savePath + "\\options"))
+                                        if (!Directory.Exists(savePath + "/options"))
                                         {
-                                            Directory.CreateDirectory(savePath + "\\options");
+                                            Directory.CreateDirectory(savePath + "/options");
                                         }
                                         int ctt_start = optInfo.tCount - 1;
                                         int ctt_end = nt_optInfo.tCount - optInfo.tCount;
@@ -294,13 +294,13 @@ namespace QuaviZa
                                     {
                                         new Source(new WmlDocument(document), ctt_start, ctt_end, true),
                                     };
-                                        DocumentBuilder.BuildDocument(ctt_sources, savePath + "\\options\\" + optInfo.tCode + ".docx");
-                                        optInfo.tUrl = savePath + "\\options\\" + optInfo.tCode + ".docx";
+                                        DocumentBuilder.BuildDocument(ctt_sources, savePath + "/options/" + optInfo.tCode + ".docx");
+                                        optInfo.tUrl = savePath + "/options/" + optInfo.tCode + ".docx";
 
                                     }
                                     if (si.tTopic.ToLower() == "cloze" || si.tTopic.ToLower() == "readingcomprehension" || si.tTopic.ToLower() == "compositequestion")
                                     {
-                                        SplitOptionContent(savePath + "\\options\\", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tTopic, ref alistOption, alias_code, si.tPath);
+                                        SplitOptionContent(savePath + "/options/", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tTopic, ref alistOption, alias_code, si.tPath);
 
                                         // Even a single option is written out first. The message
                                         // is added after it so the XML keeps both the option and
@@ -315,7 +315,7 @@ namespace QuaviZa
                                     }
                                     else
                                     {
-                                        SplitOptionContent(savePath + "\\options\\", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tEnCode, ref alistOption, alias_code, si.tPath);
+                                        SplitOptionContent(savePath + "/options/", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tEnCode, ref alistOption, alias_code, si.tPath);
 
                                         if (array_sourcePoints.Count == 1)
                                         {
@@ -331,9 +331,9 @@ namespace QuaviZa
                         }
                         else if (i == array_sourcePoints.Count - 1 && i != 0)   //处理普通最后一个选项
                         {
-                            if (!Directory.Exists(savePath + "\\options"))
+                            if (!Directory.Exists(savePath + "/options"))
                             {
-                                Directory.CreateDirectory(savePath + "\\options");
+                                Directory.CreateDirectory(savePath + "/options");
                             }
                             int ctt_start = optInfo.tCount - 1;
                             int ctt_end = all_count - ctt_start;
@@ -342,16 +342,16 @@ namespace QuaviZa
                 {
                     new Source(new WmlDocument(document), ctt_start, ctt_end, true),
                 };
-                            DocumentBuilder.BuildDocument(ctt_sources, savePath + "\\options\\" + optInfo.tCode + ".docx");
-                            optInfo.tUrl = savePath + "\\options\\" + optInfo.tCode + ".docx";
+                            DocumentBuilder.BuildDocument(ctt_sources, savePath + "/options/" + optInfo.tCode + ".docx");
+                            optInfo.tUrl = savePath + "/options/" + optInfo.tCode + ".docx";
 
                             if (si.tTopic.ToLower() == "cloze" || si.tTopic.ToLower() == "readingcomprehension" || si.tTopic.ToLower() == "compositequestion" || si.tTopic.ToLower() == "choicewordcompletion")
                             {
-                                SplitOptionContent(savePath + "\\options\\", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tTopic, ref alistOption, alias_code, si.tPath);
+                                SplitOptionContent(savePath + "/options/", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tTopic, ref alistOption, alias_code, si.tPath);
                             }
                             else
                             {
-                                SplitOptionContent(savePath + "\\options\\", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tEnCode, ref alistOption, alias_code, si.tPath);
+                                SplitOptionContent(savePath + "/options/", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tEnCode, ref alistOption, alias_code, si.tPath);
                             }
                         }
                         else                                                //处理常规选项
@@ -359,9 +359,9 @@ namespace QuaviZa
                             OtherInfo nt_optInfo = new OtherInfo();
                             nt_optInfo = array_sourcePoints[i + 1] as OtherInfo;
 
-                            if (!Directory.Exists(savePath + "\\options"))
+                            if (!Directory.Exists(savePath + "/options"))
                             {
-                                Directory.CreateDirectory(savePath + "\\options");
+                                Directory.CreateDirectory(savePath + "/options");
                             }
                             int ctt_start = optInfo.tCount - 1;
                             int ctt_end = nt_optInfo.tCount - optInfo.tCount;
@@ -369,16 +369,16 @@ namespace QuaviZa
                 {
                     new Source(new WmlDocument(document), ctt_start, ctt_end, true),
                 };
-                            DocumentBuilder.BuildDocument(ctt_sources, savePath + "\\options\\" + optInfo.tCode + ".docx");
-                            optInfo.tUrl = savePath + "\\options\\" + optInfo.tCode + ".docx";
+                            DocumentBuilder.BuildDocument(ctt_sources, savePath + "/options/" + optInfo.tCode + ".docx");
+                            optInfo.tUrl = savePath + "/options/" + optInfo.tCode + ".docx";
 
                             if (si.tTopic.ToLower() == "cloze" || si.tTopic.ToLower() == "readingcomprehension" || si.tTopic.ToLower() == "compositequestion")
                             {
-                                SplitOptionContent(savePath + "\\options\\", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tTopic, ref alistOption, alias_code, si.tPath);
+                                SplitOptionContent(savePath + "/options/", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tTopic, ref alistOption, alias_code, si.tPath);
                             }
                             else
                             {
-                                SplitOptionContent(savePath + "\\options\\", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tEnCode, ref alistOption, alias_code, si.tPath);
+                                SplitOptionContent(savePath + "/options/", optInfo.tUrl, "<[a-zA-Z][.|．|、|。]", child_options, optInfo.tCode, "/" + si.tPath + "/" + si.tCode + "/options/", si.tCnCode, si.tMark, si.tEnCode, ref alistOption, alias_code, si.tPath);
                             }
                         }
 
@@ -405,8 +405,8 @@ namespace QuaviZa
                     {
                         new Source(new WmlDocument(document), gStart, gEnd, true),
                     };
-                        DocumentBuilder.BuildDocument(gsources, savePath + "\\title.docx");
-                        string fpath = savePath + "\\title.docx";
+                        DocumentBuilder.BuildDocument(gsources, savePath + "/title.docx");
+                        string fpath = savePath + "/title.docx";
                         RulesTitle.SplitTitleContent(savePath, fpath, findTxt, child_title, ref qsavepath, ref txtUrl, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark);
 
                         XmlElement pOptions = xmldoc.CreateElement("options");
@@ -429,8 +429,8 @@ namespace QuaviZa
                     {
                         new Source(new WmlDocument(document), gStart, gEnd, true),
                     };
-                        DocumentBuilder.BuildDocument(gsources, savePath + "\\title.docx");
-                        string fpath = savePath + "\\title.docx";
+                        DocumentBuilder.BuildDocument(gsources, savePath + "/title.docx");
+                        string fpath = savePath + "/title.docx";
                         RulesTitle.SplitTitleContent(savePath, fpath, findTxt, child_pTitle, ref qsavepath, ref txtUrl, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark);
                         // After the title files are written, txtUrl is cleared for a cloze, so
                         // only qsavepath from the title step is passed back.
@@ -441,9 +441,9 @@ namespace QuaviZa
 
 
                         //选项处理
-                        if (!Directory.Exists(savePath + "\\options"))
+                        if (!Directory.Exists(savePath + "/options"))
                         {
-                            Directory.CreateDirectory(savePath + "\\options");
+                            Directory.CreateDirectory(savePath + "/options");
                         }
                         int Start = 0;
                         int End = all_count - Start;
@@ -451,14 +451,14 @@ namespace QuaviZa
                 {
                     new Source(new WmlDocument(fpath), Start, End, true),
                 };
-                        DocumentBuilder.BuildDocument(sources, savePath + "\\options\\Distinguish.docx");
-                        string myPath = savePath + "\\options\\Distinguish.docx";
+                        DocumentBuilder.BuildDocument(sources, savePath + "/options/Distinguish.docx");
+                        string myPath = savePath + "/options/Distinguish.docx";
                         if (Distinguish(myPath))    //判断就行了
                         {
 
                             DistinguishOption(myPath);
                             //执行二次分割选项
-                            DistinguishSplitOption(savePath + "\\options\\", myPath, child_options, si.tCnCode, si.tMark, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", ref alistOption, alias_code, si.tPath);
+                            DistinguishSplitOption(savePath + "/options/", myPath, child_options, si.tCnCode, si.tMark, "/" + si.tPath + "/" + si.tEnCode + "/" + si.tCode + "/options/", ref alistOption, alias_code, si.tPath);
                         }
                         else
                         {

@@ -55,7 +55,7 @@ namespace QuaviZa
                     docStr = HtmlFormatHelper.ReplaceFontEmphasizeDot(docStr, docUrl);
                     Regex rb = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                     string Body = rb.Match(docStr).Groups["body"].Value;
-                    string iDoc = savePath + "\\";
+                    string iDoc = savePath + "/";
                     string idoc = UrlReplace.UrlConvert(iDoc) + otheri.tCode + ".files/";
                     Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, idoc);
                     Body = HtmlFormatHelper.ArtilceClear(Body);
@@ -377,8 +377,8 @@ namespace QuaviZa
                     {
                        
                         XmlElement childother = xmldoc.CreateElement(tCode);
-                        OpenXmlHelper.CreateWordDoc(savePath + "\\" + tCode + counti.ToString() + ".docx", item.ToString());
-                        MultichoicequestionAnswer(savePath, savePath + "\\" + tCode + counti.ToString() + ".docx", "", childother, otheri, counti.ToString(), item.ToString(), ref alistAnswer, txtUrl, txtTX, txtXT);
+                        OpenXmlHelper.CreateWordDoc(savePath + "/" + tCode + counti.ToString() + ".docx", item.ToString());
+                        MultichoicequestionAnswer(savePath, savePath + "/" + tCode + counti.ToString() + ".docx", "", childother, otheri, counti.ToString(), item.ToString(), ref alistAnswer, txtUrl, txtTX, txtXT);
                         child_sj.AppendChild(childother);
                         counti++;
                     }
@@ -403,7 +403,7 @@ namespace QuaviZa
                     oRead.Close();
                     Regex rb = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                     string Body = rb.Match(docStr).Groups["body"].Value;
-                    string iDoc = savePath + "\\";
+                    string iDoc = savePath + "/";
                     string idoc = UrlReplace.UrlConvert(iDoc) + "answer.files/";
                     Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, idoc);
                     Body = HtmlFormatHelper.ArtilceClear(Body);
@@ -449,7 +449,7 @@ namespace QuaviZa
                 oRead.Close();
                 Regex rb = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                 string Body = rb.Match(docStr).Groups["body"].Value;
-                string iDoc = savePath + "\\";
+                string iDoc = savePath + "/";
                 string idoc = UrlReplace.UrlConvert(iDoc) + otheri.tCode + counti + ".files/";
                 Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, idoc);
                 Body = HtmlFormatHelper.ArtilceClear(Body);
@@ -555,8 +555,8 @@ namespace QuaviZa
                         {
 
                             XmlElement childother = xmldoc.CreateElement(tCode);
-                            OpenXmlHelper.CreateWordDoc(savePath + "\\" + tCode + counti.ToString() + ".docx", item.ToString());
-                            MultichoicequestionAnswer(savePath, savePath + "\\" + tCode + counti.ToString() + ".docx", "", childother, otheri, counti.ToString(), item.ToString(), ref alistAnswer, txtUrl, txtTX, txtXT);
+                            OpenXmlHelper.CreateWordDoc(savePath + "/" + tCode + counti.ToString() + ".docx", item.ToString());
+                            MultichoicequestionAnswer(savePath, savePath + "/" + tCode + counti.ToString() + ".docx", "", childother, otheri, counti.ToString(), item.ToString(), ref alistAnswer, txtUrl, txtTX, txtXT);
                             child_sj.AppendChild(childother);
                             counti++;
                         }
@@ -572,7 +572,7 @@ namespace QuaviZa
                         oRead.Close();
                         Regex rb = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                         string Body = rb.Match(docStr).Groups["body"].Value;
-                        string iDoc = savePath + "\\";
+                        string iDoc = savePath + "/";
                         string idoc = UrlReplace.UrlConvert(iDoc) + "answer.files/";
                         Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, idoc);
                         Body = HtmlFormatHelper.ArtilceClear(Body);
@@ -638,7 +638,7 @@ namespace QuaviZa
                 docStr = HtmlFormatHelper.ReplaceFontEmphasizeDot(docStr, docUrl);
                 Regex rb = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                 string Body = rb.Match(docStr).Groups["body"].Value;
-                string iDoc = savePath + "\\";
+                string iDoc = savePath + "/";
                 string idoc = UrlReplace.UrlConvert(iDoc) + otheri.tCode + ".files/";
                 Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, idoc);
                 Body = HtmlFormatHelper.ArtilceClear(Body);

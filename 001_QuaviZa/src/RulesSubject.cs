@@ -187,14 +187,14 @@ namespace QuaviZa
                 case "completion": //fill in the blank question
                     // Every part is written under savePath\tPath\tCode. SplitTitle and SplitOption
                     // report the produced file path and text URL back through the ref arguments.
-                    RulesTitle.SplitTitle(savePath + "\\" + si.tPath + "\\" + si.tCode, document, numberParten, si, ref savePath1, ref txtUrl1);
+                    RulesTitle.SplitTitle(savePath + "/" + si.tPath + "/" + si.tCode, document, numberParten, si, ref savePath1, ref txtUrl1);
                     questionObj.savePath = savePath1;
                     questionObj.txtUrl = txtUrl1;
                     //col is Title
                     questionObj.cate = "4";
                     break;
                 case "singlechoicequestion": //Single choice  question
-                    RulesOption.SplitOption(savePath + "\\" + si.tPath + "\\" + si.tCode, document, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
+                    RulesOption.SplitOption(savePath + "/" + si.tPath + "/" + si.tCode, document, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
                     questionObj.savePath = savePath1;
                     questionObj.txtUrl = txtUrl1;
                     //col is singlechoicequestion
@@ -202,7 +202,7 @@ namespace QuaviZa
                     questionObj.alistOption = arylistOption;
                     break;
                 case "multichoicequestion": //Multiple choice question
-                    RulesOption.SplitOption(savePath + "\\" + si.tPath + "\\" + si.tCode, document, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
+                    RulesOption.SplitOption(savePath + "/" + si.tPath + "/" + si.tCode, document, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
                     questionObj.savePath = savePath1;
                     questionObj.txtUrl = txtUrl1;
                     //col is multichoicequestion
@@ -214,7 +214,7 @@ namespace QuaviZa
                     // Set before splitting so that a question of this type is reported as multiple
                     // choice unless a reference answer later turns cate into "1".
                     isUncertain = "multiChoiceQuestion";
-                    RulesOption.SplitOption(savePath + "\\" + si.tPath + "\\" + si.tCode, document, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
+                    RulesOption.SplitOption(savePath + "/" + si.tPath + "/" + si.tCode, document, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
                     questionObj.savePath = savePath1;
                     questionObj.txtUrl = txtUrl1;
                     //col is multiChoiceQuestion
@@ -222,28 +222,28 @@ namespace QuaviZa
                     questionObj.alistOption = arylistOption;
                     break;
                 case "judgmentquestion"://judgment question
-                    RulesTitle.SplitTitle(savePath + "\\" + si.tPath + "\\" + si.tCode, document, numberParten, si, ref savePath1, ref txtUrl1);
+                    RulesTitle.SplitTitle(savePath + "/" + si.tPath + "/" + si.tCode, document, numberParten, si, ref savePath1, ref txtUrl1);
                     questionObj.savePath = savePath1;
                     questionObj.txtUrl = txtUrl1;
                     //col is Judgment
                     questionObj.cate = "5";
                     break;
                 case "answerquestion": //compute, analysis, and design problem
-                    RulesTitle.SplitTitle(savePath + "\\" + si.tPath + "\\" + si.tCode, document, numberParten, si, ref savePath1, ref txtUrl1);
+                    RulesTitle.SplitTitle(savePath + "/" + si.tPath + "/" + si.tCode, document, numberParten, si, ref savePath1, ref txtUrl1);
                     questionObj.savePath = savePath1;
                     questionObj.txtUrl = txtUrl1;
                     //col is answerquestion
                     questionObj.cate = "3";
                     break;
                 case "cloze": //Full Text       
-                    RulesTitle.SplitTitle(savePath + "\\" + si.tPath + "\\" + si.tCode, document, numberParten, si, ref savePath1, ref txtUrl1);
+                    RulesTitle.SplitTitle(savePath + "/" + si.tPath + "/" + si.tCode, document, numberParten, si, ref savePath1, ref txtUrl1);
                     questionObj.savePath = savePath1;
                     questionObj.txtUrl = txtUrl1;
                     //col is cloze
                     questionObj.cate = "7";
                     break;
                 case "readingcomprehension": //reading comprehension
-                    RulesTitle.SplitTitle(savePath + "\\" + si.tPath + "\\" + si.tCode, document, numberParten, si, ref savePath1, ref txtUrl1);
+                    RulesTitle.SplitTitle(savePath + "/" + si.tPath + "/" + si.tCode, document, numberParten, si, ref savePath1, ref txtUrl1);
                     questionObj.savePath = savePath1;
                     questionObj.txtUrl = txtUrl1;
                     //col is readingcomprehension
@@ -251,7 +251,7 @@ namespace QuaviZa
                     break;
                 case "choicewordcompletion": //Improper Vocabulary Selection
                     isUncertain = "choicewordcompletion";
-                    RulesTitle.SplitTitle(savePath + "\\" + si.tPath + "\\" + si.tCode, document, numberParten, si, ref savePath1, ref txtUrl1);
+                    RulesTitle.SplitTitle(savePath + "/" + si.tPath + "/" + si.tCode, document, numberParten, si, ref savePath1, ref txtUrl1);
                     questionObj.savePath = savePath1;
                     questionObj.txtUrl = txtUrl1;
                     //col is ChoiceWordCompletion
@@ -263,7 +263,7 @@ namespace QuaviZa
                     // and "answerQuestion".
                     questionObj.cate = "3";
                     isUncertain = "answerQuestion";
-                    RulesOption.SplitOption(savePath + "\\" + si.tPath + "\\" + si.tCode, document, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
+                    RulesOption.SplitOption(savePath + "/" + si.tPath + "/" + si.tCode, document, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
                     questionObj.savePath = savePath1;
                     questionObj.txtUrl = txtUrl1;
                     if (arylistOption.Count > 0)
@@ -302,7 +302,7 @@ namespace QuaviZa
                 if (referAnsFileName != "")
                 {
                     //split this refer answer,find answer and analysis messager
-                    ReferAnswer.SplitAnswer(savePath + "\\" + si.tPath + "\\" + si.tCode, referAnsFileName, si, Config.xmldoc, questionObj, xResourceTree, numberParten, si.tPath + "/" + si.tCode, 0);
+                    ReferAnswer.SplitAnswer(savePath + "/" + si.tPath + "/" + si.tCode, referAnsFileName, si, Config.xmldoc, questionObj, xResourceTree, numberParten, si.tPath + "/" + si.tCode, 0);
                     // For the three uncertain types, a cate of "1" left by the answer split
                     // replaces the earlier "multiChoiceQuestion" or "answerQuestion" with
                     // "singleChoiceQuestion".
@@ -336,7 +336,7 @@ namespace QuaviZa
                         // The analysis pattern is a character class of the two analysis
                         // characters, repeated one to four times, then a dot or colon in
                         // half-width or full-width form.
-                        ReferAnswer.SplitAnalysis(savePath + "\\" + si.tPath + "\\" + si.tCode, referAnswerAnalysisFileName, si, Config.xmldoc, questionObj, xResourceTree, "<[解析]{1,4}[.|．|:|：]", si.tPath + "/" + si.tCode);
+                        ReferAnswer.SplitAnalysis(savePath + "/" + si.tPath + "/" + si.tCode, referAnswerAnalysisFileName, si, Config.xmldoc, questionObj, xResourceTree, "<[解析]{1,4}[.|．|:|：]", si.tPath + "/" + si.tCode);
                     }
                     else
                     {
@@ -447,9 +447,9 @@ namespace QuaviZa
             {
                 OtherInfo otherObj2 = new OtherInfo();
                 otherObj2 = arylistOther[i] as OtherInfo;
-                if (!Directory.Exists(savePath + "\\" + si.tPath + "\\" + si.tCode))
+                if (!Directory.Exists(savePath + "/" + si.tPath + "/" + si.tCode))
                 {
-                    Directory.CreateDirectory(savePath + "\\" + si.tPath + "\\" + si.tCode);
+                    Directory.CreateDirectory(savePath + "/" + si.tPath + "/" + si.tCode);
                 }
                 // Only the first marker also produces the stem, because the stem is whatever comes
                 // before it.
@@ -465,64 +465,64 @@ namespace QuaviZa
                     };
                     // The stem is written to its own file, so SplitTitle and SplitOption see only
                     // the stem and not the marked parts after it.
-                    OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\subjecttitle.docx");
-                    string document2 = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\subjecttitle.docx";
+                    OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources, savePath + "/" + si.tPath + "/" + si.tCode + "/subjecttitle.docx");
+                    string document2 = savePath + "/" + si.tPath + "/" + si.tCode + "/subjecttitle.docx";
 
                     switch (si.tTopic.ToLower())
                     {
                         case "completion": //fill in the blank question
-                            RulesTitle.SplitTitle(savePath + "\\" + si.tPath + "\\" + si.tCode, document2, numberParten, si, ref savePath1, ref txtUrl1);
+                            RulesTitle.SplitTitle(savePath + "/" + si.tPath + "/" + si.tCode, document2, numberParten, si, ref savePath1, ref txtUrl1);
                             questionObj.savePath = savePath1;
                             questionObj.txtUrl = txtUrl1;
                             break;
                         case "singlechoicequestion": //Single choice  question
-                            RulesOption.SplitOption(savePath + "\\" + si.tPath + "\\" + si.tCode, document2, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
+                            RulesOption.SplitOption(savePath + "/" + si.tPath + "/" + si.tCode, document2, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
                             questionObj.savePath = savePath1;
                             questionObj.txtUrl = txtUrl1;
                             questionObj.alistOption = arylistOption;
                             break;
                         case "multichoicequestion": //Multiple choice question
-                            RulesOption.SplitOption(savePath + "\\" + si.tPath + "\\" + si.tCode, document2, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
+                            RulesOption.SplitOption(savePath + "/" + si.tPath + "/" + si.tCode, document2, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
                             questionObj.savePath = savePath1;
                             questionObj.txtUrl = txtUrl1;
                             questionObj.alistOption = arylistOption;
                             break;
                         case "choicequestion": //selection item
                         case "uncertainchoicequestion":
-                            RulesOption.SplitOption(savePath + "\\" + si.tPath + "\\" + si.tCode, document2, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
+                            RulesOption.SplitOption(savePath + "/" + si.tPath + "/" + si.tCode, document2, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
                             questionObj.savePath = savePath1;
                             questionObj.txtUrl = txtUrl1;
                             questionObj.alistOption = arylistOption;
                             break;
                         case "judgmentquestion": //judgment question
-                            RulesTitle.SplitTitle(savePath + "\\" + si.tPath + "\\" + si.tCode, document2, numberParten, si, ref savePath1, ref txtUrl1);
+                            RulesTitle.SplitTitle(savePath + "/" + si.tPath + "/" + si.tCode, document2, numberParten, si, ref savePath1, ref txtUrl1);
                             questionObj.savePath = savePath1;
                             questionObj.txtUrl = txtUrl1;
                             break;
                         case "answerquestion": //compute, analysis, and design problem
-                            RulesTitle.SplitTitle(savePath + "\\" + si.tPath + "\\" + si.tCode, document2, numberParten, si, ref savePath1, ref txtUrl1);
+                            RulesTitle.SplitTitle(savePath + "/" + si.tPath + "/" + si.tCode, document2, numberParten, si, ref savePath1, ref txtUrl1);
                             questionObj.savePath = savePath1;
                             questionObj.txtUrl = txtUrl1;
                             break;
                         case "cloze": //Full Text       
-                            RulesTitle.SplitTitle(savePath + "\\" + si.tPath + "\\" + si.tCode, document2, numberParten, si, ref savePath1, ref txtUrl1);
+                            RulesTitle.SplitTitle(savePath + "/" + si.tPath + "/" + si.tCode, document2, numberParten, si, ref savePath1, ref txtUrl1);
                             questionObj.savePath = savePath1;
                             questionObj.txtUrl = txtUrl1;
                             break;
                         case "readingcomprehension": //reading comprehension
                             //col is readingcomprehension
-                            RulesTitle.SplitTitle(savePath + "\\" + si.tPath + "\\" + si.tCode, document2, numberParten, si, ref savePath1, ref txtUrl1);
+                            RulesTitle.SplitTitle(savePath + "/" + si.tPath + "/" + si.tCode, document2, numberParten, si, ref savePath1, ref txtUrl1);
                             questionObj.savePath = savePath1;
                             questionObj.txtUrl = txtUrl1;
                             break;
                         case "choicewordcompletion": //Improper Vocabulary Selection
                             //col is ChoiceWordCompletion
-                            RulesTitle.SplitTitle(savePath + "\\" + si.tPath + "\\" + si.tCode, document2, numberParten, si, ref savePath1, ref txtUrl1);
+                            RulesTitle.SplitTitle(savePath + "/" + si.tPath + "/" + si.tCode, document2, numberParten, si, ref savePath1, ref txtUrl1);
                             questionObj.savePath = savePath1;
                             questionObj.txtUrl = txtUrl1;
                             break;
                         case "otherquestion": //Other Question
-                            RulesOption.SplitOption(savePath + "\\" + si.tPath + "\\" + si.tCode, document2, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
+                            RulesOption.SplitOption(savePath + "/" + si.tPath + "/" + si.tCode, document2, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
                             questionObj.savePath = savePath1;
                             questionObj.txtUrl = txtUrl1;
                             // As in the no-marker path, cate becomes "2" only when at least one
@@ -542,9 +542,9 @@ namespace QuaviZa
                     {
                         OtherInfo otherObj3 = new OtherInfo();
                         otherObj3 = arylistOther[i + 1] as OtherInfo;
-                        if (!Directory.Exists(savePath + "\\" + si.tPath + "\\" + si.tCode))
+                        if (!Directory.Exists(savePath + "/" + si.tPath + "/" + si.tCode))
                         {
-                            Directory.CreateDirectory(savePath + "\\" + si.tPath + "\\" + si.tCode);
+                            Directory.CreateDirectory(savePath + "/" + si.tPath + "/" + si.tCode);
                         }
                         int iStart1 = otherObj2.tCount - 1;
                         // The count is the distance between the two markers' positions, so the
@@ -556,19 +556,19 @@ namespace QuaviZa
                         };
                         // Each part file is named after its kind. This is why only one entry per
                         // kind may exist: a second one would be written over the first.
-                        OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources1, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherObj2.tCode + ".docx");
-                        otherObj2.tUrl = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherObj2.tCode + ".docx";
+                        OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources1, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx");
+                        otherObj2.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx";
 
                         //al questions include otherquestion,KNOWLEDGEBASE questions
                         XmlElement xResourceTree = si.tXml;
                         //the other info is Key, means medata, split information for "title"
-                        RulesOther.SplitOther(savePath + "\\" + si.tPath + "\\" + si.tCode, otherObj2.tUrl, "<[" + otherObj2.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherObj2, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
+                        RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherObj2.tUrl, "<[" + otherObj2.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherObj2, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
                     }
                     else
                     {
-                        if (!Directory.Exists(savePath + "\\" + si.tPath + "\\" + si.tCode))
+                        if (!Directory.Exists(savePath + "/" + si.tPath + "/" + si.tCode))
                         {
-                            Directory.CreateDirectory(savePath + "\\" + si.tPath + "\\" + si.tCode);
+                            Directory.CreateDirectory(savePath + "/" + si.tPath + "/" + si.tCode);
                         }
                         int iStart2 = otherObj2.tCount - 1;
                         // With a single marker, that marker's part takes every remaining element,
@@ -577,13 +577,13 @@ namespace QuaviZa
                         List<Source> xSources2 = new List<Source>(){
                             new Source(new WmlDocument(document), iStart2, iCount2, true)
                         };
-                        OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources2, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherObj2.tCode + ".docx");
-                        otherObj2.tUrl = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherObj2.tCode + ".docx";
+                        OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources2, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx");
+                        otherObj2.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx";
 
                         //al questions include otherquestion,KNOWLEDGEBASE questions
                         XmlElement xResourceTree = si.tXml;
                         //the other info is Key, means medata, split information for "title"
-                        RulesOther.SplitOther(savePath + "\\" + si.tPath + "\\" + si.tCode, otherObj2.tUrl, "<[" + otherObj2.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherObj2, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
+                        RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherObj2.tUrl, "<[" + otherObj2.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherObj2, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
                     }
 
                 }
@@ -594,13 +594,13 @@ namespace QuaviZa
                     List<Source> xSources2 = new List<Source>(){
                         new Source(new WmlDocument(document), iStart2, iCount2, true)
                     };
-                    OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources2, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherObj2.tCode + ".docx");
-                    otherObj2.tUrl = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherObj2.tCode + ".docx";
+                    OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources2, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx");
+                    otherObj2.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx";
 
                     //al questions include otherquestion,KNOWLEDGEBASE questions
                     XmlElement xResourceTree = si.tXml;
                     //the other info is Key, means medata, split information for "title"
-                    RulesOther.SplitOther(savePath + "\\" + si.tPath + "\\" + si.tCode, otherObj2.tUrl, "<[" + otherObj2.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherObj2, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
+                    RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherObj2.tUrl, "<[" + otherObj2.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherObj2, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
                 }
                 else
                 {
@@ -612,13 +612,13 @@ namespace QuaviZa
                     List<Source> xSources1 = new List<Source>(){
                         new Source(new WmlDocument(document), iStart1, iCount1, true)
                     };
-                    OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources1, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherObj2.tCode + ".docx");
-                    otherObj2.tUrl = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherObj2.tCode + ".docx";
+                    OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources1, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx");
+                    otherObj2.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx";
 
                     //al questions include otherquestion,KNOWLEDGEBASE questions
                     XmlElement xResourceTree = si.tXml;
                     //the other info is Key, means medata, split information for "title"
-                    RulesOther.SplitOther(savePath + "\\" + si.tPath + "\\" + si.tCode, otherObj2.tUrl, "<[" + otherObj2.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherObj2, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
+                    RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherObj2.tUrl, "<[" + otherObj2.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherObj2, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
                 }
 
                 //Check other info
@@ -679,7 +679,7 @@ namespace QuaviZa
                     if (referAnsFileName != "")
                     {
                         // This call spells out the same question-number pattern as numberParten.
-                        ReferAnswer.SplitAnswer(savePath + "\\" + si.tPath + "\\" + si.tCode, referAnsFileName, si, Config.xmldoc, questionObj, xResourceTree, "<[0-9]{1,3}[.|．|、|。]", si.tPath + "/" + si.tCode, 0);
+                        ReferAnswer.SplitAnswer(savePath + "/" + si.tPath + "/" + si.tCode, referAnsFileName, si, Config.xmldoc, questionObj, xResourceTree, "<[0-9]{1,3}[.|．|、|。]", si.tPath + "/" + si.tCode, 0);
                     }
                     else
                     {
@@ -700,7 +700,7 @@ namespace QuaviZa
                     string referAnswerAnalysisFileName = ReferAnswer.CheckReferAnalysis(si.tMark, referAnswerAnalysis);
                     if (referAnswerAnalysisFileName != "")
                     {
-                        ReferAnswer.SplitAnalysis(savePath + "\\" + si.tPath + "\\" + si.tCode, referAnswerAnalysisFileName, si, Config.xmldoc, questionObj, xResourceTree, "<[解析]{1,4}[.|．|:|：]", si.tPath + "/" + si.tCode);
+                        ReferAnswer.SplitAnalysis(savePath + "/" + si.tPath + "/" + si.tCode, referAnswerAnalysisFileName, si, Config.xmldoc, questionObj, xResourceTree, "<[解析]{1,4}[.|．|:|：]", si.tPath + "/" + si.tCode);
                     }
                     else
                     {

@@ -198,9 +198,9 @@ namespace QuaviZa
                 smsn = arylistSubject[i] as SubjectInfo;
                 // Each sub-question gets its own folder, savePath\tPath\tCode\smallsubjectN. Its
                 // docx and split parts are written there.
-                if (!Directory.Exists(savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode))
+                if (!Directory.Exists(savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode))
                 {
-                    Directory.CreateDirectory(savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode);
+                    Directory.CreateDirectory(savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode);
                 }
                 // Every sub-question starts out writing into the parent element. The later split
                 // steps may redirect smsn.tXml to a child node.
@@ -225,7 +225,7 @@ namespace QuaviZa
                     {
                         queinfo.cate = "7";
 
-                        string temporaryDocument = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\temporarytitle.docx";
+                        string temporaryDocument = savePath + "/" + si.tPath + "/" + si.tCode + "/temporarytitle.docx";
                         PtOpenXml.DocumentBuilder.BuildDocument(mainSources, temporaryDocument);
                         SplitTitleAndOther(savePath, temporaryDocument, xsRegCondition, si, thistg, queinfo);
                     }
@@ -233,7 +233,7 @@ namespace QuaviZa
                     {
                         queinfo.cate = "8";
 
-                        string temporaryDocument = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\temporarytitle.docx";
+                        string temporaryDocument = savePath + "/" + si.tPath + "/" + si.tCode + "/temporarytitle.docx";
                         PtOpenXml.DocumentBuilder.BuildDocument(mainSources, temporaryDocument);
                         SplitTitleAndOther(savePath, temporaryDocument, xsRegCondition, si, thistg, queinfo);
                     }
@@ -241,7 +241,7 @@ namespace QuaviZa
                     {
                         queinfo.cate = "12";
 
-                        string temporaryDocument = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\temporarytitle.docx";
+                        string temporaryDocument = savePath + "/" + si.tPath + "/" + si.tCode + "/temporarytitle.docx";
                         PtOpenXml.DocumentBuilder.BuildDocument(mainSources, temporaryDocument);
                         SplitTitleAndOther(savePath, temporaryDocument, xsRegCondition, si, thistg, queinfo);
                     }
@@ -249,7 +249,7 @@ namespace QuaviZa
                     {
                         queinfo.cate = "13";
 
-                        string temporaryDocument = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\temporarytitle.docx";
+                        string temporaryDocument = savePath + "/" + si.tPath + "/" + si.tCode + "/temporarytitle.docx";
                         PtOpenXml.DocumentBuilder.BuildDocument(mainSources, temporaryDocument);
                         SplitTitleAndOther(savePath, temporaryDocument, xsRegCondition, si, thistg, queinfo);
                     }
@@ -269,13 +269,13 @@ namespace QuaviZa
 
                         // Other types have no trailing keyword parts in the stem, so the stem is
                         // written straight to title.docx and split.
-                        string titleDocument = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\title.docx";
+                        string titleDocument = savePath + "/" + si.tPath + "/" + si.tCode + "/title.docx";
                         PtOpenXml.DocumentBuilder.BuildDocument(mainSources, titleDocument);
                         //分割题目
                         string savePath2 = "";
                         string txtUrl = "";
                         string serverUrl = "/" + si.tPath + "/" + si.tCode;
-                        RulesTitle.SplitTitleContent(savePath + "\\" + si.tPath + "\\" + si.tCode, titleDocument, xsRegCondition, thistg, ref savePath2, ref txtUrl, serverUrl, si.tCnCode, si.tMark);
+                        RulesTitle.SplitTitleContent(savePath + "/" + si.tPath + "/" + si.tCode, titleDocument, xsRegCondition, thistg, ref savePath2, ref txtUrl, serverUrl, si.tCnCode, si.tMark);
                         queinfo.savePath = savePath2;
                         queinfo.txtUrl = txtUrl;
                     }
@@ -293,10 +293,10 @@ namespace QuaviZa
                     {
                         new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), smsnStart, smsnXMLCount, true)
                     };
-                        PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode + "\\" + smsn.tCode + ".docx");
-                        smsn.tUrl = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode + "\\" + smsn.tCode + ".docx";
+                        PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode + "/" + smsn.tCode + ".docx");
+                        smsn.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode + "/" + smsn.tCode + ".docx";
                         //处理具体小题的情况
-                        SplitSmallSubjectOther(savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode, smsn.tUrl, smsn, questionXML, i, queinfo.id, ref alistChildren, "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode, alias_code, referAnswer, referAnswerAnalysis);
+                        SplitSmallSubjectOther(savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode, smsn.tUrl, smsn, questionXML, i, queinfo.id, ref alistChildren, "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode, alias_code, referAnswer, referAnswerAnalysis);
                     }
                     else
                     {
@@ -308,10 +308,10 @@ namespace QuaviZa
                     {
                         new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), smsnStart, smsnXMLCount, true)
                     };
-                        PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode + "\\" + smsn.tCode + ".docx");
-                        smsn.tUrl = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode + "\\" + smsn.tCode + ".docx";
+                        PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode + "/" + smsn.tCode + ".docx");
+                        smsn.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode + "/" + smsn.tCode + ".docx";
                         //处理具体小题的情况
-                        SplitSmallSubjectOther(savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode, smsn.tUrl, smsn, questionXML, i, queinfo.id, ref alistChildren, "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode, alias_code, referAnswer, referAnswerAnalysis);
+                        SplitSmallSubjectOther(savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode, smsn.tUrl, smsn, questionXML, i, queinfo.id, ref alistChildren, "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode, alias_code, referAnswer, referAnswerAnalysis);
                     }
                 }
                 else if (i == arylistSubject.Count - 1 && i != 0)
@@ -323,10 +323,10 @@ namespace QuaviZa
                 {
                     new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), soucesStart, smsnXMLCount, true)
                 };
-                    PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode + "\\" + smsn.tCode + ".docx");
-                    smsn.tUrl = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode + "\\" + smsn.tCode + ".docx";
+                    PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode + "/" + smsn.tCode + ".docx");
+                    smsn.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode + "/" + smsn.tCode + ".docx";
                     //处理具体小题的情况
-                    SplitSmallSubjectOther(savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode, smsn.tUrl, smsn, questionXML, i, queinfo.id, ref alistChildren, "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode, alias_code, referAnswer, referAnswerAnalysis);
+                    SplitSmallSubjectOther(savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode, smsn.tUrl, smsn, questionXML, i, queinfo.id, ref alistChildren, "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode, alias_code, referAnswer, referAnswerAnalysis);
                 }
                 else
                 {
@@ -338,10 +338,10 @@ namespace QuaviZa
             {
                 new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), soucesStart, smsnXMLCount, true)
             };
-                    PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode + "\\" + smsn.tCode + ".docx");
-                    smsn.tUrl = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode + "\\" + smsn.tCode + ".docx";
+                    PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode + "/" + smsn.tCode + ".docx");
+                    smsn.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode + "/" + smsn.tCode + ".docx";
                     //处理具体小题的情况
-                    SplitSmallSubjectOther(savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + smsn.tCode, smsn.tUrl, smsn, questionXML, i, queinfo.id, ref alistChildren, "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode, alias_code, referAnswer, referAnswerAnalysis);
+                    SplitSmallSubjectOther(savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode, smsn.tUrl, smsn, questionXML, i, queinfo.id, ref alistChildren, "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode, alias_code, referAnswer, referAnswerAnalysis);
                 }
             }
             // Children are added in loop order, so their order matches the order of the markers in
@@ -384,13 +384,13 @@ namespace QuaviZa
                         {
                             new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), soucesStart, soucesCount, true)
                         };
-                        PtOpenXml.DocumentBuilder.BuildDocument(mainSources, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\title.docx");
-                        string titleDocument = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\title.docx";
+                        PtOpenXml.DocumentBuilder.BuildDocument(mainSources, savePath + "/" + si.tPath + "/" + si.tCode + "/title.docx");
+                        string titleDocument = savePath + "/" + si.tPath + "/" + si.tCode + "/title.docx";
                         //分割题目
                         string savePath2 = "";
                         string txtUrl = "";
                         string serverUrl = "/" + si.tPath + "/" + si.tCode;
-                        RulesTitle.SplitTitleContent(savePath + "\\" + si.tPath + "\\" + si.tCode, titleDocument, findTxt, child_tg, ref savePath2, ref txtUrl, serverUrl, si.tCnCode, si.tMark);
+                        RulesTitle.SplitTitleContent(savePath + "/" + si.tPath + "/" + si.tCode, titleDocument, findTxt, child_tg, ref savePath2, ref txtUrl, serverUrl, si.tCnCode, si.tMark);
                         queinfo.savePath = savePath2;
                         queinfo.txtUrl = txtUrl;
                         //大于1的涉及到要确定之间的关系，等于1的情况直接截取到最后即可
@@ -404,14 +404,14 @@ namespace QuaviZa
                             {
                                 new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), smsnStart, smsnXMLCount, true)
                             };
-                            PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherInfo.tCode + ".docx");
-                            otherInfo.tUrl = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherInfo.tCode + ".docx";
+                            PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx");
+                            otherInfo.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx";
                             //处理具体答案解析项的情况
                             XmlElement refXmlElement = si.tXml;
                             // This builds a pattern from the found mark to strip that label inside
                             // the cut part. The last argument is 0, because the stem has no
                             // sub-question sequence here.
-                            RulesOther.SplitOther(savePath + "\\" + si.tPath + "\\" + si.tCode, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", refXmlElement, queinfo, otherInfo, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
+                            RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", refXmlElement, queinfo, otherInfo, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
                         }
                         else
                         {
@@ -421,11 +421,11 @@ namespace QuaviZa
                             {
                                 new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), smsnStart, smsnXMLCount, true)
                             };
-                            PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherInfo.tCode + ".docx");
-                            otherInfo.tUrl = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherInfo.tCode + ".docx";
+                            PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx");
+                            otherInfo.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx";
                             //处理具体答案解析项的情况
                             XmlElement refXmlElement = si.tXml;
-                            RulesOther.SplitOther(savePath + "\\" + si.tPath + "\\" + si.tCode, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", refXmlElement, queinfo, otherInfo, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
+                            RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", refXmlElement, queinfo, otherInfo, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
                         }
                     }
                     else if (i == arylistOther.Count - 1 && i != 0)
@@ -437,11 +437,11 @@ namespace QuaviZa
                         {
                             new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), soucesStart, smsnXMLCount, true)
                         };
-                        PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherInfo.tCode + ".docx");
-                        otherInfo.tUrl = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherInfo.tCode + ".docx";
+                        PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx");
+                        otherInfo.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx";
                         //处理具体答案解析项的情况
                         XmlElement refXmlElement = si.tXml;
-                        RulesOther.SplitOther(savePath + "\\" + si.tPath + "\\" + si.tCode, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", refXmlElement, queinfo, otherInfo, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
+                        RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", refXmlElement, queinfo, otherInfo, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
                     }
                     else
                     {
@@ -453,11 +453,11 @@ namespace QuaviZa
                         {
                             new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), soucesStart, smsnXMLCount, true)
                         };
-                        PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherInfo.tCode + ".docx");
-                        otherInfo.tUrl = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\" + otherInfo.tCode + ".docx";
+                        PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx");
+                        otherInfo.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx";
                         //处理具体答案解析项的情况
                         XmlElement refXmlElement = si.tXml;
-                        RulesOther.SplitOther(savePath + "\\" + si.tPath + "\\" + si.tCode, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", refXmlElement, queinfo, otherInfo, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
+                        RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", refXmlElement, queinfo, otherInfo, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
                     }
                     //判断提示部分是否存在难度系数或者题目特点的情况
                     if ((arylistOther[i] as OtherInfo).tCode == "difficulty")
@@ -497,7 +497,7 @@ namespace QuaviZa
                 string serverUrl = "/" + si.tPath + "/" + si.tCode;
 
                 //分割题目
-                string titleDocument = savePath + "\\" + si.tPath + "\\" + si.tCode + "\\title.docx";
+                string titleDocument = savePath + "/" + si.tPath + "/" + si.tCode + "/title.docx";
                 //先分割本小题中的部分
                 List<PtOpenXml.Source> mainSources = new List<PtOpenXml.Source>
                         {
@@ -505,7 +505,7 @@ namespace QuaviZa
                         };
                 PtOpenXml.DocumentBuilder.BuildDocument(mainSources, titleDocument);
                 //分割题目及选项
-                RulesTitle.SplitTitleContent(savePath + "\\" + si.tPath + "\\" + si.tCode, titleDocument, findTxt, child_tg, ref savePath2, ref txtUrl, serverUrl, si.tCnCode, si.tMark);
+                RulesTitle.SplitTitleContent(savePath + "/" + si.tPath + "/" + si.tCode, titleDocument, findTxt, child_tg, ref savePath2, ref txtUrl, serverUrl, si.tCnCode, si.tMark);
                 queinfo.savePath = savePath2;
                 queinfo.txtUrl = txtUrl;
 
@@ -643,7 +643,7 @@ namespace QuaviZa
                 {
                     new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), soucesStart, soucesCount, true)
                 };
-                string smsnDocx = savePath + "\\title.docx";
+                string smsnDocx = savePath + "/title.docx";
                 PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, smsnDocx);
                 XmlElement thistg = Config.xmldoc.CreateElement("title");
                 thischild.AppendChild(thistg);
@@ -777,7 +777,7 @@ namespace QuaviZa
                         thischild.SetAttribute("type", "answerquestion");
 
                         //先按照Title标记先分割题干
-                        string titleDocument = savePath + "\\title.docx";
+                        string titleDocument = savePath + "/title.docx";
                         XmlElement thistg = Config.xmldoc.CreateElement("title");
                         thischild.AppendChild(thistg);
                         List<PtOpenXml.Source> mainSources = new List<PtOpenXml.Source>
@@ -796,7 +796,7 @@ namespace QuaviZa
                         // under thischild, and this applies to the caller's SubjectInfo too.
                         si.tXml = thischild;
                         //先取出题干当中的选项
-                        string titleDocument = savePath + "\\temporarytitle.docx";
+                        string titleDocument = savePath + "/temporarytitle.docx";
                         List<PtOpenXml.Source> mainSources = new List<PtOpenXml.Source>
                         {
                             new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), soucesStart, soucesCount, true)
@@ -821,8 +821,8 @@ namespace QuaviZa
                         {
                             new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), smsnStart, smsnCount, true)
                         };
-                        PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "\\" + otherInfo.tCode + ".docx");
-                        otherInfo.tUrl = savePath + "\\" + otherInfo.tCode + ".docx";
+                        PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "/" + otherInfo.tCode + ".docx");
+                        otherInfo.tUrl = savePath + "/" + otherInfo.tCode + ".docx";
                         RulesOther.SplitOther(savePath, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", thischild, queinfos, otherInfo, txtUrl, si.tCnCode, si.tMark, si.tTopic, quesion_seq);
                     }
                     else
@@ -836,8 +836,8 @@ namespace QuaviZa
                         {                           
                             new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), smsnStart, smsnCount, true)
                         };
-                        PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "\\" + otherInfo.tCode + ".docx");
-                        otherInfo.tUrl = savePath + "\\" + otherInfo.tCode + ".docx";
+                        PtOpenXml.DocumentBuilder.BuildDocument(smsnSources, savePath + "/" + otherInfo.tCode + ".docx");
+                        otherInfo.tUrl = savePath + "/" + otherInfo.tCode + ".docx";
                         RulesOther.SplitOther(savePath, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", thischild, queinfos, otherInfo, txtUrl, si.tCnCode, si.tMark, si.tTopic, quesion_seq);
                     }
                 }
@@ -850,8 +850,8 @@ namespace QuaviZa
                     {
                         new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), soucesStart, soucesCount, true)
                     };
-                    PtOpenXml.DocumentBuilder.BuildDocument(mainSources, savePath + "\\" + otherInfo.tCode + ".docx");
-                    otherInfo.tUrl = savePath + "\\" + otherInfo.tCode + ".docx";
+                    PtOpenXml.DocumentBuilder.BuildDocument(mainSources, savePath + "/" + otherInfo.tCode + ".docx");
+                    otherInfo.tUrl = savePath + "/" + otherInfo.tCode + ".docx";
                     RulesOther.SplitOther(savePath, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", thischild, queinfos, otherInfo, txtUrl, si.tCnCode, si.tMark, si.tTopic, quesion_seq);
                 }
                 else
@@ -864,8 +864,8 @@ namespace QuaviZa
                     {
                         new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), soucesStart, soucesCount, true)
                     };
-                    PtOpenXml.DocumentBuilder.BuildDocument(mainSources, savePath + "\\" + otherInfo.tCode + ".docx");
-                    otherInfo.tUrl = savePath + "\\" + otherInfo.tCode + ".docx";
+                    PtOpenXml.DocumentBuilder.BuildDocument(mainSources, savePath + "/" + otherInfo.tCode + ".docx");
+                    otherInfo.tUrl = savePath + "/" + otherInfo.tCode + ".docx";
                     RulesOther.SplitOther(savePath, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", thischild, queinfos, otherInfo, txtUrl, si.tCnCode, si.tMark, si.tTopic, quesion_seq);
                 }
                 //对当前的判断问题

@@ -56,10 +56,10 @@ namespace QuaviZa
             };
             // DocumentBuilder writes the copy to title.docx in savePath, and the next step reads
             // it from there.
-            DocumentBuilder.BuildDocument(sources, savePath + @"\title.docx");
+            DocumentBuilder.BuildDocument(sources, savePath + @"/title.docx");
 
 
-            string strUrl = savePath + @"\title.docx";
+            string strUrl = savePath + @"/title.docx";
             string txtUrl = "/" + si.tPath + "/" + si.tCode;
             string txtTX = si.tCnCode;
             string txtXT = si.tMark;
@@ -125,7 +125,7 @@ namespace QuaviZa
 
 
                 //替换图片地址为文件夹路径
-                string txtSavePath = savePath + "\\";
+                string txtSavePath = savePath + "/";
                 // txtUrl is overwritten here with the site URL of the save folder, so the path
                 // built by the caller is not used for links.
                 txtUrl = UrlReplace.UrlConvert(txtSavePath);
@@ -142,7 +142,7 @@ namespace QuaviZa
                 // above.
                 child_title.SetAttribute("url", txtUrl + @"title.docx");
                 child_title.SetAttribute("htm", txtSavePath + @"title.htm");
-                FileStream nFs1 = new FileStream(txtSavePath + @"\title.txt", FileMode.Create, FileAccess.Write);
+                FileStream nFs1 = new FileStream(txtSavePath + @"/title.txt", FileMode.Create, FileAccess.Write);
                 StreamWriter m_streamWriter1 = new StreamWriter(nFs1);
                 m_streamWriter1.WriteLine(cImageCount);
                 m_streamWriter1.Close();

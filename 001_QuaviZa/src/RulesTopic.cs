@@ -219,9 +219,9 @@ namespace QuaviZa
                             // The folder name is tCode plus the position in the sorted list. Two
                             // sections of the same type therefore get separate folders, for
                             // example choiceQuestion0 and choiceQuestion3.
-                            if (!Directory.Exists(savePath + "\\" + tx.tCode + index.ToString()))
+                            if (!Directory.Exists(savePath + "/" + tx.tCode + index.ToString()))
                             {
-                                Directory.CreateDirectory(savePath + "\\" + tx.tCode + index.ToString());
+                                Directory.CreateDirectory(savePath + "/" + tx.tCode + index.ToString());
                             }
 
                             // Each section runs from its heading up to, but not including, the
@@ -234,8 +234,8 @@ namespace QuaviZa
                                 {
                                     new Source(new WmlDocument(filePath), intStart, intCount, true),
                                 };
-                            DocumentBuilder.BuildDocument(sourceTX, savePath + "\\" + tx.tCode + index.ToString() + "\\" + tx.tCode + index.ToString() + ".docx");
-                            tx.tUrl = savePath + "\\" + tx.tCode + index.ToString() + "\\" + tx.tCode + index.ToString() + ".docx";
+                            DocumentBuilder.BuildDocument(sourceTX, savePath + "/" + tx.tCode + index.ToString() + "/" + tx.tCode + index.ToString() + ".docx");
+                            tx.tUrl = savePath + "/" + tx.tCode + index.ToString() + "/" + tx.tCode + index.ToString() + ".docx";
 
                             //创建根节点
                             XmlElement subQuestion_TX = xmldoc.CreateElement(tx.tCode);
@@ -247,9 +247,9 @@ namespace QuaviZa
                         }
                         else
                         {
-                            if (!Directory.Exists(savePath + "\\" + tx.tCode + index.ToString()))
+                            if (!Directory.Exists(savePath + "/" + tx.tCode + index.ToString()))
                             {
-                                Directory.CreateDirectory(savePath + "\\" + tx.tCode + index.ToString());
+                                Directory.CreateDirectory(savePath + "/" + tx.tCode + index.ToString());
                             }
 
                             int intStart = tx.tCount - 1;
@@ -260,8 +260,8 @@ namespace QuaviZa
                                 {
                                     new Source(new WmlDocument(filePath), intStart, intCount, true),
                                 };
-                            DocumentBuilder.BuildDocument(sourceTX, savePath + "\\" + tx.tCode + index.ToString() + "\\" + tx.tCode + index.ToString() + ".docx");
-                            tx.tUrl = savePath + "\\" + tx.tCode + index.ToString() + "\\" + tx.tCode + index.ToString() + ".docx";
+                            DocumentBuilder.BuildDocument(sourceTX, savePath + "/" + tx.tCode + index.ToString() + "/" + tx.tCode + index.ToString() + ".docx");
+                            tx.tUrl = savePath + "/" + tx.tCode + index.ToString() + "/" + tx.tCode + index.ToString() + ".docx";
 
                             //创建根节点
                             XmlElement subQuestion_TX = xmldoc.CreateElement(tx.tCode);
@@ -274,9 +274,9 @@ namespace QuaviZa
                         TopicInfo tx = new TopicInfo();
                         tx = alistTX[index] as TopicInfo;
 
-                        if (!Directory.Exists(savePath + "\\" + tx.tCode + index.ToString()))
+                        if (!Directory.Exists(savePath + "/" + tx.tCode + index.ToString()))
                         {
-                            Directory.CreateDirectory(savePath + "\\" + tx.tCode + index.ToString());
+                            Directory.CreateDirectory(savePath + "/" + tx.tCode + index.ToString());
                         }
                         int intStart = tx.tCount - 1;
                         // The last section takes everything from its heading to the end of the
@@ -287,8 +287,8 @@ namespace QuaviZa
                                 {
                                     new Source(new WmlDocument(filePath), intStart, intCount, true),
                                 };
-                        DocumentBuilder.BuildDocument(sourceTX, savePath + "\\" + tx.tCode + index.ToString() + "\\" + tx.tCode + index.ToString() + ".docx");
-                        tx.tUrl = savePath + "\\" + tx.tCode + index.ToString() + "\\" + tx.tCode + index.ToString() + ".docx";
+                        DocumentBuilder.BuildDocument(sourceTX, savePath + "/" + tx.tCode + index.ToString() + "/" + tx.tCode + index.ToString() + ".docx");
+                        tx.tUrl = savePath + "/" + tx.tCode + index.ToString() + "/" + tx.tCode + index.ToString() + ".docx";
 
                         //创建根节点
                         XmlElement subQuestion_TX = xmldoc.CreateElement(tx.tCode);
@@ -303,9 +303,9 @@ namespace QuaviZa
                         TopicInfo tx1 = new TopicInfo();
                         tx1 = alistTX[index + 1] as TopicInfo;
 
-                        if (!Directory.Exists(savePath + "\\" + tx.tCode + index.ToString()))
+                        if (!Directory.Exists(savePath + "/" + tx.tCode + index.ToString()))
                         {
-                            Directory.CreateDirectory(savePath + "\\" + tx.tCode + index.ToString());
+                            Directory.CreateDirectory(savePath + "/" + tx.tCode + index.ToString());
                         }
 
                         int intStart = tx.tCount - 1;
@@ -314,8 +314,8 @@ namespace QuaviZa
                         {
                             new Source(new WmlDocument(filePath), intStart, intCount, true),
                         };
-                        DocumentBuilder.BuildDocument(sourceTX, savePath + "\\" + tx.tCode + index.ToString() + "\\" + tx.tCode + index.ToString() + ".docx");
-                        tx.tUrl = savePath + "\\" + tx.tCode + index.ToString() + "\\" + tx.tCode + index.ToString() + ".docx";
+                        DocumentBuilder.BuildDocument(sourceTX, savePath + "/" + tx.tCode + index.ToString() + "/" + tx.tCode + index.ToString() + ".docx");
+                        tx.tUrl = savePath + "/" + tx.tCode + index.ToString() + "/" + tx.tCode + index.ToString() + ".docx";
 
                         //创建根节点
                         XmlElement subQuestion_TX = xmldoc.CreateElement(tx.tCode);
@@ -442,9 +442,9 @@ namespace QuaviZa
                         SubjectInfo sj = new SubjectInfo();
                         sj = alistSJ[k] as SubjectInfo;
 
-                        if (!Directory.Exists(savePath + "\\" + sj.tPath + "\\" + sj.tCode))
+                        if (!Directory.Exists(savePath + "/" + sj.tPath + "/" + sj.tCode))
                         {
-                            Directory.CreateDirectory(savePath + "\\" + sj.tPath + "\\" + sj.tCode);
+                            Directory.CreateDirectory(savePath + "/" + sj.tPath + "/" + sj.tCode);
                         }
 
                         if (k == 0)
@@ -461,8 +461,8 @@ namespace QuaviZa
                                 {
                                     new Source(new WmlDocument(strOpenFileName), intStart, intCount, true),
                                 };
-                                DocumentBuilder.BuildDocument(sourceTX, savePath + "\\" + sj.tPath + "\\" + sj.tCode + "\\subject" + (k + 1).ToString() + ".docx");
-                                sj.tUrl = savePath + "\\" + sj.tPath + "\\" + sj.tCode + "\\subject" + (k + 1).ToString() + ".docx";
+                                DocumentBuilder.BuildDocument(sourceTX, savePath + "/" + sj.tPath + "/" + sj.tCode + "/subject" + (k + 1).ToString() + ".docx");
+                                sj.tUrl = savePath + "/" + sj.tPath + "/" + sj.tCode + "/subject" + (k + 1).ToString() + ".docx";
                             }
                             else
                             {
@@ -472,8 +472,8 @@ namespace QuaviZa
                                 {
                                     new Source(new WmlDocument(strOpenFileName), intStart, intCount, true),
                                 };
-                                DocumentBuilder.BuildDocument(sourceTX, savePath + "\\" + sj.tPath + "\\" + sj.tCode + "\\subject" + (k + 1).ToString() + ".docx");
-                                sj.tUrl = savePath + "\\" + sj.tPath + "\\" + sj.tCode + "\\subject" + (k + 1).ToString() + ".docx";
+                                DocumentBuilder.BuildDocument(sourceTX, savePath + "/" + sj.tPath + "/" + sj.tCode + "/subject" + (k + 1).ToString() + ".docx");
+                                sj.tUrl = savePath + "/" + sj.tPath + "/" + sj.tCode + "/subject" + (k + 1).ToString() + ".docx";
                             }
 
                         }
@@ -485,8 +485,8 @@ namespace QuaviZa
                                 {
                                     new Source(new WmlDocument(strOpenFileName), intStart, intCount, true),
                                 };
-                            DocumentBuilder.BuildDocument(sourceTX, savePath + "\\" + sj.tPath + "\\" + sj.tCode + "\\subject" + (k + 1).ToString() + ".docx");
-                            sj.tUrl = savePath + "\\" + sj.tPath + "\\" + sj.tCode + "\\subject" + (k + 1).ToString() + ".docx";
+                            DocumentBuilder.BuildDocument(sourceTX, savePath + "/" + sj.tPath + "/" + sj.tCode + "/subject" + (k + 1).ToString() + ".docx");
+                            sj.tUrl = savePath + "/" + sj.tPath + "/" + sj.tCode + "/subject" + (k + 1).ToString() + ".docx";
                         }
                         else
                         {
@@ -498,8 +498,8 @@ namespace QuaviZa
                                 {
                                     new Source(new WmlDocument(strOpenFileName), intStart, intCount, true),
                                 };
-                            DocumentBuilder.BuildDocument(sourceTX, savePath + "\\" + sj.tPath + "\\" + sj.tCode + "\\subject" + (k + 1).ToString() + ".docx");
-                            sj.tUrl = savePath + "\\" + sj.tPath + "\\" + sj.tCode + "\\subject" + (k + 1).ToString() + ".docx";
+                            DocumentBuilder.BuildDocument(sourceTX, savePath + "/" + sj.tPath + "/" + sj.tCode + "/subject" + (k + 1).ToString() + ".docx");
+                            sj.tUrl = savePath + "/" + sj.tPath + "/" + sj.tCode + "/subject" + (k + 1).ToString() + ".docx";
                         }
 
 
@@ -629,11 +629,11 @@ namespace QuaviZa
            ArrayList questionXML, XmlElement child_sj)
         {
             //资源文件夹
-            string subFileUrl = subjectFileUrl.Replace("\\" + Path.GetFileName(subjectFileUrl), "");
+            string subFileUrl = subjectFileUrl.Replace("/" + Path.GetFileName(subjectFileUrl), "");
             // savePath must match the path prefix exactly, including case. Otherwise the full path
             // stays in place and the folder indices come out wrong.
-            subFileUrl = subFileUrl.Replace(savePath + "\\", "");
-            string[] foldersub = subFileUrl.Split('\\');
+            subFileUrl = subFileUrl.Replace(savePath + "/", "");
+            string[] foldersub = subFileUrl.Split('/');
 
             ArrayList alistSJ = new ArrayList();
             IEnumerable<XElement> paraCollectionListP;

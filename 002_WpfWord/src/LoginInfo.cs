@@ -1,5 +1,4 @@
 using System.Configuration;
-using AutoUpdaterDotNET;
 using LitJson;
 using WpfWord.SM2;
 

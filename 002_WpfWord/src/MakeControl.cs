@@ -56,7 +56,7 @@ namespace WpfWord
             doc.Normalize();
             // The upload location is a folder, and the question file is always read from word.xml
             // inside it.
-            doc.Load(LoginInfo.fileToUpload + "\\word.xml");
+            doc.Load(LoginInfo.fileToUpload + "/word.xml");
 
             XmlNodeList childList = doc.DocumentElement.ChildNodes;
             // Starts at 1 because the value is used as the next question number. After the loop it
@@ -676,9 +676,9 @@ namespace WpfWord
                                 }
 
                                 filePath = answerchild.Attributes["htm"].Value;
-                                // Example: "q3\ans1.htm" becomes "q3\answer.htm" here and
-                                // "q3\answer.txt" after the replace.
-                                filePath = Path.GetDirectoryName(filePath) + "\\" + "answer.htm";
+                                // Example: "q3/ans1.htm" becomes "q3/answer.htm" here and
+                                // "q3/answer.txt" after the replace.
+                                filePath = Path.GetDirectoryName(filePath) + "/" + "answer.htm";
                                 filePath = filePath.Replace(".htm", ".txt");
                             }
                             else
@@ -826,7 +826,7 @@ namespace WpfWord
                                 }
 
                                 filePath = answerchild.Attributes["htm"].Value;
-                                filePath = Path.GetDirectoryName(filePath) + "\\" + "answer.htm";
+                                filePath = Path.GetDirectoryName(filePath) + "/" + "answer.htm";
                                 filePath = filePath.Replace(".htm", ".txt");
                             }
                             else
@@ -1078,9 +1078,9 @@ namespace WpfWord
                         }
 
                         filePath = answerchild.Attributes["htm"].Value;
-                        // Example: "q5\a.htm" becomes "q5\answer.htm" here and "q5\answer.txt"
+                        // Example: "q5/a.htm" becomes "q5/answer.htm" here and "q5/answer.txt"
                         // after the replace.
-                        filePath = Path.GetDirectoryName(filePath) + "\\" + "answer.htm";
+                        filePath = Path.GetDirectoryName(filePath) + "/" + "answer.htm";
                         filePath = filePath.Replace(".htm", ".txt");
                     }
                     else

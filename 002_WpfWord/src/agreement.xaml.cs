@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using WpfWord.WebReference;
 using System.Configuration;
 
 namespace WpfWord

@@ -131,7 +131,7 @@ namespace WpfWord
             }
 
             XmlDocument doc = new XmlDocument();
-            doc.Load(LoginInfo.fileToUpload + "\\word.xml");
+            doc.Load(LoginInfo.fileToUpload + "/word.xml");
             XmlNodeList xnList = doc.SelectNodes("//questionUrl");
             if (xnList.Count > 0)
             {
@@ -233,7 +233,7 @@ namespace WpfWord
                 folderID = emp.folderId.ToString();
             }
             XmlDocument doc = new XmlDocument();
-            doc.Load(LoginInfo.fileToUpload + "\\word.xml");
+            doc.Load(LoginInfo.fileToUpload + "/word.xml");
             XmlNodeList xnList = doc.SelectNodes("//questionUrl");
             if (xnList.Count > 0)
             {

@@ -23,7 +23,7 @@ namespace QuaviZa.Common
         {
             string projectUrl = System.IO.Directory.GetCurrentDirectory();
             // The path becomes relative to the working directory, not the application base.
-            string str = url.Replace(projectUrl + @"\", "");
+            string str = url.Replace(projectUrl + Path.DirectorySeparatorChar, "");
             str = str.Replace(@"\", @"/");
             str = str.Replace(@"WordTst/", "");
             // Only the folder for the current year and month (yyyyMM, invariant culture) is
