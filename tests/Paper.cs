@@ -21,7 +21,17 @@ namespace Tests
             {
                 Body body = new Body();
                 foreach (string p in paragraphs)
-                    body.AppendChild(new Paragraph(new Run(new Text(p) { Space = DocumentFormat.OpenXml.SpaceProcessingModeValues.Preserve })));
+                {
+                    //制表符分开的文字各占一个run，如Word录入的同一行选项
+                    Paragraph para = body.AppendChild(new Paragraph());
+                    string[] parts = p.Split('\t');
+                    for (int i = 0; i < parts.Length; i++)
+                    {
+                        if (i > 0)
+                            para.AppendChild(new Run(new TabChar()));
+                        para.AppendChild(new Run(new Text(parts[i]) { Space = DocumentFormat.OpenXml.SpaceProcessingModeValues.Preserve }));
+                    }
+                }
                 body.AppendChild(new SectionProperties());
                 doc.AddMainDocumentPart().Document = new Document(body);
             }
