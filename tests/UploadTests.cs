@@ -35,10 +35,10 @@ namespace Tests
             }
         }
 
-        //replyCode：服务器对每个请求返回的code；posts：收到的表单，"path"为请求路径
-        static string Upload(bool sck, string replyCode, List<Dictionary<string, string>> posts, out string tmp)
+        //replyCode：服务器对每个请求返回的code；posts：收到的表单，"path"为请求路径；copied：结果文件夹已复制到上传文件夹
+        static string Upload(bool sck, string replyCode, List<Dictionary<string, string>> posts, out bool copied)
         {
-            tmp = Path.Combine(Path.GetTempPath(), "up" + Guid.NewGuid().ToString("N"));
+            string tmp = Path.Combine(Path.GetTempPath(), "up" + Guid.NewGuid().ToString("N"));
             string folder = Path.Combine(tmp, "WordTst", "g1");
             Directory.CreateDirectory(Path.Combine(folder, "q1"));
             File.WriteAllText(Path.Combine(folder, "q1", "q.xml"), "<q/>");
@@ -86,6 +86,8 @@ namespace Tests
             {
                 AppDomain.Unload(d);
                 listener.Stop();
+                copied = File.Exists(Path.Combine(tmp, "upload", "g1", "q1", "q.xml"));
+                Directory.Delete(tmp, true);
             }
         }
 
@@ -98,10 +100,10 @@ namespace Tests
         public void UploadFilesKCB_CopiesResultAndPostsExerciseThenEachQuestion()
         {
             List<Dictionary<string, string>> posts = new List<Dictionary<string, string>>();
-            string tmp;
-            Assert.Equal("success", Upload(false, "200", posts, out tmp));
+            bool copied;
+            Assert.Equal("success", Upload(false, "200", posts, out copied));
 
-            Assert.True(File.Exists(Path.Combine(tmp, "upload", "g1", "q1", "q.xml")));
+            Assert.True(copied);
             Assert.Equal(3, posts.Count);
             Dictionary<string, string> p = posts[0];
             Assert.Equal("/xmlAccessForExerciseAndMaterialForYK", p["path"]);
@@ -120,8 +122,8 @@ namespace Tests
         public void UploadFilesKCB_RefusedExerciseReturnsFaild()
         {
             List<Dictionary<string, string>> posts = new List<Dictionary<string, string>>();
-            string tmp;
-            Assert.Equal("faild", Upload(false, "500", posts, out tmp));
+            bool copied;
+            Assert.Equal("faild", Upload(false, "500", posts, out copied));
             Assert.Single(posts);
         }
 
@@ -129,10 +131,10 @@ namespace Tests
         public void UploadFilesSCK_CopiesResultAndPostsMaterialThenEachQuestion()
         {
             List<Dictionary<string, string>> posts = new List<Dictionary<string, string>>();
-            string tmp;
-            Assert.Equal("success", Upload(true, "10000", posts, out tmp));
+            bool copied;
+            Assert.Equal("success", Upload(true, "10000", posts, out copied));
 
-            Assert.True(File.Exists(Path.Combine(tmp, "upload", "g1", "q1", "q.xml")));
+            Assert.True(copied);
             Assert.Equal(3, posts.Count);
             Dictionary<string, string> p = posts[0];
             Assert.Equal("/xmlAccessForExerciseAndMaterial", p["path"]);
@@ -151,8 +153,8 @@ namespace Tests
         public void UploadFilesSCK_RefusedMaterialReturnsFailureText()
         {
             List<Dictionary<string, string>> posts = new List<Dictionary<string, string>>();
-            string tmp;
-            Assert.Equal("准备接口：faild", Upload(true, "20000", posts, out tmp));
+            bool copied;
+            Assert.Equal("准备接口：faild", Upload(true, "20000", posts, out copied));
             Assert.Single(posts);
         }
     }

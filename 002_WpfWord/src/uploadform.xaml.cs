@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Xml;
 using System.Windows.Threading;
-using WpfWord.WebReference;
 using System.Windows.Media.Animation;
 
 namespace WpfWord
