@@ -74,6 +74,8 @@ namespace Tests
 
             //每题一个相对的questionUrl和一个试题XML
             string guid = Path.GetFileName(folder);
+            Assert.Equal(guid + "/singleChoiceQuestion0/subject1/title.docx", ((XmlElement)choice["title"]).GetAttribute("url"));
+            Assert.Equal(guid + "/singleChoiceQuestion0/subject1/options/B.docx", ((XmlElement)choice["options"]["B"]).GetAttribute("url"));
             Assert.Equal(new[] { guid + "/singleChoiceQuestion0/subject1", guid + "/completion1/subject1" },
                 x.SelectNodes("//questionUrl").Cast<XmlNode>().Select(n => n.InnerText));
             XmlDocument q = new XmlDocument();
