@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Threading;
@@ -21,8 +22,21 @@ namespace WpfWord
         {
             InitializeComponent();
             Config.PartEvent += (s, e) => Dispatcher.BeginInvoke(new Action(() => tbProgress.Text = e.txtMessage + " " + e.currCount));
-            //编辑单题：重新切分这一题后刷新结果
-            Config.PartEventEdit += (s, e) => Split(() => new RulesMain().SplitMainSingle(e.docUrl, e.spName, e.docType, e.wordXmlPath, e.aliasCode));
+            //编辑单题：在Word中打开这一题，用户修改保存并点击“确定”后重新切分这一题、刷新结果
+            Config.PartEventEdit += (s, e) =>
+            {
+                try
+                {
+                    Process.Start(e.docUrl);
+                }
+                catch (Exception ex)
+                {
+                    new MyMessageBox("编辑单题", "无法打开这道题：" + ex.Message, 0).ShowDialog();
+                    return;
+                }
+                if (new MyMessageBox("编辑单题", "请在Word中修改并保存这道题，然后点击“确定”重新切分", 1).ShowDialog() == true)
+                    Split(() => new RulesMain().SplitMainSingle(e.docUrl, e.spName, e.docType, e.wordXmlPath, e.aliasCode));
+            };
         }
 
         private void BtnLogin_Click(object sender, RoutedEventArgs e)
