@@ -107,6 +107,32 @@ namespace Tests
         }
 
         [Fact]
+        public void JudgmentAnswersReadNegationsAndWholeLetters()
+        {
+            //答案行与参考答案两条路径：否定的“正确”为×，incorrect里的t不算√，单独的T为√
+            string[][] papers =
+            {
+                new[] { "一、判断题", "1．地球是方的。", "答案：不正确", "难度系数：0.6", "2．水是干的。", "答案：incorrect", "3．天是蓝的。", "答案：T" },
+                new[] { "一、判断题", "1．地球是方的。", "2．水是干的。", "3．天是蓝的。", "参考答案", "1．不正确", "2．incorrect", "3．T" },
+            };
+            foreach (string[] paper in papers)
+            {
+                string folder = Paper.ResultFolder();
+                XmlNodeList subjects = SplitPaper(folder, paper).SelectNodes("/worddoc/judgmentQuestion/subject");
+                Assert.Equal(3, subjects.Count);
+                Assert.Contains("×", Cdata(subjects[0]["answer"]));
+                Assert.DoesNotContain("√", Cdata(subjects[1]["answer"]));
+                Assert.Contains("√", Cdata(subjects[2]["answer"]));
+                if (paper == papers[0])
+                {
+                    XmlDocument q = new XmlDocument();
+                    q.Load(Path.Combine(folder, "judgmentQuestion0", "subject1", ResultExtension.QUESTION_FILE));
+                    Assert.Equal("0.6", q.SelectSingleNode("/question/difficulty").InnerText);
+                }
+            }
+        }
+
+        [Fact]
         public void SplitMainWithoutHeadingReportsStatusMinus3()
         {
             string folder = Paper.ResultFolder();

@@ -35,8 +35,8 @@ namespace Tests
             }
         }
 
-        //replyCode：服务器对每个请求返回的code；posts：收到的表单，"path"为请求路径；copied：结果文件夹已复制到上传文件夹
-        static string Upload(bool sck, string replyCode, List<Dictionary<string, string>> posts, out bool copied)
+        //replyCode：服务器对每个请求返回的code（storeCode不为null时，逐题入库请求返回storeCode）；posts：收到的表单，"path"为请求路径；copied：结果文件夹已复制到上传文件夹
+        static string Upload(bool sck, string replyCode, List<Dictionary<string, string>> posts, out bool copied, string storeCode = null)
         {
             string tmp = Path.Combine(Path.GetTempPath(), "up" + Guid.NewGuid().ToString("N"));
             string folder = Path.Combine(tmp, "WordTst", "g1");
@@ -66,9 +66,10 @@ namespace Tests
                         HttpListenerContext c = listener.GetContext();
                         Dictionary<string, string> form = new Dictionary<string, string> { { "path", c.Request.Url.AbsolutePath } };
                         foreach (string kv in new StreamReader(c.Request.InputStream, Encoding.UTF8).ReadToEnd().Split('&'))
-                            form[kv.Split('=')[0]] = kv.Substring(kv.IndexOf('=') + 1);
+                            form[kv.Split('=')[0]] = WebUtility.UrlDecode(kv.Substring(kv.IndexOf('=') + 1));
                         posts.Add(form);
-                        byte[] reply = Encoding.UTF8.GetBytes("{\"code\":\"" + replyCode + "\",\"msg\":\"\"}");
+                        bool store = form["path"] == "/xmlAccess" || form["path"] == "/xmlAccessForMaterial";
+                        byte[] reply = Encoding.UTF8.GetBytes("{\"code\":\"" + (store && storeCode != null ? storeCode : replyCode) + "\",\"msg\":\"\"}");
                         c.Response.OutputStream.Write(reply, 0, reply.Length);
                         c.Response.Close();
                     }
@@ -119,12 +120,17 @@ namespace Tests
         }
 
         [Fact]
-        public void UploadFilesKCB_RefusedExerciseReturnsFaild()
+        public void UploadFilesKCB_RefusedExerciseOrQuestionReturnsFaild()
         {
             List<Dictionary<string, string>> posts = new List<Dictionary<string, string>>();
             bool copied;
             Assert.Equal("faild", Upload(false, "500", posts, out copied));
             Assert.Single(posts);
+
+            //试卷被接受，第一题入库被拒：不再报成功
+            posts.Clear();
+            Assert.Equal("faild", Upload(false, "200", posts, out copied, "500"));
+            Assert.Equal(2, posts.Count);
         }
 
         [Fact]
@@ -150,12 +156,16 @@ namespace Tests
         }
 
         [Fact]
-        public void UploadFilesSCK_RefusedMaterialReturnsFailureText()
+        public void UploadFilesSCK_RefusedMaterialOrQuestionReturnsFailureText()
         {
             List<Dictionary<string, string>> posts = new List<Dictionary<string, string>>();
             bool copied;
             Assert.Equal("准备接口：faild", Upload(true, "20000", posts, out copied));
             Assert.Single(posts);
+
+            posts.Clear();
+            Assert.Equal("入库接口：faild", Upload(true, "10000", posts, out copied, "20000"));
+            Assert.Equal(2, posts.Count);
         }
     }
 }

@@ -67,6 +67,18 @@ namespace Tests
             string src = Regex.Match(html, "<img[^>]*src=\"([^\"]+)\"").Groups[1].Value;
             Assert.StartsWith("title.files/", src);
             Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(htm), src)));
+
+            //扩展名不是小写.docx时，RTF与HTML另存不覆盖源文件
+            string upper = Write(Path.Combine(Dir(), "B.DOCX"), P("2．第二题"));
+            Assert.EndsWith("B.htm", WordConvertHelper.SaveHtml(upper, Config.wApp, "<[0-9]{1,3}[.|．|、|。]"));
+            Assert.Equal(new[] { "第二题" }, Texts(upper));
+        }
+
+        [Fact]
+        public void HtmlCleanupKeepsOtherTagsAndEmptyImageSources()
+        {
+            Assert.Equal("<pre>x</pre><p>y</p>", HtmlFormatHelper.ArtilceClear("<pre>x</pre><p class=MsoNormal>y</p>"));
+            Assert.Equal("<img src=\"\">", HtmlFormatHelper.ReplaceHtmlImageUrl("<img src=\"\">", "u/"));
         }
 
         [Fact]

@@ -32,6 +32,12 @@ namespace QuaviZa
         public const string ANALYSIS_CODE = @"(^)解析";
         public const string DIFFICULTY_CODE = @"(^)难度系数";
         public const string CHARACTERISTIC_CODE = @"(^)题目特点";
+        /// <summary>
+        /// A judgment answer's letters count only as a whole word, T or TRUE and F or FALSE in any
+        /// case, so the letters inside words such as "incorrect" or "not" do not.
+        /// </summary>
+        public const string JUDGMENT_TRUE_CODE = @"(?<![a-z])t(rue)?(?![a-z])";
+        public const string JUDGMENT_FALSE_CODE = @"(?<![a-z])f(alse)?(?![a-z])";
 
         public static dynamic wApp;                              //wApp是Word应用程序对象
         public static XmlDocument xmldoc;                       //配置文件
@@ -117,8 +123,11 @@ namespace QuaviZa
                             isInstallOffice = true;
                         }
                     }
+                    root.Close();
                 }
             }
+            machine?.Close();
+            mach32?.Close();
             return isInstallOffice;
 
         }

@@ -731,7 +731,7 @@ namespace QuaviZa
             }
 
             //针对客观题的选择题
-            if (topicName == "multichoicequestion" || topicName == "uncertainchoicequestion" || topicName == "choicequestion" || (topicName == "otherquestion" && queinfo.cate != "3"))
+            if (topicName == "multichoicequestion" || topicName == "uncertainchoicequestion" || topicName == "choicequestion" || (topicName == "otherquestion" && queinfo.cate != "3" && queinfo.cate != "0"))
             {
                 string bodyTxt = "";
                 using (WordprocessingDocument xDoc = WordprocessingDocument.Open(document, false))
@@ -1232,13 +1232,13 @@ namespace QuaviZa
                     bodyTxt2 = Regex.Replace(bodyTxt2, "答案{1,4}[.|．|:|：]", "", RegexOptions.IgnoreCase);
                     bodyTxt2 = Regex.Replace(bodyTxt2, findTxt, "", RegexOptions.IgnoreCase);
                     //包括 对错判断题处理 答案为 对、√、T、true、true、,偏判断类止4个字，判断题目标识对错字符也是此4个字符
-                    if (bodyTxt2.Length <= 4 && (bodyTxt2.Contains("T") || bodyTxt2.Contains("t") || bodyTxt2.Contains("对") || bodyTxt2.Contains("正确") || bodyTxt2.Contains("√") || bodyTxt2.Contains("正")))
+                    if (bodyTxt2.Length <= 4 && (Regex.IsMatch(bodyTxt2, JUDGMENT_TRUE_CODE, RegexOptions.IgnoreCase) || bodyTxt2.Contains("对") || bodyTxt2.Contains("正确") || bodyTxt2.Contains("√") || bodyTxt2.Contains("正")) && !bodyTxt2.Contains("不"))
                     {
                         bodyTxt2 = "√";
                         queinfo.cate = "5";
                         child_tx.SetAttribute("type", "judgmentquestion");
                     }
-                    else if (bodyTxt2.Length <= 4 && (bodyTxt2.Contains("F") || bodyTxt2.Contains("f") || bodyTxt2.Contains("错") || bodyTxt2.Contains("错误") || bodyTxt2.Contains("×") || bodyTxt2.Contains("负")))
+                    else if (bodyTxt2.Length <= 4 && (Regex.IsMatch(bodyTxt2, JUDGMENT_FALSE_CODE, RegexOptions.IgnoreCase) || bodyTxt2.Contains("错") || bodyTxt2.Contains("错误") || bodyTxt2.Contains("×") || bodyTxt2.Contains("负") || bodyTxt2.Contains("不对") || bodyTxt2.Contains("不正确")))
                     {
                         bodyTxt2 = "×";
                         queinfo.cate = "5";
@@ -1382,13 +1382,13 @@ namespace QuaviZa
                         //获得转换后的XML
                         bodyTxt = xDoc.MainDocumentPart.GetXDocument().Root.Element(W.body).Value; //正文内容                    
                     }
-                    // Unlike the branch above, there is no length limit here, so any "t" in a
-                    // longer text makes the answer true.
-                    if (bodyTxt.Contains("T") || bodyTxt.Contains("t") || bodyTxt.Contains("对") || bodyTxt.Contains("正确") || bodyTxt.Contains("√") || bodyTxt.Contains("正"))
+                    // Unlike the branch above, there is no length limit here; T and F count only
+                    // as whole words, and a negated true marker, such as "不对", is false.
+                    if ((Regex.IsMatch(bodyTxt, JUDGMENT_TRUE_CODE, RegexOptions.IgnoreCase) || bodyTxt.Contains("对") || bodyTxt.Contains("正确") || bodyTxt.Contains("√") || bodyTxt.Contains("正")) && !bodyTxt.Contains("不"))
                     {
                         bodyTxt = "√";
                     }
-                    else if (bodyTxt.Contains("F") || bodyTxt.Contains("f") || bodyTxt.Contains("错") || bodyTxt.Contains("错误") || bodyTxt.Contains("×") || bodyTxt.Contains("负"))
+                    else if (Regex.IsMatch(bodyTxt, JUDGMENT_FALSE_CODE, RegexOptions.IgnoreCase) || bodyTxt.Contains("错") || bodyTxt.Contains("错误") || bodyTxt.Contains("×") || bodyTxt.Contains("负") || bodyTxt.Contains("不对") || bodyTxt.Contains("不正确"))
                     {
                         bodyTxt = "×";
                     }

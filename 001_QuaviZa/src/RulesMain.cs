@@ -166,10 +166,16 @@ namespace QuaviZa
             //存储试题
             ArrayList al = new ArrayList();
 
-            FindSubjectSingle(filePath, docType, savePath, al, xmlelem);
-
-            // Quits before word.xml is edited, as the rest of the method needs no document.
-            Config.wApp.Quit(WdSaveOptions.wdDoNotSaveChanges);
+            try
+            {
+                FindSubjectSingle(filePath, docType, savePath, al, xmlelem);
+            }
+            finally
+            {
+                // Quits before word.xml is edited, as the rest of the method needs no document,
+                // and also when the split throws.
+                Config.wApp.Quit(WdSaveOptions.wdDoNotSaveChanges);
+            }
 
             // Strips the file name to get the question's folder, e.g. "a/q1/doc.docx" gives
             // "a/q1".

@@ -470,7 +470,7 @@ namespace QuaviZa
                             {
                                 XmlElement child_err = child_options;
                                 XmlElement child_message = xmldoc.CreateElement("message");
-                                child_message.SetAttribute("statu", "-2");
+                                child_message.SetAttribute("statu", "-1");
                                 child_message.InnerText = "当前【" + alias_code + "】题型中的第【" + si.tCnCode + "】题下的第【" + si.tMark + "】小题只有一个选项，请检查。";
                                 child_err.AppendChild(child_message);
                             }

@@ -71,15 +71,14 @@ namespace QuaviZa
                                                         Root.Element(W.body).Value;
                             }
                             // The true markers are tested before the false ones, so text holding
-                            // both, such as "TF" or "正误", becomes "√". Matching is by substring,
-                            // so any answer containing a 't' anywhere, such as "false", also
-                            // becomes "√". Text matching neither list is kept unchanged in this
-                            // CDATA.
-                            if (judgementTxt.Contains("T") || judgementTxt.Contains("t") || judgementTxt.Contains("对") || judgementTxt.Contains("正确") || judgementTxt.Contains("√") || judgementTxt.Contains("正"))
+                            // both, such as "正误", becomes "√"; a negated one, such as "不正确",
+                            // is false. T and F count only as whole words. Text matching neither
+                            // list is kept unchanged in this CDATA.
+                            if ((Regex.IsMatch(judgementTxt, JUDGMENT_TRUE_CODE, RegexOptions.IgnoreCase) || judgementTxt.Contains("对") || judgementTxt.Contains("正确") || judgementTxt.Contains("√") || judgementTxt.Contains("正")) && !judgementTxt.Contains("不"))
                             {
                                 judgementTxt = "√";
                             }
-                            else if (judgementTxt.Contains("F") || judgementTxt.Contains("f") || judgementTxt.Contains("错") || judgementTxt.Contains("错误") || judgementTxt.Contains("×") || judgementTxt.Contains("负"))
+                            else if (Regex.IsMatch(judgementTxt, JUDGMENT_FALSE_CODE, RegexOptions.IgnoreCase) || judgementTxt.Contains("错") || judgementTxt.Contains("错误") || judgementTxt.Contains("×") || judgementTxt.Contains("负") || judgementTxt.Contains("不对") || judgementTxt.Contains("不正确"))
                             {
                                 judgementTxt = "×";
                             }
@@ -168,9 +167,10 @@ namespace QuaviZa
                             {
                                 string_d = doc2.MainDocumentPart.GetXDocument().
                                     Root.Element(W.body).Value;
-                                // Every non-digit is removed, so "难度0.6" becomes "06" and "3-4"
-                                // becomes "34". Text with no digits gives an empty difficulty.
-                                string_d = Regex.Replace(string_d, @"[^0-9]+", "");
+                                // Everything but digits and the decimal point is removed, so
+                                // "难度0.6" becomes "0.6" and "3-4" becomes "34". Text with no
+                                // digits gives an empty difficulty.
+                                string_d = Regex.Replace(string_d, @"[^0-9.]+", "").Trim('.');
                             }
                             queinfo.difficulty = string_d;
                             break;
@@ -196,11 +196,11 @@ namespace QuaviZa
                                     // but text matching neither list is forced to "×" after a
                                     // message is logged. So txtContent here can differ from what
                                     // the CDATA shows for the same file.
-                                    if (cloze_singlechoiceTitleTxt.Contains("T") || cloze_singlechoiceTitleTxt.Contains("t") || cloze_singlechoiceTitleTxt.Contains("对") || cloze_singlechoiceTitleTxt.Contains("正确") || cloze_singlechoiceTitleTxt.Contains("√") || cloze_singlechoiceTitleTxt.Contains("正"))
+                                    if ((Regex.IsMatch(cloze_singlechoiceTitleTxt, JUDGMENT_TRUE_CODE, RegexOptions.IgnoreCase) || cloze_singlechoiceTitleTxt.Contains("对") || cloze_singlechoiceTitleTxt.Contains("正确") || cloze_singlechoiceTitleTxt.Contains("√") || cloze_singlechoiceTitleTxt.Contains("正")) && !cloze_singlechoiceTitleTxt.Contains("不"))
                                     {
                                         cloze_singlechoiceTitleTxt = "√";
                                     }
-                                    else if (cloze_singlechoiceTitleTxt.Contains("F") || cloze_singlechoiceTitleTxt.Contains("f") || cloze_singlechoiceTitleTxt.Contains("错") || cloze_singlechoiceTitleTxt.Contains("错误") || cloze_singlechoiceTitleTxt.Contains("×") || cloze_singlechoiceTitleTxt.Contains("负"))
+                                    else if (Regex.IsMatch(cloze_singlechoiceTitleTxt, JUDGMENT_FALSE_CODE, RegexOptions.IgnoreCase) || cloze_singlechoiceTitleTxt.Contains("错") || cloze_singlechoiceTitleTxt.Contains("错误") || cloze_singlechoiceTitleTxt.Contains("×") || cloze_singlechoiceTitleTxt.Contains("负") || cloze_singlechoiceTitleTxt.Contains("不对") || cloze_singlechoiceTitleTxt.Contains("不正确"))
                                     {
                                         cloze_singlechoiceTitleTxt = "×";
                                     }
@@ -599,13 +599,13 @@ namespace QuaviZa
                 // or 'f' from being taken as a judgment answer. Note that the test runs on the
                 // text before trimming, so surrounding whitespace counts toward the two
                 // characters.
-                if (multichoiceTitleTxt.Length <= 2 && (multichoiceTitleTxt.Contains("T") || multichoiceTitleTxt.Contains("t") || multichoiceTitleTxt.Contains("对") || multichoiceTitleTxt.Contains("正确") || multichoiceTitleTxt.Contains("√") || multichoiceTitleTxt.Contains("正")))
+                if (multichoiceTitleTxt.Length <= 2 && (Regex.IsMatch(multichoiceTitleTxt, JUDGMENT_TRUE_CODE, RegexOptions.IgnoreCase) || multichoiceTitleTxt.Contains("对") || multichoiceTitleTxt.Contains("正确") || multichoiceTitleTxt.Contains("√") || multichoiceTitleTxt.Contains("正")) && !multichoiceTitleTxt.Contains("不"))
                 {
                     multichoiceTitleTxt = "√";
                     queinfo.cate = "5";
                     child_sj.SetAttribute("type", "judgmentquestion");
                 }
-                else if (multichoiceTitleTxt.Length <= 2 && (multichoiceTitleTxt.Contains("F") || multichoiceTitleTxt.Contains("f") || multichoiceTitleTxt.Contains("错") || multichoiceTitleTxt.Contains("错误") || multichoiceTitleTxt.Contains("×") || multichoiceTitleTxt.Contains("负")))
+                else if (multichoiceTitleTxt.Length <= 2 && (Regex.IsMatch(multichoiceTitleTxt, JUDGMENT_FALSE_CODE, RegexOptions.IgnoreCase) || multichoiceTitleTxt.Contains("错") || multichoiceTitleTxt.Contains("错误") || multichoiceTitleTxt.Contains("×") || multichoiceTitleTxt.Contains("负") || multichoiceTitleTxt.Contains("不对") || multichoiceTitleTxt.Contains("不正确")))
                 {
                     multichoiceTitleTxt = "×";
                     queinfo.cate = "5";

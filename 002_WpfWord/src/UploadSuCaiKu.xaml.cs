@@ -134,7 +134,7 @@ namespace WpfWord
                     byte[] buffer = md5.ComputeHash(Encoding.UTF8.GetBytes(single_str));
                     string single_str_signWith = BitConverter.ToString(buffer).Replace("-", "").ToLower();
                     string urlStr = "dirId=" + "" + "&folderId=" + folderId + "&gradeCode=" + gradeId + "&nodeCode=" + nodeCode + "&paperId=" + GUID + "&subjectCode=" + subjectID +
-                                    "&tagId="+ "" + "&title=" + LoginInfo.wordFileName + "&type=2" + "&unitId=" + LoginInfo.unitId + "&userId=" + userId + "&salt=" + str_salt + "&key=" + single_str_signWith;
+                                    "&tagId="+ "" + "&title=" + Uri.EscapeDataString(LoginInfo.wordFileName) + "&type=2" + "&unitId=" + LoginInfo.unitId + "&userId=" + userId + "&salt=" + str_salt + "&key=" + single_str_signWith;
 
                     string prepareResult = Common.UrlPost(urlStr, LoginInfo.URL_xmlAccessForExerciseAndMaterial);
                     JsonData resultTran = JsonMapper.ToObject(prepareResult);
@@ -174,6 +174,10 @@ namespace WpfWord
                     {
 
                         storeResult = Common.UrlPost(urlStr, LoginInfo.URL_xmlAccessForMaterial);
+                        if (JsonMapper.ToObject(storeResult)["code"].ToString() == "20000")
+                        {
+                            return "入库接口：faild";
+                        }
 
                     }
                     catch (Exception e)

@@ -198,7 +198,7 @@ namespace WpfWord
                                     + "&paperId=" + LoginInfo.GUID
                                     + "&subjectCode="
                                     + "&tagId=" + emp.tagId
-                                    + "&title=" + LoginInfo.wordFileName
+                                    + "&title=" + Uri.EscapeDataString(LoginInfo.wordFileName)
                                     + "&type=1" //习题
                                     + "&userId=" + LoginInfo.userId
                                     + "&unitId=" + LoginInfo.unitId
@@ -246,6 +246,10 @@ namespace WpfWord
                     try
                     {
                         string result = Common.UrlPost(data, LoginInfo.URL_xmlAccess);
+                        if (JsonMapper.ToObject(result)["code"].ToString() != "200")
+                        {
+                            return "faild";
+                        }
                     }
                     catch (Exception ex)
                     {

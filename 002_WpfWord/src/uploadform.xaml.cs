@@ -156,12 +156,21 @@ namespace WpfWord
 
         /// <summary>
         /// This runs off the UI thread, so every control change goes through the Dispatcher.
-        /// EndInvoke rethrows any exception raised by the uploader. Only the exact string "success"
+        /// An exception raised by the uploader counts as a failure. Only the exact string "success"
         /// counts as success. Any other value shows the failure panel and leaves the window open.
         /// </summary>
         public void AsyncCallbackImplKCB(IAsyncResult ar)
         {
-            string result = myKCBDelegate.EndInvoke(ar);
+            string result;
+            try
+            {
+                result = myKCBDelegate.EndInvoke(ar);
+            }
+            catch (Exception ex)
+            {
+                //上传抛出的异常在此线程上重新抛出，按失败显示
+                result = ex.Message;
+            }
             if (result == "success")
             {
                 LoginInfo.success = 1;
@@ -258,7 +267,16 @@ namespace WpfWord
         public void AsyncCallbackImplSCK(IAsyncResult ar)
         {
             // Same handling as AsyncCallbackImplKCB, for the resource library upload.
-            string result = mySCKDelegate.EndInvoke(ar);
+            string result;
+            try
+            {
+                result = mySCKDelegate.EndInvoke(ar);
+            }
+            catch (Exception ex)
+            {
+                //上传抛出的异常在此线程上重新抛出，按失败显示
+                result = ex.Message;
+            }
             if (result == "success")
             {
                 LoginInfo.success = 1;

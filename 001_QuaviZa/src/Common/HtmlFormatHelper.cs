@@ -111,8 +111,9 @@ namespace QuaviZa.Common
                 }
             }
 
-            // [^>]+ needs at least one character, so a bare "<p>" stays untouched.
-            string strRegexHtml = "<" + element + "[^>]+>";
+            // [^>]+ needs at least one character, so a bare "<p>" stays untouched; \b keeps
+            // longer tag names such as <pre> out.
+            string strRegexHtml = "<" + element + "\\b[^>]+>";
             string strHtml = "<" + element + ">";
             str = Regex.Replace(str, strRegexHtml, strHtml, RegexOptions.IgnoreCase);
             str = str.Replace("<q class='textcenter'>", "<p class='textcenter'>");
@@ -172,7 +173,7 @@ namespace QuaviZa.Common
             {
                 string sUrl = m.Groups["imgUrl"].Value;
                 string sPicName = System.IO.Path.GetFileName(sUrl);
-                sTempUrl = sUrl.Replace(sPicName, "");
+                sTempUrl = sUrl.Substring(0, sUrl.Length - sPicName.Length);
                 break;
             }
 

@@ -91,10 +91,9 @@ namespace QuaviZa.Common
                                Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing);
 
                 #region 保存成.rtf转换为html ，保留图片
-                // The RTF copy is made so images survive the HTML export. Replace only rewrites a
-                // lowercase ".docx", so for "a.doc" or "a.DOCX" the RTF and HTML paths equal the
-                // input path and the saves overwrite it.
-                object tfilename = path.Replace(".docx", ".rtf");
+                // The RTF copy is made so images survive the HTML export. The RTF and HTML paths
+                // take the input's name with another extension, whatever its own extension is.
+                object tfilename = Path.ChangeExtension(path, ".rtf");
                 try
                 {
 
@@ -128,7 +127,7 @@ namespace QuaviZa.Common
                 docWord.SpellingChecked = false;
                 docWord.ShowSpellingErrors = false;
 
-                object htmlfilename = path.Replace(".docx", ".htm");
+                object htmlfilename = Path.ChangeExtension(path, ".htm");
                 // Filtered HTML drops Office-specific markup; the returned string is this .htm
                 // path even though images go to a side folder Word creates.
                 docWord.SaveAs2(ref htmlfilename, WdSaveFormat.wdFormatFilteredHTML, Nothing, Nothing, one, Nothing, Nothing,
@@ -183,7 +182,7 @@ namespace QuaviZa.Common
 
 
                 #region 保存成.rtf转换为html ，保留图片
-                object tfilename = path.Replace(".docx", ".rtf");
+                object tfilename = Path.ChangeExtension(path, ".rtf");
                 try
                 {
                     wordDocument.SaveAs2(ref tfilename, WdSaveFormat.wdFormatRTF, Nothing, Nothing, one, Nothing, Nothing,
@@ -213,7 +212,7 @@ namespace QuaviZa.Common
                 docWord.SpellingChecked = false;
                 docWord.ShowSpellingErrors = false;
 
-                object htmlfilename = path.Replace(".docx", ".htm");
+                object htmlfilename = Path.ChangeExtension(path, ".htm");
                 docWord.SaveAs2(ref htmlfilename, WdSaveFormat.wdFormatFilteredHTML, Nothing, Nothing, one, Nothing, Nothing,
                                    Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing);
 
@@ -292,32 +291,40 @@ namespace QuaviZa.Common
                 // The WPS branch creates its own instance via the KWPS.Application ProgID and
                 // ignores IsOffice's Word interop types beyond enum values.
                 dynamic wordApp = Activator.CreateInstance(wordType);
-                dynamic wordDocument = wordApp.Documents.Open(wordName, Visible: false);
-
-                wordDocument.ExportAsFixedFormat(pdfName, WdExportFormat.wdExportFormatPDF);
-
-                string filenamelast = Path.GetExtension(wordName);
-
-                // A .doc input is explicitly converted to XML document format; any other extension
-                // keeps the default SaveAs2 format.
-                if (filenamelast.ToLower() == ".doc")
+                dynamic wordDocument = null;
+                try
                 {
-                    //doc文档  DOC转DOCX
-                    wordDocument.SaveAs2(docxName, WdSaveFormat.wdFormatXMLDocument, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing,
-                                   ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, WdCompatibilityMode.wdWord2013);
+                    wordDocument = wordApp.Documents.Open(wordName, Visible: false);
+
+                    wordDocument.ExportAsFixedFormat(pdfName, WdExportFormat.wdExportFormatPDF);
+
+                    string filenamelast = Path.GetExtension(wordName);
+
+                    // A .doc input is explicitly converted to XML document format; any other extension
+                    // keeps the default SaveAs2 format.
+                    if (filenamelast.ToLower() == ".doc")
+                    {
+                        //doc文档  DOC转DOCX
+                        wordDocument.SaveAs2(docxName, WdSaveFormat.wdFormatXMLDocument, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing,
+                                       ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, WdCompatibilityMode.wdWord2013);
+                    }
+                    else
+                    {
+                        wordDocument.SaveAs2(docxName, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing,
+                                       ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, WdCompatibilityMode.wdWord2013);
+                    }
                 }
-                else
+                finally
                 {
-                    wordDocument.SaveAs2(docxName, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing,
-                                   ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, WdCompatibilityMode.wdWord2013);
-                }
-
-                // On an exception above, neither Close nor Quit runs in this branch, leaving WPS
-                // open.
-                wordDocument.Close();
-                if (wordApp != null)
-                {
-                    wordApp.Quit();
+                    // Close and Quit run on every path, so a failed export leaves no WPS open.
+                    if (wordDocument != null)
+                    {
+                        wordDocument.Close();
+                    }
+                    if (wordApp != null)
+                    {
+                        wordApp.Quit();
+                    }
                 }
                 #endregion
             }
