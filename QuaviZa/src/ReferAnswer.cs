@@ -46,8 +46,7 @@ namespace QuaviZa
                     xDocxCount = biWordBodyContent.Count();
 
                     IEnumerable<NumberingProperties> numberingPropertiesArray = xDoc.MainDocumentPart.Document.Body.Descendants<NumberingProperties>();
-                    int tlCount = numberingPropertiesArray.Count();
-                    if (tlCount > 0)
+                    if (numberingPropertiesArray.Count() > 0)
                     {
                         foreach (NumberingProperties np in numberingPropertiesArray)
                         {
@@ -101,8 +100,7 @@ namespace QuaviZa
         /// <param name="xDocxCount">文档包含标签数量</param>
         public static void SeparateReferAnswer(ArrayList referAnswerList, string filePath, string savePath, int xDocxCount, ArrayList referAnswer, ArrayList referAnswerAnalysis)
         {
-            ReferAnswerInfo xInfo = new ReferAnswerInfo();
-            xInfo = referAnswerList[0] as ReferAnswerInfo;
+            ReferAnswerInfo xInfo = referAnswerList[0] as ReferAnswerInfo;
 
             if (!Directory.Exists(savePath))
             {
@@ -209,12 +207,10 @@ namespace QuaviZa
                     // first entry is the last one when the list has a single element.
                     if (i == 0)
                     {
-                        ReferAnswerSubjectInfo xInfo = new ReferAnswerSubjectInfo();
-                        xInfo = referAnswer[i] as ReferAnswerSubjectInfo;
+                        ReferAnswerSubjectInfo xInfo = referAnswer[i] as ReferAnswerSubjectInfo;
                         if (referAnswer.Count > 1)
                         {
-                            ReferAnswerSubjectInfo yInfo = new ReferAnswerSubjectInfo();
-                            yInfo = referAnswer[i + 1] as ReferAnswerSubjectInfo;
+                            ReferAnswerSubjectInfo yInfo = referAnswer[i + 1] as ReferAnswerSubjectInfo;
                             if (!Directory.Exists(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode))
                             {
                                 Directory.CreateDirectory(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode);
@@ -265,8 +261,7 @@ namespace QuaviZa
                     }
                     else if (i == (referAnswer.Count - 1) && i != 0)
                     {
-                        ReferAnswerSubjectInfo xInfo = new ReferAnswerSubjectInfo();
-                        xInfo = referAnswer[i] as ReferAnswerSubjectInfo;
+                        ReferAnswerSubjectInfo xInfo = referAnswer[i] as ReferAnswerSubjectInfo;
                         if (!Directory.Exists(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode))
                         {
                             Directory.CreateDirectory(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode);
@@ -292,10 +287,8 @@ namespace QuaviZa
                     }
                     else
                     {
-                        ReferAnswerSubjectInfo xInfo = new ReferAnswerSubjectInfo();
-                        xInfo = referAnswer[i] as ReferAnswerSubjectInfo;
-                        ReferAnswerSubjectInfo yInfo = new ReferAnswerSubjectInfo();
-                        yInfo = referAnswer[i + 1] as ReferAnswerSubjectInfo;
+                        ReferAnswerSubjectInfo xInfo = referAnswer[i] as ReferAnswerSubjectInfo;
+                        ReferAnswerSubjectInfo yInfo = referAnswer[i + 1] as ReferAnswerSubjectInfo;
                         if (!Directory.Exists(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode))
                         {
                             Directory.CreateDirectory(savePath + "/" + xInfo.tPath + "/" + xInfo.tCode);
@@ -378,8 +371,7 @@ namespace QuaviZa
                 {
                     if (i == 0)
                     {
-                        ReferAnswerSubjectInfo xInfo = new ReferAnswerSubjectInfo();
-                        xInfo = list[i] as ReferAnswerSubjectInfo;
+                        ReferAnswerSubjectInfo xInfo = list[i] as ReferAnswerSubjectInfo;
 
                         // The sub-question folder sits under the question folder:
                         // referAnswer\subjectN\smallsubjectM.
@@ -389,8 +381,7 @@ namespace QuaviZa
                         }
                         if (list.Count > 1)
                         {
-                            ReferAnswerSubjectInfo yInfo = new ReferAnswerSubjectInfo();
-                            yInfo = list[i + 1] as ReferAnswerSubjectInfo;
+                            ReferAnswerSubjectInfo yInfo = list[i + 1] as ReferAnswerSubjectInfo;
 
                             int bBegin = xInfo.tCount - 1;
                             // Sub-question segments are counted within the per-question document,
@@ -422,8 +413,7 @@ namespace QuaviZa
                     }
                     else if (i == (list.Count - 1) && i != 0)
                     {
-                        ReferAnswerSubjectInfo xInfo = new ReferAnswerSubjectInfo();
-                        xInfo = list[i] as ReferAnswerSubjectInfo;
+                        ReferAnswerSubjectInfo xInfo = list[i] as ReferAnswerSubjectInfo;
                         if (!Directory.Exists(savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode))
                         {
                             Directory.CreateDirectory(savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode);
@@ -443,10 +433,8 @@ namespace QuaviZa
                     }
                     else
                     {
-                        ReferAnswerSubjectInfo xInfo = new ReferAnswerSubjectInfo();
-                        xInfo = list[i] as ReferAnswerSubjectInfo;
-                        ReferAnswerSubjectInfo yInfo = new ReferAnswerSubjectInfo();
-                        yInfo = list[i + 1] as ReferAnswerSubjectInfo;
+                        ReferAnswerSubjectInfo xInfo = list[i] as ReferAnswerSubjectInfo;
+                        ReferAnswerSubjectInfo yInfo = list[i + 1] as ReferAnswerSubjectInfo;
 
                         if (!Directory.Exists(savePath + "/" + xInfo.tPath + "/" + xInfo.tEnCode + "/" + xInfo.tCode))
                         {
@@ -537,8 +525,7 @@ namespace QuaviZa
                     Directory.CreateDirectory(savePath);
                 }
 
-                ReferAnswerSubjectInfo yInfo = new ReferAnswerSubjectInfo();
-                yInfo = list[0] as ReferAnswerSubjectInfo;
+                ReferAnswerSubjectInfo yInfo = list[0] as ReferAnswerSubjectInfo;
                 if (!Directory.Exists(savePath))
                 {
                     Directory.CreateDirectory(savePath);
@@ -757,15 +744,15 @@ namespace QuaviZa
                 }
                 else
                 {
-                    char[] args = bodyTxt2.ToCharArray();
+                    char[] letters = bodyTxt2.ToCharArray();
                     // One letter is treated as a single-answer question. The whole original answer
                     // document is kept as answer.docx.
-                    if (args.Count() == 1)
+                    if (letters.Count() == 1)
                     {
                         XmlElement child_topicString = xmldoc.CreateElement("answer");
 
-                        Match subjectMatch = new Regex("[^A-Z]+", RegexOptions.IgnoreCase).Match(bodyTxt2.Trim());
-                        if (subjectMatch.Success)
+                        Match nonLetterMatch = new Regex("[^A-Z]+", RegexOptions.IgnoreCase).Match(bodyTxt2.Trim());
+                        if (nonLetterMatch.Success)
                         {
                             XmlElement xel_message = xmldoc.CreateElement("message");
                             xel_message.SetAttribute("statu", "-2");
@@ -777,17 +764,17 @@ namespace QuaviZa
                         {
                             //3开始摘要
                             int aBegin = 0;
-                            int aEnd = xDocxCount;//由答案开始得索引
+                            int aEnd = xDocxCount;//整份文档的元素个数
                             List<Source> wordArrSource1 = new List<Source>()
                             {
                                 new Source(new WmlDocument(document), aBegin, aEnd, true)
                             };
                             DocumentBuilder.BuildDocument(wordArrSource1, savePath + "/answer.docx");
-                            string thesaurusTxtPath = savePath + "/answer.docx";
+                            string answerDocxPath = savePath + "/answer.docx";
 
                             // The pattern passed to SaveHtml is the numbered-item marker, such as
                             // "1." or "12、", with up to three digits.
-                            string homeSubjectHtml = WordConvertHelper.SaveHtml(thesaurusTxtPath, Config.wApp, "<[0-9]{1,3}[.|．|、|。]");
+                            string homeSubjectHtml = WordConvertHelper.SaveHtml(answerDocxPath, Config.wApp, "<[0-9]{1,3}[.|．|、|。]");
 
                             string subjectContent = "";
                             StreamReader sr = new StreamReader(homeSubjectHtml, Encoding.Default);
@@ -867,15 +854,15 @@ namespace QuaviZa
                         ArrayList alist = new ArrayList();
                         //3开始摘要
                         int aBegin = 0;
-                        int aEnd = xDocxCount;//由答案开始得索引
+                        int aEnd = xDocxCount;//整份文档的元素个数
                         List<Source> wordArrSource1 = new List<Source>()
                         {
                             new Source(new WmlDocument(document), aBegin, aEnd, true)
                         };
                         DocumentBuilder.BuildDocument(wordArrSource1, savePath + "/answer.docx");
-                        string thesaurusTxtPath = savePath + "/answer.docx";
+                        string answerDocxPath = savePath + "/answer.docx";
 
-                        string homeSubjectHtml = WordConvertHelper.SaveHtml(thesaurusTxtPath, Config.wApp, "<[0-9]{1,3}[.|．|、|。]");
+                        string homeSubjectHtml = WordConvertHelper.SaveHtml(answerDocxPath, Config.wApp, "<[0-9]{1,3}[.|．|、|。]");
 
                         string subjectContent = "";
                         StreamReader sr = new StreamReader(homeSubjectHtml, Encoding.Default);
@@ -902,12 +889,12 @@ namespace QuaviZa
 
                         // Each letter gets its own answer node. For input "ACD" there are three
                         // nodes, with files answer1 to answer3.
-                        foreach (char c in args)
+                        foreach (char c in letters)
                         {
                             XmlElement child_topicString = xmldoc.CreateElement("answer");
 
-                            Match subjectMatch = new Regex("[^A-Z]+", RegexOptions.IgnoreCase).Match(c.ToString().Trim());
-                            if (subjectMatch.Success)
+                            Match nonLetterMatch = new Regex("[^A-Z]+", RegexOptions.IgnoreCase).Match(c.ToString().Trim());
+                            if (nonLetterMatch.Success)
                             {
                                 XmlElement xel_message = xmldoc.CreateElement("message");
                                 xel_message.SetAttribute("statu", "-2");
@@ -920,8 +907,7 @@ namespace QuaviZa
                             {
                                 string savePath2 = savePath + "/answer" + reAnIndex.ToString() + ".docx";
                                 OpenXmlHelper.CreateWordDoc(savePath2, c.ToString().Trim());
-                                string thesaurusTxtPath2 = savePath2;
-                                string homeSubjectHtml2 = WordConvertHelper.SaveHtml(thesaurusTxtPath2, Config.wApp, "");
+                                string homeSubjectHtml2 = WordConvertHelper.SaveHtml(savePath2, Config.wApp, "");
 
                                 string subjectContent2 = "";
                                 StreamReader sr2 = new StreamReader(homeSubjectHtml2, Encoding.Default);
@@ -973,9 +959,8 @@ namespace QuaviZa
                             
                         }
 
-                        AscQuestionAnswer ascQueAnswer = new AscQuestionAnswer();
                         //自定义排序
-                        alist.Sort(ascQueAnswer);
+                        alist.Sort(new AscQuestionAnswer());
 
                         queinfo.alistAnswer = alist;
                         // Several letters always make this a multiple-answer question, even when
@@ -1021,13 +1006,13 @@ namespace QuaviZa
                     }
                     else
                     {
-                        char[] args = retBodyTxt.ToCharArray();
-                        if (args.Count() == 1)
+                        char[] letters = retBodyTxt.ToCharArray();
+                        if (letters.Count() == 1)
                         {
                             XmlElement child_topicString = xmldoc.CreateElement("answer");
 
-                            Match subjectMatch = new Regex("[^A-Z]+", RegexOptions.IgnoreCase).Match(retBodyTxt.ToString().Trim());
-                            if (subjectMatch.Success)
+                            Match nonLetterMatch = new Regex("[^A-Z]+", RegexOptions.IgnoreCase).Match(retBodyTxt.Trim());
+                            if (nonLetterMatch.Success)
                             {
                                 XmlElement xel_message = xmldoc.CreateElement("message");
                                 xel_message.SetAttribute("statu", "-2");
@@ -1040,9 +1025,8 @@ namespace QuaviZa
                             string savePath2 = savePath + "/answer.docx";
                             // The single-choice answer.docx is a new document holding only the
                             // letter, not a copy of the original answer document.
-                            OpenXmlHelper.CreateWordDoc(savePath2, retBodyTxt.ToString().Trim());
-                            string thesaurusTxtPath2 = savePath2;
-                            string homeSubjectHtml2 = WordConvertHelper.SaveHtml(thesaurusTxtPath2, Config.wApp, "<[0-9]{1,3}[.|．|、|。]");
+                            OpenXmlHelper.CreateWordDoc(savePath2, retBodyTxt.Trim());
+                            string homeSubjectHtml2 = WordConvertHelper.SaveHtml(savePath2, Config.wApp, "<[0-9]{1,3}[.|．|、|。]");
 
                             string subjectContent2 = "";
                             StreamReader sr2 = new StreamReader(homeSubjectHtml2, Encoding.Default);
@@ -1104,10 +1088,9 @@ namespace QuaviZa
                             ArrayList alist = new ArrayList();
 
                             string savePath2 = savePath + "/answer.docx";
-                            OpenXmlHelper.CreateWordDoc(savePath2, retBodyTxt.ToString().Trim());
-                            string thesaurusTxtPath2 = savePath2;
+                            OpenXmlHelper.CreateWordDoc(savePath2, retBodyTxt.Trim());
 
-                            string homeSubjectHtml2 = WordConvertHelper.SaveHtml(thesaurusTxtPath2, Config.wApp, "<[0-9]{1,3}[.|．|、|。]");
+                            string homeSubjectHtml2 = WordConvertHelper.SaveHtml(savePath2, Config.wApp, "<[0-9]{1,3}[.|．|、|。]");
 
                             string subjectContent2 = "";
                             StreamReader sr2 = new StreamReader(homeSubjectHtml2, Encoding.Default);
@@ -1133,12 +1116,12 @@ namespace QuaviZa
                             xsteamWriterLJW.Close();
                             xFileHtmStream.Close();
 
-                            foreach (char c in args)
+                            foreach (char c in letters)
                             {
                                 XmlElement child_topicString = xmldoc.CreateElement("answer");
 
-                                Match subjectMatch = new Regex("[^A-Z]+", RegexOptions.IgnoreCase).Match(c.ToString().Trim());
-                                if (subjectMatch.Success)
+                                Match nonLetterMatch = new Regex("[^A-Z]+", RegexOptions.IgnoreCase).Match(c.ToString().Trim());
+                                if (nonLetterMatch.Success)
                                 {
                                     XmlElement xel_message = xmldoc.CreateElement("message");
                                     xel_message.SetAttribute("statu", "-2");
@@ -1151,8 +1134,7 @@ namespace QuaviZa
                                 {
                                     string savePath3 = savePath + "/answer" + reAnIndex.ToString() + ".docx";
                                     OpenXmlHelper.CreateWordDoc(savePath3, c.ToString().Trim());
-                                    string thesaurusTxtPath3 = savePath3;
-                                    string homeSubjectHtml3 = WordConvertHelper.SaveHtml(thesaurusTxtPath3, Config.wApp, "");
+                                    string homeSubjectHtml3 = WordConvertHelper.SaveHtml(savePath3, Config.wApp, "");
 
                                     string subjectContent3 = "";
                                     StreamReader sr3 = new StreamReader(homeSubjectHtml3, Encoding.Default);
@@ -1199,9 +1181,8 @@ namespace QuaviZa
                                 }
                             }
 
-                            AscQuestionAnswer ascQueAnswer = new AscQuestionAnswer();
                             //自定义排序
-                            alist.Sort(ascQueAnswer);
+                            alist.Sort(new AscQuestionAnswer());
 
                             queinfo.alistAnswer = alist;
                             queinfo.cate = "2";
@@ -1262,15 +1243,15 @@ namespace QuaviZa
                     }
 
                     int aBegin = 0;
-                    int aEnd = xDocxCount;//由答案开始得索引
+                    int aEnd = xDocxCount;//整份文档的元素个数
                     List<Source> wordArrSource1 = new List<Source>()
                     {
                         new Source(new WmlDocument(document), aBegin, aEnd, true)
                     };
                     DocumentBuilder.BuildDocument(wordArrSource1, savePath + "/answer.docx");
-                    string thesaurusTxtPath = savePath + "/answer.docx";
+                    string answerDocxPath = savePath + "/answer.docx";
 
-                    string homeSubjectHtml = WordConvertHelper.SaveHtml(thesaurusTxtPath, Config.wApp, findTxt);
+                    string homeSubjectHtml = WordConvertHelper.SaveHtml(answerDocxPath, Config.wApp, findTxt);
                     string subjectContent = "";
                     StreamReader sr = new StreamReader(homeSubjectHtml, Encoding.Default);
                     subjectContent = sr.ReadToEnd();
@@ -1328,15 +1309,15 @@ namespace QuaviZa
                 XmlElement child_topicString = xmldoc.CreateElement("answer");
 
                 int aBegin = 0;
-                int aEnd = xDocxCount;//由答案开始得索引
+                int aEnd = xDocxCount;//整份文档的元素个数
                 List<Source> wordArrSource1 = new List<Source>()
                 {
                     new Source(new WmlDocument(document), aBegin, aEnd, true)
                 };
                 DocumentBuilder.BuildDocument(wordArrSource1, savePath + "/answer.docx");
-                string thesaurusTxtPath = savePath + "/answer.docx";
+                string answerDocxPath = savePath + "/answer.docx";
 
-                string homeSubjectHtml = WordConvertHelper.SaveHtml(thesaurusTxtPath, Config.wApp, findTxt);
+                string homeSubjectHtml = WordConvertHelper.SaveHtml(answerDocxPath, Config.wApp, findTxt);
                 string subjectContent = "";
                 StreamReader sr = new StreamReader(homeSubjectHtml, Encoding.Default);
                 subjectContent = sr.ReadToEnd();
@@ -1377,7 +1358,7 @@ namespace QuaviZa
                     string bodyTxt = "";
                     // The text is read back from the copied answer.docx, which has the same
                     // content as document.
-                    using (WordprocessingDocument xDoc = WordprocessingDocument.Open(thesaurusTxtPath, false))
+                    using (WordprocessingDocument xDoc = WordprocessingDocument.Open(answerDocxPath, false))
                     {
                         //获得转换后的XML
                         bodyTxt = xDoc.MainDocumentPart.GetXDocument().Root.Element(W.body).Value; //正文内容                    
@@ -1441,7 +1422,7 @@ namespace QuaviZa
                     if (topicName == "singlechoicequestion"|| topicName == "cloze" || topicName == "readingcomprehension" || topicName == "choicewordcompletion")
                     {
                         string bodyTxt = "";
-                        using (WordprocessingDocument xDoc = WordprocessingDocument.Open(thesaurusTxtPath, false))
+                        using (WordprocessingDocument xDoc = WordprocessingDocument.Open(answerDocxPath, false))
                         {
                             //获得转换后的XML
                             bodyTxt = xDoc.MainDocumentPart.GetXDocument().Root.Element(W.body).Value; //正文内容                    
@@ -1485,10 +1466,10 @@ namespace QuaviZa
                             {
                                 if (topicName.ToLower() == "singlechoicequestion")
                                 {
-                                    char[] args = bodyTxt.ToCharArray();
+                                    char[] letters = bodyTxt.ToCharArray();
                                     // A single-choice answer with more than one letter is flagged
                                     // but still stored in full.
-                                    if (args.Count() > 1)
+                                    if (letters.Count() > 1)
                                     {
                                         XmlElement xel_message = xmldoc.CreateElement("message");
                                         xel_message.SetAttribute("statu", "-2");
@@ -1557,15 +1538,15 @@ namespace QuaviZa
             XmlElement child_topicString = xmldoc.CreateElement("analysis");
 
             int aBegin = 0;
-            int aEnd = xDocxCount;//由摘要开始得索引
+            int aEnd = xDocxCount;//整份文档的元素个数
             List<Source> wordArrSource1 = new List<Source>()
             {
                 new Source(new WmlDocument(document), aBegin, aEnd, true)
             };
             DocumentBuilder.BuildDocument(wordArrSource1, savePath + "/analysis.docx");
-            string thesaurusTxtPath = savePath + "/analysis.docx";
+            string analysisDocxPath = savePath + "/analysis.docx";
 
-            string homeSubjectHtml = WordConvertHelper.SaveHtml(thesaurusTxtPath, Config.wApp, findTxt);
+            string homeSubjectHtml = WordConvertHelper.SaveHtml(analysisDocxPath, Config.wApp, findTxt);
             string subjectContent = "";
             StreamReader sr = new StreamReader(homeSubjectHtml, Encoding.Default);
             subjectContent = sr.ReadToEnd();
