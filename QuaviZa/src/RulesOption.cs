@@ -35,18 +35,18 @@ namespace QuaviZa
             // which becomes the option's file and XML element name.
             ArrayList array_sourcePoints = new ArrayList();
             int all_count = 0;
-            IEnumerable<XElement> levelNumProps;
+            IEnumerable<XElement> bodyElements;
 
             using (WordprocessingDocument doc = WordprocessingDocument.Open(document, false))
             {
-                // GetXDocument keeps the parsed XML in memory, so levelNumProps can still be
+                // GetXDocument keeps the parsed XML in memory, so bodyElements can still be
                 // enumerated below, after the package is closed.
                 var xDoc = doc.MainDocumentPart.GetXDocument();
-                levelNumProps =
+                bodyElements =
                     xDoc
                     .Root.Element(W.body)
                     .Elements();
-                all_count = levelNumProps.Count();
+                all_count = bodyElements.Count();
             }
             //处理
             if (all_count > 0)
@@ -54,7 +54,7 @@ namespace QuaviZa
                 // Positions are 1-based. Every Source below subtracts 1 to get the 0-based start
                 // index that DocumentBuilder expects.
                 int tCount = 1;//p
-                foreach (var item in levelNumProps)
+                foreach (var item in bodyElements)
                 {
                     string docTxt = item.Value.Trim();
                     // Only the first match in each element counts, so a paragraph with several
@@ -93,10 +93,10 @@ namespace QuaviZa
                 int start = 0;
                 // Source takes a start index and an element count. 0 and all_count copy the entire
                 // body.
-                int end = all_count;
+                int count = all_count;
                 List<Source> sources = new List<Source>
                 {
-                    new Source(new WmlDocument(document), start, end, true),
+                    new Source(new WmlDocument(document), start, count, true),
                 };
                 DocumentBuilder.BuildDocument(sources, savePath + "/title.docx");
                 string fpath = savePath + "/title.docx";
@@ -107,11 +107,10 @@ namespace QuaviZa
                 if (array_sourcePoints.Count > 0)
                 {
 
-                    XmlElement child_title = null;
                     XmlElement child_subject = si.tXml;     //什么原题
-                    child_title = xmldoc.CreateElement("title");
-                    // Cloze questions get a title element that is never attached to the XML. Their
-                    // title files are still written, but only the options appear in the output.
+                    XmlElement child_title = xmldoc.CreateElement("title");
+                    // Cloze questions get a title element that is never attached to the XML. Only
+                    // title.docx is written, not converted; only the options appear in the output.
                     if (si.tTopic.ToLower() != "cloze")
                     {
                         child_subject.AppendChild(child_title);
@@ -126,8 +125,7 @@ namespace QuaviZa
                     // own marker.
                     for (int i = 0; i < array_sourcePoints.Count; i++)
                     {
-                        OtherInfo optInfo = new OtherInfo();
-                        optInfo = array_sourcePoints[i] as OtherInfo;
+                        OtherInfo optInfo = array_sourcePoints[i] as OtherInfo;
 
                         if (i == 0)
                         {
@@ -138,10 +136,10 @@ namespace QuaviZa
                             int start = 0;
                             // The title is everything before the first marker. For example, if the
                             // first option is element 5, start 0 with count 4 copies elements 1–4.
-                            int end = optInfo.tCount - 1;
+                            int count = optInfo.tCount - 1;
                             List<Source> sources = new List<Source>
                             {
-                                new Source(new WmlDocument(document), start, end, true),
+                                new Source(new WmlDocument(document), start, count, true),
                             };
                             DocumentBuilder.BuildDocument(sources, savePath + "/title.docx");
                             string fpath = savePath + "/title.docx";
@@ -198,8 +196,7 @@ namespace QuaviZa
                             // index i + 1 always exists here.
                             if (array_sourcePoints.Count >= 4)   //处理4选项的情况
                             {
-                                OtherInfo nt_optInfo = new OtherInfo();
-                                nt_optInfo = array_sourcePoints[i + 1] as OtherInfo;
+                                OtherInfo nt_optInfo = array_sourcePoints[i + 1] as OtherInfo;
 
                                 if (!Directory.Exists(savePath + "/options"))
                                 {
@@ -208,10 +205,10 @@ namespace QuaviZa
                                 int ctt_start = optInfo.tCount - 1;
                                 // The count is the gap between two markers. For markers at
                                 // elements 5 and 8, start 4 with count 3 copies elements 5–7.
-                                int ctt_end = nt_optInfo.tCount - optInfo.tCount;
+                                int ctt_count = nt_optInfo.tCount - optInfo.tCount;
                                 List<Source> ctt_sources = new List<Source>
                                 {
-                                    new Source(new WmlDocument(document), ctt_start, ctt_end, true),
+                                    new Source(new WmlDocument(document), ctt_start, ctt_count, true),
                                 };
                                 DocumentBuilder.BuildDocument(ctt_sources, savePath + "/options/" + optInfo.tCode + ".docx");
                                 optInfo.tUrl = savePath + "/options/" + optInfo.tCode + ".docx";
@@ -240,11 +237,11 @@ namespace QuaviZa
                                     // The count reaches the end of the body. With 20 elements and
                                     // the first marker at element 5, start 4 with count 16 copies
                                     // elements 5–20.
-                                    int cttt_end = all_count - cttt_start;
+                                    int cttt_count = all_count - cttt_start;
 
                                     List<Source> cttt_sources = new List<Source>
                                     {
-                                        new Source(new WmlDocument(document), cttt_start, cttt_end, true),
+                                        new Source(new WmlDocument(document), cttt_start, cttt_count, true),
                                     };
                                     DocumentBuilder.BuildDocument(cttt_sources, savePath + "/options/Distinguish.docx");
                                     string myPath = savePath + "/options/Distinguish.docx";
@@ -281,18 +278,17 @@ namespace QuaviZa
                                     }
                                     else
                                     {
-                                        OtherInfo nt_optInfo = new OtherInfo();
-                                        nt_optInfo = array_sourcePoints[i + 1] as OtherInfo;
+                                        OtherInfo nt_optInfo = array_sourcePoints[i + 1] as OtherInfo;
 
                                         if (!Directory.Exists(savePath + "/options"))
                                         {
                                             Directory.CreateDirectory(savePath + "/options");
                                         }
                                         int ctt_start = optInfo.tCount - 1;
-                                        int ctt_end = nt_optInfo.tCount - optInfo.tCount;
+                                        int ctt_count = nt_optInfo.tCount - optInfo.tCount;
                                         List<Source> ctt_sources = new List<Source>
                                     {
-                                        new Source(new WmlDocument(document), ctt_start, ctt_end, true),
+                                        new Source(new WmlDocument(document), ctt_start, ctt_count, true),
                                     };
                                         DocumentBuilder.BuildDocument(ctt_sources, savePath + "/options/" + optInfo.tCode + ".docx");
                                         optInfo.tUrl = savePath + "/options/" + optInfo.tCode + ".docx";
@@ -336,11 +332,11 @@ namespace QuaviZa
                                 Directory.CreateDirectory(savePath + "/options");
                             }
                             int ctt_start = optInfo.tCount - 1;
-                            int ctt_end = all_count - ctt_start;
+                            int ctt_count = all_count - ctt_start;
 
                             List<Source> ctt_sources = new List<Source>
                 {
-                    new Source(new WmlDocument(document), ctt_start, ctt_end, true),
+                    new Source(new WmlDocument(document), ctt_start, ctt_count, true),
                 };
                             DocumentBuilder.BuildDocument(ctt_sources, savePath + "/options/" + optInfo.tCode + ".docx");
                             optInfo.tUrl = savePath + "/options/" + optInfo.tCode + ".docx";
@@ -356,18 +352,17 @@ namespace QuaviZa
                         }
                         else                                                //处理常规选项
                         {
-                            OtherInfo nt_optInfo = new OtherInfo();
-                            nt_optInfo = array_sourcePoints[i + 1] as OtherInfo;
+                            OtherInfo nt_optInfo = array_sourcePoints[i + 1] as OtherInfo;
 
                             if (!Directory.Exists(savePath + "/options"))
                             {
                                 Directory.CreateDirectory(savePath + "/options");
                             }
                             int ctt_start = optInfo.tCount - 1;
-                            int ctt_end = nt_optInfo.tCount - optInfo.tCount;
+                            int ctt_count = nt_optInfo.tCount - optInfo.tCount;
                             List<Source> ctt_sources = new List<Source>
                 {
-                    new Source(new WmlDocument(document), ctt_start, ctt_end, true),
+                    new Source(new WmlDocument(document), ctt_start, ctt_count, true),
                 };
                             DocumentBuilder.BuildDocument(ctt_sources, savePath + "/options/" + optInfo.tCode + ".docx");
                             optInfo.tUrl = savePath + "/options/" + optInfo.tCode + ".docx";
@@ -399,11 +394,11 @@ namespace QuaviZa
                         child_subject.AppendChild(child_title);
 
                         int gStart = 0;
-                        // With gStart at 0, gEnd equals all_count and covers the whole document.
-                        int gEnd = all_count - gStart;
+                        // Start 0 with count all_count copies the whole document.
+                        int gCount = all_count;
                         List<Source> gsources = new List<Source>
                     {
-                        new Source(new WmlDocument(document), gStart, gEnd, true),
+                        new Source(new WmlDocument(document), gStart, gCount, true),
                     };
                         DocumentBuilder.BuildDocument(gsources, savePath + "/title.docx");
                         string fpath = savePath + "/title.docx";
@@ -414,20 +409,19 @@ namespace QuaviZa
 
                         // Reading comprehension keeps the full text as the title and adds an empty
                         // options element that carries a statu -2 message.
-                        XmlElement child_err = pOptions;
                         XmlElement child_message = xmldoc.CreateElement("message");
                         child_message.SetAttribute("statu", "-2");
                         child_message.InnerText = "当前【" + alias_code + "】题型中的第【" + si.tCnCode + "】题下的第【" + si.tMark + "】小题没有识别到选项。";
-                        child_err.AppendChild(child_message);
+                        pOptions.AppendChild(child_message);
                     }
                     else if (si.tTopic.ToLower() == "cloze")
                     {
                         XmlElement child_pTitle = xmldoc.CreateElement("title");
                         int gStart = 0;
-                        int gEnd = all_count - gStart;
+                        int gCount = all_count;
                         List<Source> gsources = new List<Source>
                     {
-                        new Source(new WmlDocument(document), gStart, gEnd, true),
+                        new Source(new WmlDocument(document), gStart, gCount, true),
                     };
                         DocumentBuilder.BuildDocument(gsources, savePath + "/title.docx");
                         string fpath = savePath + "/title.docx";
@@ -446,10 +440,10 @@ namespace QuaviZa
                             Directory.CreateDirectory(savePath + "/options");
                         }
                         int Start = 0;
-                        int End = all_count - Start;
+                        int takeCount = all_count;
                         List<Source> sources = new List<Source>
                 {
-                    new Source(new WmlDocument(fpath), Start, End, true),
+                    new Source(new WmlDocument(fpath), Start, takeCount, true),
                 };
                         DocumentBuilder.BuildDocument(sources, savePath + "/options/Distinguish.docx");
                         string myPath = savePath + "/options/Distinguish.docx";
@@ -468,19 +462,17 @@ namespace QuaviZa
                             // option. Otherwise it reports that no option was found.
                             if (DistinguishA(fpath))
                             {
-                                XmlElement child_err = child_options;
                                 XmlElement child_message = xmldoc.CreateElement("message");
                                 child_message.SetAttribute("statu", "-1");
                                 child_message.InnerText = "当前【" + alias_code + "】题型中的第【" + si.tCnCode + "】题下的第【" + si.tMark + "】小题只有一个选项，请检查。";
-                                child_err.AppendChild(child_message);
+                                child_options.AppendChild(child_message);
                             }
                             else
                             {
-                                XmlElement child_err = child_options;
                                 XmlElement child_message = xmldoc.CreateElement("message");
                                 child_message.SetAttribute("statu", "-2");
                                 child_message.InnerText = "当前【" + alias_code + "】题型中的第【" + si.tCnCode + "】题下的第【" + si.tMark + "】小题没有识别到选项。";
-                                child_err.AppendChild(child_message);
+                                child_options.AppendChild(child_message);
                             }
 
                         }
@@ -501,11 +493,10 @@ namespace QuaviZa
                     {
                         RulesTitle.SplitTitle(savePath, document, findTxt, si, ref qsavepath, ref txtUrl);
                         //写错误输出处理
-                        XmlElement child_err = si.tXml;
                         XmlElement child_error = xmldoc.CreateElement("message");
                         child_error.SetAttribute("statu", "-2");
                         child_error.InnerText = "当前【" + si.tCnCode + "】题型中的第【" + si.tMark + "】题没有识别到选项。请更正。";
-                        child_err.AppendChild(child_error);
+                        si.tXml.AppendChild(child_error);
                     }
                 }
             }
@@ -528,23 +519,21 @@ namespace QuaviZa
                 // uses a pattern that matches a tag opening followed by a letter marker.
                 string sourcePath = WordConvertHelper.SaveHtml(strUrl, Config.wApp, findTxt);
 
-                string myContent = "";
                 // Encoding.Default is the system ANSI code page, which the HTML file is assumed to
                 // be written in.
-                StreamReader stb = new StreamReader(sourcePath, Encoding.Default);
-                myContent = stb.ReadToEnd();
-                stb.Close();
+                StreamReader sr = new StreamReader(sourcePath, Encoding.Default);
+                string myContent = sr.ReadToEnd();
+                sr.Close();
                 myContent = HtmlFormatHelper.ReplaceFontEmphasizeDot(myContent, sourcePath);
                 Regex rx1 = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                 // If the HTML has no body element, the group is empty and an empty CDATA section
                 // is stored.
                 string body = rx1.Match(myContent).Groups["body"].Value;
 
-                string urlpath = savePath;
 
                 // The txtUrl parameter is replaced by a URL built from savePath, so the url, image
                 // and txt paths below all come from savePath.
-                txtUrl = UrlReplace.UrlConvert(urlpath);
+                txtUrl = UrlReplace.UrlConvert(savePath);
                 string imgUrl = txtUrl + strCode + ".files/";
                 body = HtmlFormatHelper.ReplaceHtmlImageUrl(body, imgUrl);   //图片处理
                 body = HtmlFormatHelper.ArtilceClear(body);
@@ -556,10 +545,10 @@ namespace QuaviZa
                 XmlCDataSection csec = xmldoc.CreateCDataSection(body);
                 xe.AppendChild(csec);
                 xe.SetAttribute("url", txtUrl + strCode + ".docx");
-                xe.SetAttribute("htm", urlpath + strCode + ".htm");
+                xe.SetAttribute("htm", savePath + strCode + ".htm");
                 child_options.AppendChild(xe);
 
-                FileStream fs0 = new FileStream(urlpath + strCode + ".txt", FileMode.Create, FileAccess.Write);
+                FileStream fs0 = new FileStream(savePath + strCode + ".txt", FileMode.Create, FileAccess.Write);
                 StreamWriter sw = new StreamWriter(fs0);
                 sw.WriteLine(body);
                 sw.Close();
@@ -610,13 +599,12 @@ namespace QuaviZa
                     var xDoc = doc.MainDocumentPart.GetXDocument();
                     // Element(W.p) takes only the first paragraph, and its children (runs and
                     // properties) are what gets scanned.
-                    var levelNumProps = xDoc.Root.Element(W.body).Element(W.p).Elements();
-                    int pp = levelNumProps.Count();
-                    if (pp > 0)
+                    var firstParaChildren = xDoc.Root.Element(W.body).Element(W.p).Elements();
+                    if (firstParaChildren.Count() > 0)
                     {
                         int pointS = 1;
                         string lastText = "";
-                        foreach (var one in levelNumProps)
+                        foreach (var one in firstParaChildren)
                         {
                             string docText = one.Value.Trim();
                             Match mc = new Regex(findTxt, RegexOptions.IgnoreCase).Match(docText);
@@ -718,18 +706,16 @@ namespace QuaviZa
             using (var doc = WordprocessingDocument.Open(document, true))
             {
                 var xDoc = doc.MainDocumentPart.GetXDocument();
-                var levelNumProps = xDoc.Root.Element(W.body).Elements(W.p).Elements();
-                // A second identical query over the XDocument loaded before the body is cleared.
-                // The runs copied below therefore come from the original content.
-                var levelNumProps1 = xDoc.Root.Element(W.body).Elements(W.p).Elements();
-                int pp = levelNumProps.Count();
-                if (pp > 0)
+                var paraChildren = xDoc.Root.Element(W.body).Elements(W.p).Elements();
+                // Body.RemoveAllChildren() below does not touch this cached XDocument, so the runs
+                // re-read from paraChildren come from the original content.
+                if (paraChildren.Count() > 0)
                 {
                     // Positions are 0-based here, unlike Distinguish, because they are compared
                     // with the 0-based count in the rebuild loops.
                     int pointS = 0;
                     string lastText = "";
-                    foreach (var one in levelNumProps)
+                    foreach (var one in paraChildren)
                     {
                         string docText = one.Value.Trim();
                         Match mc = new Regex(findTxt, RegexOptions.IgnoreCase).Match(docText);
@@ -808,7 +794,7 @@ namespace QuaviZa
                         int count = 0;
                         Paragraph paragraph = new Paragraph();
                         Paragraph paragraph1 = new Paragraph();
-                        foreach (var one in levelNumProps1)
+                        foreach (var one in paraChildren)
                         {
                             string docText = one.ToString();
                             // Runs from one marker up to the next go into the same paragraph. For
@@ -848,7 +834,7 @@ namespace QuaviZa
                         Paragraph paragraph = new Paragraph();
                         Paragraph paragraph1 = new Paragraph();
                         Paragraph paragraph2 = new Paragraph();
-                        foreach (var one in levelNumProps1)
+                        foreach (var one in paraChildren)
                         {
                             string docText = one.ToString();
                             if (count >= (array_sourcePoints[0] as OtherInfo).tCount && count < (array_sourcePoints[1] as OtherInfo).tCount)
@@ -895,7 +881,7 @@ namespace QuaviZa
                         Paragraph paragraph1 = new Paragraph();
                         Paragraph paragraph2 = new Paragraph();
                         Paragraph paragraph3 = new Paragraph();
-                        foreach (var one in levelNumProps1)
+                        foreach (var one in paraChildren)
                         {
                             string docText = one.ToString();
                             if (count >= (array_sourcePoints[0] as OtherInfo).tCount && count < (array_sourcePoints[1] as OtherInfo).tCount)
@@ -978,15 +964,15 @@ namespace QuaviZa
             using (WordprocessingDocument doc = WordprocessingDocument.Open(document, false))
             {
                 var xDoc = doc.MainDocumentPart.GetXDocument();
-                var levelNumProps =
+                var bodyElements =
                     xDoc.Root.Element(W.body).Elements();
-                all_count = levelNumProps.Count();
+                all_count = bodyElements.Count();
                 //处理
                 if (all_count > 0)
                 {
                     // Positions are 1-based, the same as in SplitOption.
                     int tCount = 1;//p
-                    foreach (var item in levelNumProps)
+                    foreach (var item in bodyElements)
                     {
                         string docTxt = item.Value.Trim();
                         Match m_OptionCode = new Regex(OPTION_CODE, RegexOptions.IgnoreCase).Match(docTxt);
@@ -1015,14 +1001,13 @@ namespace QuaviZa
                     // only read when a next marker exists.
                     if (i == array_sourcePoints.Count - 1 && i != 0 || array_sourcePoints.Count == 1)   //处理普通最后一个选项
                     {
-                        OtherInfo optInfo = new OtherInfo();
-                        optInfo = array_sourcePoints[i] as OtherInfo;
+                        OtherInfo optInfo = array_sourcePoints[i] as OtherInfo;
                         int ctt_start = optInfo.tCount - 1;
-                        int ctt_end = all_count - ctt_start;
+                        int ctt_count = all_count - ctt_start;
 
                         List<Source> ctt_sources = new List<Source>
                         {
-                            new Source(new WmlDocument(document), ctt_start, ctt_end, true),
+                            new Source(new WmlDocument(document), ctt_start, ctt_count, true),
                         };
                         DocumentBuilder.BuildDocument(ctt_sources, savePath + optInfo.tCode + ".docx");
                         optInfo.tUrl = savePath + optInfo.tCode + ".docx";
@@ -1031,18 +1016,16 @@ namespace QuaviZa
                     }
                     else                                                //处理常规选项
                     {
-                        OtherInfo optInfo = new OtherInfo();
-                        optInfo = array_sourcePoints[i] as OtherInfo;
-                        OtherInfo nt_optInfo = new OtherInfo();
-                        nt_optInfo = array_sourcePoints[i + 1] as OtherInfo;
+                        OtherInfo optInfo = array_sourcePoints[i] as OtherInfo;
+                        OtherInfo nt_optInfo = array_sourcePoints[i + 1] as OtherInfo;
 
                         int ctt_start = optInfo.tCount - 1;
                         // Covers the elements from this marker up to the element before the next
                         // one.
-                        int ctt_end = nt_optInfo.tCount - optInfo.tCount;
+                        int ctt_count = nt_optInfo.tCount - optInfo.tCount;
                         List<Source> ctt_sources = new List<Source>
                         {
-                            new Source(new WmlDocument(document), ctt_start, ctt_end, true),
+                            new Source(new WmlDocument(document), ctt_start, ctt_count, true),
                         };
                         DocumentBuilder.BuildDocument(ctt_sources, savePath + optInfo.tCode + ".docx");
                         optInfo.tUrl = savePath + optInfo.tCode + ".docx";
@@ -1067,13 +1050,12 @@ namespace QuaviZa
                 using (var doc = WordprocessingDocument.Open(document, false))
                 {
                     var xDoc = doc.MainDocumentPart.GetXDocument();
-                    var levelNumProps = xDoc.Root.Element(W.body).Element(W.p).Elements();
-                    int pp = levelNumProps.Count();
-                    if (pp > 0)
+                    var firstParaChildren = xDoc.Root.Element(W.body).Element(W.p).Elements();
+                    if (firstParaChildren.Count() > 0)
                     {
                         int pointS = 1;
                         string lastText = "";
-                        foreach (var one in levelNumProps)
+                        foreach (var one in firstParaChildren)
                         {
                             string docText = one.Value.Trim();
                             // Unlike Distinguish, "。" is also accepted as the separator after the

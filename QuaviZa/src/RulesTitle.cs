@@ -31,9 +31,8 @@ namespace QuaviZa
         public static void SplitTitle(string savePath,string document,string findTxt,SubjectInfo si,ref string qsavepath,ref string qtxtUrl)
         {
             //在子题库下添加一个新节点title
-            XmlElement root1 = si.tXml;
             XmlElement child_title = xmldoc.CreateElement("title");
-            root1.AppendChild(child_title);
+            si.tXml.AppendChild(child_title);
         
             // Counts top-level body elements, not only paragraphs, so the whole body is copied.
             int count = 0;
@@ -121,7 +120,7 @@ namespace QuaviZa
                 // Only the inner body markup is kept; when no body tag matches, the group is empty
                 // and an empty CDATA and text file result.
                 Regex r = new Regex("(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
-                string cImageCount = r.Match(contentHtml).Groups["body"].Value;
+                string bodyHtml = r.Match(contentHtml).Groups["body"].Value;
 
 
                 //替换图片地址为文件夹路径
@@ -132,10 +131,10 @@ namespace QuaviZa
                 // Image links point to title.files/ beside title.htm, the folder the HTML save
                 // creates for a file named title.
                 string imageUrl = txtUrl + "title.files/";//生成文件的站内图片地址
-                cImageCount = HtmlFormatHelper.ReplaceHtmlImageUrl(cImageCount, imageUrl);
+                bodyHtml = HtmlFormatHelper.ReplaceHtmlImageUrl(bodyHtml, imageUrl);
                 //清除样式
-                cImageCount = HtmlFormatHelper.ArtilceClear(cImageCount);
-                XmlCDataSection qs = xmldoc.CreateCDataSection(cImageCount);
+                bodyHtml = HtmlFormatHelper.ArtilceClear(bodyHtml);
+                XmlCDataSection qs = xmldoc.CreateCDataSection(bodyHtml);
                 child_title.AppendChild(qs);
 
                 // Both attributes depend on the trailing separator added to txtSavePath two steps
@@ -144,7 +143,7 @@ namespace QuaviZa
                 child_title.SetAttribute("htm", txtSavePath + @"title.htm");
                 FileStream nFs1 = new FileStream(txtSavePath + @"/title.txt", FileMode.Create, FileAccess.Write);
                 StreamWriter m_streamWriter1 = new StreamWriter(nFs1);
-                m_streamWriter1.WriteLine(cImageCount);
+                m_streamWriter1.WriteLine(bodyHtml);
                 m_streamWriter1.Close();
                 nFs1.Close();
                 // The ref outputs are set only after the text file is written, so a failure leaves
@@ -155,10 +154,10 @@ namespace QuaviZa
             }
             catch (Exception ex)
             {
-                XmlElement child_time1 = xmldoc.CreateElement("message");
-                child_time1.SetAttribute("statu", "-2");
-                child_time1.InnerText = "题干文件转换失败。参考原因：" + ex.Message;
-                child_title.AppendChild(child_time1);
+                XmlElement child_err = xmldoc.CreateElement("message");
+                child_err.SetAttribute("statu", "-2");
+                child_err.InnerText = "题干文件转换失败。参考原因：" + ex.Message;
+                child_title.AppendChild(child_err);
             }
         }
         #endregion
