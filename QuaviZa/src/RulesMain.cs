@@ -90,14 +90,14 @@ namespace QuaviZa
 
                 //是否有参考答案
                 ArrayList reAl = new ArrayList();
-                // The returned num is passed on to SeparateReferAnswer; reAl being non-empty is
+                // The returned bodyElementCount is passed on to SeparateReferAnswer; reAl being non-empty is
                 // what selects the reference-answer path.
-                int num = ReferAnswer.FindReferAnswer(reAl, filePath);
+                int bodyElementCount = ReferAnswer.FindReferAnswer(reAl, filePath);
                 if (reAl.Count > 0)
                 {
                     ArrayList correctAl = new ArrayList();
                     ArrayList correctAl2 = new ArrayList();
-                    ReferAnswer.SeparateReferAnswer(reAl, filePath, savePath, num, correctAl, correctAl2);
+                    ReferAnswer.SeparateReferAnswer(reAl, filePath, savePath, bodyElementCount, correctAl, correctAl2);
 
                     ArrayList alr = new ArrayList();
                     // With reference answers, topic headings are read from the separated
@@ -158,10 +158,10 @@ namespace QuaviZa
             //添加根节点
             XmlElement xmlelem = Config.xmldoc.CreateElement("subject");
 
-            //添加权限节点
-            XmlElement auth = Config.xmldoc.CreateElement("alias_code");
-            auth.InnerText = aliasCode;
-            xmlelem.AppendChild(auth);
+            //添加题型别名节点
+            XmlElement aliasCodeElem = Config.xmldoc.CreateElement("alias_code");
+            aliasCodeElem.InnerText = aliasCode;
+            xmlelem.AppendChild(aliasCodeElem);
 
             //存储试题
             ArrayList al = new ArrayList();
@@ -188,13 +188,13 @@ namespace QuaviZa
             xdoc.XmlResolver = null;
             xdoc.Normalize();
             xdoc.Load(savePath + "/word.xml");
-            XmlNodeList root = xdoc.DocumentElement.ChildNodes;
+            XmlNodeList rootChildren = xdoc.DocumentElement.ChildNodes;
             XmlElement m_xmlRoot = xdoc.DocumentElement;
             ArrayList removeList = new ArrayList();
 
             // Only the root's direct children are scanned; questionUrl entries for this folder are
             // removed, and the subject whose doc attribute equals filePath gets the new content.
-            foreach (XmlElement xNode in root)
+            foreach (XmlElement xNode in rootChildren)
             {
                 if (xNode.Name.ToLower() == "questionurl")
                 {
@@ -236,13 +236,12 @@ namespace QuaviZa
             //把包含word文档链接的xml节构建好，并插入到根节点下
             string origin_paper_id = Config.splitSum.ToString();
             string d_doc_id = HtmlFormatHelper.GetNumberInt(spName).ToString();
-            string real_course_code = aliasCode;
             foreach (QuestionInfo m_qi in al)
             {
                 ResultExtension.CreateQuestionXML(Config.version, Config.paper_id, Config.point_dir_id,
                         Config.paper_name, Config.paper_type, Config.paper_credit,
                         Config.paper_pass_line, Config.paper_total_score, origin_paper_id,
-                        m_qi, "2", d_doc_id, real_course_code);
+                        m_qi, "2", d_doc_id, aliasCode);
 
                 //添加paper对应文件夹的路径
                 XmlElement qUrlElem = xdoc.CreateElement("questionUrl");

@@ -55,9 +55,9 @@ namespace QuaviZa
                     docStr = HtmlFormatHelper.ReplaceFontEmphasizeDot(docStr, docUrl);
                     Regex rb = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                     string Body = rb.Match(docStr).Groups["body"].Value;
-                    string iDoc = savePath + "/";
-                    string idoc = UrlReplace.UrlConvert(iDoc) + otheri.tCode + ".files/";
-                    Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, idoc);
+                    string saveDir = savePath + "/";
+                    string imageBaseUrl = UrlReplace.UrlConvert(saveDir) + otheri.tCode + ".files/";
+                    Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, imageBaseUrl);
                     Body = HtmlFormatHelper.ArtilceClear(Body);
                     if (otheri.tCode.ToLower() == "answer")
                     {
@@ -86,8 +86,8 @@ namespace QuaviZa
 
                             XmlCDataSection judgementAnswer = xmldoc.CreateCDataSection("<div> <p><span>" + judgementTxt + "</span></p> </div>");
                             child_other.AppendChild(judgementAnswer);
-                            child_other.SetAttribute("url", UrlReplace.UrlConvert(iDoc) + otheri.tCode + ".docx");
-                            child_other.SetAttribute("htm", iDoc + otheri.tCode + ".htm");
+                            child_other.SetAttribute("url", UrlReplace.UrlConvert(saveDir) + otheri.tCode + ".docx");
+                            child_other.SetAttribute("htm", saveDir + otheri.tCode + ".htm");
 
                             #endregion 判断题
                         }
@@ -108,34 +108,34 @@ namespace QuaviZa
 
                             string triChoiceTitle = "<div> <p><span>" + triChoiceTitleTxt + "</span></p> </div>";
 
-                            XmlCDataSection xchildrend = xmldoc.CreateCDataSection(triChoiceTitle);
-                            child_other.AppendChild(xchildrend);
-                            child_other.SetAttribute("url", UrlReplace.UrlConvert(iDoc) + otheri.tCode + ".docx");
-                            child_other.SetAttribute("htm", iDoc + otheri.tCode + ".htm");
+                            XmlCDataSection cdata = xmldoc.CreateCDataSection(triChoiceTitle);
+                            child_other.AppendChild(cdata);
+                            child_other.SetAttribute("url", UrlReplace.UrlConvert(saveDir) + otheri.tCode + ".docx");
+                            child_other.SetAttribute("htm", saveDir + otheri.tCode + ".htm");
 
                             #endregion 单选题
                         }
                         else
                         {
-                            XmlCDataSection xchildrend = xmldoc.CreateCDataSection(Body);
-                            child_other.AppendChild(xchildrend);
-                            child_other.SetAttribute("url", UrlReplace.UrlConvert(iDoc) + otheri.tCode + ".docx");
-                            child_other.SetAttribute("htm", iDoc + otheri.tCode + ".htm");
+                            XmlCDataSection cdata = xmldoc.CreateCDataSection(Body);
+                            child_other.AppendChild(cdata);
+                            child_other.SetAttribute("url", UrlReplace.UrlConvert(saveDir) + otheri.tCode + ".docx");
+                            child_other.SetAttribute("htm", saveDir + otheri.tCode + ".htm");
                         }
                     }
                     else
                     {
-                        XmlCDataSection xchildrend = xmldoc.CreateCDataSection(Body);
-                        child_other.AppendChild(xchildrend);
-                        child_other.SetAttribute("url", UrlReplace.UrlConvert(iDoc) + otheri.tCode + ".docx");
-                        child_other.SetAttribute("htm", iDoc + otheri.tCode + ".htm");
+                        XmlCDataSection cdata = xmldoc.CreateCDataSection(Body);
+                        child_other.AppendChild(cdata);
+                        child_other.SetAttribute("url", UrlReplace.UrlConvert(saveDir) + otheri.tCode + ".docx");
+                        child_other.SetAttribute("htm", saveDir + otheri.tCode + ".htm");
                     }
 
 
                     // This always writes the cleaned HTML body, even for judgment and choice
                     // answers whose CDATA was normalised to a symbol or letters. The .txt file
                     // therefore keeps the original wording.
-                    FileStream Fs = new FileStream(iDoc + otheri.tCode + ".txt", FileMode.Create, FileAccess.Write);
+                    FileStream Fs = new FileStream(saveDir + otheri.tCode + ".txt", FileMode.Create, FileAccess.Write);
                     StreamWriter sw = new StreamWriter(Fs);
                     //开始写入
                     sw.WriteLine(Body);
@@ -147,13 +147,13 @@ namespace QuaviZa
                     switch (otheri.tCode)
                     {
                         case "score":
-                            string fraction = "";
+                            string scoreTxt = "";
                             using (WordprocessingDocument doc2 = WordprocessingDocument.Open(otheri.tUrl, false))
                             {
-                                fraction = doc2.MainDocumentPart.GetXDocument().
+                                scoreTxt = doc2.MainDocumentPart.GetXDocument().
                                     Root.Element(W.body).Value;
                             }
-                            queinfo.score = fraction;
+                            queinfo.score = scoreTxt;
                             break;
                         case "analysis":
                             // The stored path is made from paper_id, txtUrl and the file name,
@@ -162,17 +162,17 @@ namespace QuaviZa
                             queinfo.analysis = paper_id + txtUrl + "/" + otheri.tCode + ".txt";
                             break;
                         case "difficulty":
-                            string string_d = "";
+                            string difficultyTxt = "";
                             using (WordprocessingDocument doc2 = WordprocessingDocument.Open(otheri.tUrl, false))
                             {
-                                string_d = doc2.MainDocumentPart.GetXDocument().
+                                difficultyTxt = doc2.MainDocumentPart.GetXDocument().
                                     Root.Element(W.body).Value;
                                 // Everything but digits and the decimal point is removed, so
                                 // "难度0.6" becomes "0.6" and "3-4" becomes "34". Text with no
                                 // digits gives an empty difficulty.
-                                string_d = Regex.Replace(string_d, @"[^0-9.]+", "").Trim('.');
+                                difficultyTxt = Regex.Replace(difficultyTxt, @"[^0-9.]+", "").Trim('.');
                             }
-                            queinfo.difficulty = string_d;
+                            queinfo.difficulty = difficultyTxt;
                             break;
                         case "answer":
                             ArrayList alistAnswer = new ArrayList();
@@ -291,13 +291,13 @@ namespace QuaviZa
                             queinfo.alistAnswer = alistAnswer;
                             break;
                         case "characteristic":
-                            string string_t = "";
+                            string characteristicTxt = "";
                             using (WordprocessingDocument doc2 = WordprocessingDocument.Open(otheri.tUrl, false))
                             {
-                                string_t = doc2.MainDocumentPart.GetXDocument().
+                                characteristicTxt = doc2.MainDocumentPart.GetXDocument().
                                     Root.Element(W.body).Value;
                             }
-                            queinfo.characteristic = string_t;
+                            queinfo.characteristic = characteristicTxt;
                             break;
                     }
                 }
@@ -333,10 +333,10 @@ namespace QuaviZa
             if (multichoiceTitleTxt == "")
             {
                 XmlElement childother = xmldoc.CreateElement(tCode);
-                XmlElement child_other = xmldoc.CreateElement("message");
-                child_other.SetAttribute("statu", "-2");
-                child_other.InnerText = "答案缺失";
-                childother.AppendChild(child_other);
+                XmlElement childmsg = xmldoc.CreateElement("message");
+                childmsg.SetAttribute("statu", "-2");
+                childmsg.InnerText = "答案缺失";
+                childother.AppendChild(childmsg);
                 child_sj.AppendChild(childother);
             }
             else
@@ -360,10 +360,10 @@ namespace QuaviZa
                 else if (multichoiceSp.Count() > 20)
                 {
                     XmlElement childother = xmldoc.CreateElement(tCode);
-                    XmlElement child_other = xmldoc.CreateElement("message");
-                    child_other.SetAttribute("statu", "-2");
-                    child_other.InnerText = "答案个数超过20，可能不是答案，请检查";
-                    childother.AppendChild(child_other);
+                    XmlElement childmsg = xmldoc.CreateElement("message");
+                    childmsg.SetAttribute("statu", "-2");
+                    childmsg.InnerText = "答案个数超过20，可能不是答案，请检查";
+                    childother.AppendChild(childmsg);
                     child_sj.AppendChild(childother);
                 }
                 else
@@ -382,12 +382,11 @@ namespace QuaviZa
                         child_sj.AppendChild(childother);
                         counti++;
                     }
-                    AscQuestionAnswer ascComparIntersect = new AscQuestionAnswer();
                     // Sorting happens after every letter is added, so the order in alistAnswer is
                     // set by AscQuestionAnswer and not by how the letters were written. A letter
                     // that fails its conversion is missing from the list but still has its element
                     // in child_sj.
-                    alistAnswer.Sort(ascComparIntersect);
+                    alistAnswer.Sort(new AscQuestionAnswer());
                     queinfo.alistAnswer = alistAnswer;
                     if (Itype.ToLower() == "uncertainchoicequestion" || Itype.ToLower() == "choicequestion" || Itype.ToLower() == "otherquestion")
                     {
@@ -403,14 +402,14 @@ namespace QuaviZa
                     oRead.Close();
                     Regex rb = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                     string Body = rb.Match(docStr).Groups["body"].Value;
-                    string iDoc = savePath + "/";
-                    string idoc = UrlReplace.UrlConvert(iDoc) + "answer.files/";
-                    Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, idoc);
+                    string saveDir = savePath + "/";
+                    string imageBaseUrl = UrlReplace.UrlConvert(saveDir) + "answer.files/";
+                    Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, imageBaseUrl);
                     Body = HtmlFormatHelper.ArtilceClear(Body);
 
                     Body = HtmlFormatHelper.RegexReplace(Body, "&nbsp;", "");
 
-                    FileStream Fs = new FileStream(iDoc + "answer.txt", FileMode.Create, FileAccess.Write);
+                    FileStream Fs = new FileStream(saveDir + "answer.txt", FileMode.Create, FileAccess.Write);
                     StreamWriter sw = new StreamWriter(Fs);
 
                     sw.WriteLine(Body);
@@ -433,35 +432,34 @@ namespace QuaviZa
                 Match m = new Regex("[^A-Z]+", RegexOptions.IgnoreCase).Match(strAnswer);
                 if (m.Success)
                 {
-                    XmlElement child_otheri = xmldoc.CreateElement("message");
-                    child_otheri.SetAttribute("statu", "-2");
-                    child_otheri.InnerText = "答案与规范不符";
-                    child_other.AppendChild(child_otheri);
+                    XmlElement childmsg = xmldoc.CreateElement("message");
+                    childmsg.SetAttribute("statu", "-2");
+                    childmsg.InnerText = "答案与规范不符";
+                    child_other.AppendChild(childmsg);
                     // Returning early means no file is written and nothing is added to
                     // alistAnswer. The element still gets appended by the caller, carrying only
                     // the message.
                     return;
                 }
                 string docUrl = WordConvertHelper.SaveHtml(strUrl, wApp, findTxt);
-                string docStr = "";
                 StreamReader oRead = new StreamReader(docUrl, Encoding.Default);
-                docStr = oRead.ReadToEnd();
+                string docStr = oRead.ReadToEnd();
                 oRead.Close();
                 Regex rb = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                 string Body = rb.Match(docStr).Groups["body"].Value;
-                string iDoc = savePath + "/";
-                string idoc = UrlReplace.UrlConvert(iDoc) + otheri.tCode + counti + ".files/";
-                Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, idoc);
+                string saveDir = savePath + "/";
+                string imageBaseUrl = UrlReplace.UrlConvert(saveDir) + otheri.tCode + counti + ".files/";
+                Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, imageBaseUrl);
                 Body = HtmlFormatHelper.ArtilceClear(Body);
 
                 Body = HtmlFormatHelper.RegexReplace(Body, "&nbsp;", "");
 
                 XmlCDataSection xchild_other = xmldoc.CreateCDataSection(Body);
                 child_other.AppendChild(xchild_other);
-                child_other.SetAttribute("url", UrlReplace.UrlConvert(iDoc) + otheri.tCode + counti + ".docx");
-                child_other.SetAttribute("htm", iDoc + otheri.tCode + counti + ".htm");
+                child_other.SetAttribute("url", UrlReplace.UrlConvert(saveDir) + otheri.tCode + counti + ".docx");
+                child_other.SetAttribute("htm", saveDir + otheri.tCode + counti + ".htm");
 
-                FileStream Fs = new FileStream(iDoc + otheri.tCode + counti + ".txt", FileMode.Create, FileAccess.Write);
+                FileStream Fs = new FileStream(saveDir + otheri.tCode + counti + ".txt", FileMode.Create, FileAccess.Write);
                 StreamWriter sw = new StreamWriter(Fs);
            
              
@@ -491,14 +489,14 @@ namespace QuaviZa
         public static void SplitCompositeQuestionAnswer(string savePath, string strUrl, string findTxt, string document, string tCode, XmlElement child_sj, QuestionInfo queinfo, OtherInfo otheri, string txtUrl, string txtTX, string txtXT, string Itype, int optNum)
         {
             string answerTxt = "";
-            int i_Number = 0;
+            int drawingCount = 0;
             using (WordprocessingDocument doc2 = WordprocessingDocument.Open(document, false))
             {
                 answerTxt = doc2.MainDocumentPart.GetXDocument().
                                         Root.Element(W.body).Value;
                 // The drawing count lets an answer made only of images avoid being reported as
                 // missing when its text is empty.
-                i_Number = doc2.MainDocumentPart.GetXDocument().Descendants(W.drawing).ToList().Count;
+                drawingCount = doc2.MainDocumentPart.GetXDocument().Descendants(W.drawing).ToList().Count;
 
             }
             // A positive optNum means the question showed options, so the answer is read as choice
@@ -511,10 +509,10 @@ namespace QuaviZa
                 if (multichoiceTitleTxt == "")
                 {
                     XmlElement childother = xmldoc.CreateElement(tCode);
-                    XmlElement child_other = xmldoc.CreateElement("message");
-                    child_other.SetAttribute("statu", "-2");
-                    child_other.InnerText = "识别题型可能为选择题型，但未识别到答案，请检查";
-                    childother.AppendChild(child_other);
+                    XmlElement childmsg = xmldoc.CreateElement("message");
+                    childmsg.SetAttribute("statu", "-2");
+                    childmsg.InnerText = "识别题型可能为选择题型，但未识别到答案，请检查";
+                    childother.AppendChild(childmsg);
                     child_sj.AppendChild(childother);
                     // With no letters found, the question is still marked as a single choice
                     // question, with cate set to "1".
@@ -537,10 +535,10 @@ namespace QuaviZa
                     else if (multichoiceSp.Count() > 20)
                     {
                         XmlElement childother = xmldoc.CreateElement(tCode);
-                        XmlElement child_other = xmldoc.CreateElement("message");
-                        child_other.SetAttribute("statu", "-2");
-                        child_other.InnerText = "识别题型可能为选择题型，但答案个数超过20，请检查";
-                        childother.AppendChild(child_other);
+                        XmlElement childmsg = xmldoc.CreateElement("message");
+                        childmsg.SetAttribute("statu", "-2");
+                        childmsg.InnerText = "识别题型可能为选择题型，但答案个数超过20，请检查";
+                        childother.AppendChild(childmsg);
                         child_sj.AppendChild(childother);
                         queinfo.cate = "1";
                         // More than 20 letters keeps cate at "1" but sets the type to multiple
@@ -560,26 +558,24 @@ namespace QuaviZa
                             child_sj.AppendChild(childother);
                             counti++;
                         }
-                        AscQuestionAnswer ascComparIntersect = new AscQuestionAnswer();
-                        alistAnswer.Sort(ascComparIntersect);
+                        alistAnswer.Sort(new AscQuestionAnswer());
                         queinfo.alistAnswer = alistAnswer;
                         queinfo.cate = "2";
                         child_sj.SetAttribute("type", "multichoicequestion");
                         string docUrl = WordConvertHelper.SaveHtml(document, wApp, @"<[" + otheri.tMark + "]{1,4}[.|．|:|：]");
-                        string docStr = "";
                         StreamReader oRead = new StreamReader(docUrl, Encoding.Default);
-                        docStr = oRead.ReadToEnd();
+                        string docStr = oRead.ReadToEnd();
                         oRead.Close();
                         Regex rb = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                         string Body = rb.Match(docStr).Groups["body"].Value;
-                        string iDoc = savePath + "/";
-                        string idoc = UrlReplace.UrlConvert(iDoc) + "answer.files/";
-                        Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, idoc);
+                        string saveDir = savePath + "/";
+                        string imageBaseUrl = UrlReplace.UrlConvert(saveDir) + "answer.files/";
+                        Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, imageBaseUrl);
                         Body = HtmlFormatHelper.ArtilceClear(Body);
 
                         Body = HtmlFormatHelper.RegexReplace(Body, "&nbsp;", "");
 
-                        FileStream Fs = new FileStream(iDoc + "answer.txt", FileMode.Create, FileAccess.Write);
+                        FileStream Fs = new FileStream(saveDir + "answer.txt", FileMode.Create, FileAccess.Write);
                         StreamWriter sw = new StreamWriter(Fs);
 
                         sw.WriteLine(Body);
@@ -619,7 +615,7 @@ namespace QuaviZa
                     child_sj.SetAttribute("type", "answerquestion");
                     if(multichoiceTitleTxt.Trim() == "")
                     {
-                        if (i_Number == 0)
+                        if (drawingCount == 0)
                         {
                             XmlElement childmsg = xmldoc.CreateElement("message");
                             childmsg.SetAttribute("statu", "-2");
@@ -630,19 +626,18 @@ namespace QuaviZa
                 }
 
                 string docUrl = WordConvertHelper.SaveHtml(strUrl, wApp, findTxt);
-                string docStr = "";
                 StreamReader oRead = new StreamReader(docUrl, Encoding.Default);
-                docStr = oRead.ReadToEnd();
+                string docStr = oRead.ReadToEnd();
                 oRead.Close();
 
                 docStr = HtmlFormatHelper.ReplaceFontEmphasizeDot(docStr, docUrl);
                 Regex rb = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                 string Body = rb.Match(docStr).Groups["body"].Value;
-                string iDoc = savePath + "/";
-                string idoc = UrlReplace.UrlConvert(iDoc) + otheri.tCode + ".files/";
-                Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, idoc);
+                string saveDir = savePath + "/";
+                string imageBaseUrl = UrlReplace.UrlConvert(saveDir) + otheri.tCode + ".files/";
+                Body = HtmlFormatHelper.ReplaceHtmlImageUrl(Body, imageBaseUrl);
                 Body = HtmlFormatHelper.ArtilceClear(Body);
-                FileStream Fs = new FileStream(iDoc + otheri.tCode + ".txt", FileMode.Create, FileAccess.Write);
+                FileStream Fs = new FileStream(saveDir + otheri.tCode + ".txt", FileMode.Create, FileAccess.Write);
                 StreamWriter sw = new StreamWriter(Fs);
                 sw.WriteLine(Body);
                 sw.Close();
@@ -652,8 +647,8 @@ namespace QuaviZa
                 // into the markup unchanged.
                 XmlCDataSection xchild_other = xmldoc.CreateCDataSection("<div> <p><span>" + multichoiceTitleTxt + "</span></p> </div>");
                 child_other.AppendChild(xchild_other);
-                child_other.SetAttribute("url", UrlReplace.UrlConvert(iDoc) + otheri.tCode + ".docx");
-                child_other.SetAttribute("htm", iDoc + otheri.tCode + ".htm");
+                child_other.SetAttribute("url", UrlReplace.UrlConvert(saveDir) + otheri.tCode + ".docx");
+                child_other.SetAttribute("htm", saveDir + otheri.tCode + ".htm");
 
                 ArrayList alistAnswer = new ArrayList();
                 QuestionAnswer qa = new QuestionAnswer();

@@ -14,13 +14,13 @@ namespace QuaviZa
     /// <summary>
     /// Splits a single question's Word document into a stem and its marked parts (score, answer,
     /// analysis, difficulty, characteristic), builds one QuestionInfo and appends it to
-    /// questionXML, and records warnings under si.tXml. isUncertain is passed by ref so the caller
+    /// questionXML, and records warnings under si.tXml. resolvedType is passed by ref so the caller
     /// learns how a choice-like question type was finally resolved.
     /// </summary>
     public class RulesSubject:RulesTopic
     {
         //split one subject document
-        public static void SplitSubject(string savePath, string document, SubjectInfo si, ArrayList questionXML, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string isUncertain)
+        public static void SplitSubject(string savePath, string document, SubjectInfo si, ArrayList questionXML, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string resolvedType)
         {
             // get the other element information  in the document
             ArrayList arylistOtherInfo = new ArrayList();
@@ -34,12 +34,12 @@ namespace QuaviZa
             if (arylistOtherInfo.Count > 0)
             {
                 //split all "other" element and title
-                SplitOtherInfo(savePath, document, i_xdocx_count, arylistOtherInfo, si, questionXML, alias_code, referAnswer, referAnswerAnalysis, ref isUncertain);
+                SplitOtherInfo(savePath, document, i_xdocx_count, arylistOtherInfo, si, questionXML, alias_code, referAnswer, referAnswerAnalysis, ref resolvedType);
             }
             else//no find other element information
             {
                 //split all "title"
-                SplitOtherInfoNoFind(savePath, document, si, questionXML, alias_code, referAnswer, referAnswerAnalysis, ref isUncertain);
+                SplitOtherInfoNoFind(savePath, document, si, questionXML, alias_code, referAnswer, referAnswerAnalysis, ref resolvedType);
             }
 
         }
@@ -70,7 +70,7 @@ namespace QuaviZa
                     // runs or formatting still matches.
                     string eValue = xe.Value.Trim();
 
-                    /*match score information in the element,the score element format is 【分值：X分】*/
+                    /*match score information in the element,the element text starts with 分值*/
                     Match cScrorereg = new Regex(SCORE_CODE, RegexOptions.IgnoreCase).Match(eValue);
                     // Checks run in a fixed order (score, answer, analysis, difficulty,
                     // characteristic) and each hit uses continue. An element holding two markers
@@ -82,10 +82,10 @@ namespace QuaviZa
                         otherobj.tCode = "score";
                         otherobj.tMark = cScrorereg.Value;
                         otherobj.tXTCode = si.tCode;
-                        // An entry is added only when FilterRepeatArrayList returns false for this
+                        // An entry is added only when ContainsCode returns false for this
                         // tCode. The list is searched by kind, so a kind already listed is not
                         // added a second time.
-                        if (!FilterRepeatArrayList(arylistOther, otherobj.tCode))
+                        if (!ContainsCode(arylistOther, otherobj.tCode))
                         {
                             arylistOther.Add(otherobj);
                         }
@@ -93,7 +93,7 @@ namespace QuaviZa
                     }
 
 
-                    /*match answer information in the element，the answer element format is 【答案：X】*/
+                    /*match answer information in the element，the element text starts with 答案*/
                     Match canswerreg = new Regex(ANSWER_CODE, RegexOptions.IgnoreCase).Match(eValue);
                     // Same pattern as score: one OtherInfo per kind, with tMark holding the exact
                     // matched text.
@@ -104,7 +104,7 @@ namespace QuaviZa
                         otherobj.tCode = "answer";
                         otherobj.tMark = canswerreg.Value;
                         otherobj.tXTCode = si.tCode;
-                        if (!FilterRepeatArrayList(arylistOther, otherobj.tCode))
+                        if (!ContainsCode(arylistOther, otherobj.tCode))
                         {
                             arylistOther.Add(otherobj);
                         }
@@ -112,7 +112,7 @@ namespace QuaviZa
                     }
 
 
-                    /*match analysis information in the element，the analysis element format is 【解析：】*/
+                    /*match analysis information in the element，the element text starts with 解析*/
                     Match cabalyreg = new Regex(ANALYSIS_CODE, RegexOptions.IgnoreCase).Match(eValue);
                     // The matched text in tMark is later built into the SplitOther pattern, so
                     // what matches here decides what SplitOther looks for.
@@ -123,7 +123,7 @@ namespace QuaviZa
                         otherobj.tCode = "analysis";
                         otherobj.tMark = cabalyreg.Value;
                         otherobj.tXTCode = si.tCode;
-                        if (!FilterRepeatArrayList(arylistOther, otherobj.tCode))
+                        if (!ContainsCode(arylistOther, otherobj.tCode))
                         {
                             arylistOther.Add(otherobj);
                         }
@@ -131,7 +131,7 @@ namespace QuaviZa
                     }
 
 
-                    /*match difficulty information in the element，the difficulty element format is 【难度：A】*/
+                    /*match difficulty information in the element，the element text starts with 难度系数, e.g. 难度系数：0.6*/
                     Match cdifficultyreg = new Regex(DIFFICULTY_CODE, RegexOptions.IgnoreCase).Match(eValue);
                     if (cdifficultyreg.Success)
                     {
@@ -140,7 +140,7 @@ namespace QuaviZa
                         otherobj.tCode = "difficulty";
                         otherobj.tMark = cdifficultyreg.Value;
                         otherobj.tXTCode = si.tCode;
-                        if (!FilterRepeatArrayList(arylistOther, otherobj.tCode))
+                        if (!ContainsCode(arylistOther, otherobj.tCode))
                         {
                             arylistOther.Add(otherobj);
                         }
@@ -148,7 +148,7 @@ namespace QuaviZa
                     }
 
 
-                    /*match characteristic information in the element,the characteristic format is 【题目特点：B】*/
+                    /*match characteristic information in the element,the element text starts with 题目特点*/
                     Match ctcharacreg = new Regex(CHARACTERISTIC_CODE, RegexOptions.IgnoreCase).Match(eValue);
                     if (ctcharacreg.Success)
                     {
@@ -157,7 +157,7 @@ namespace QuaviZa
                         otherobj.tCode = "characteristic";
                         otherobj.tMark = ctcharacreg.Value;
                         otherobj.tXTCode = si.tCode;
-                        if (!FilterRepeatArrayList(arylistOther, otherobj.tCode))
+                        if (!ContainsCode(arylistOther, otherobj.tCode))
                         {
                             arylistOther.Add(otherobj);
                         }
@@ -168,7 +168,7 @@ namespace QuaviZa
         }
 
         //find "other" element information in the document, if don't find these elements, split the all content for title
-        public static void SplitOtherInfoNoFind(string savePath, string document, SubjectInfo si, ArrayList questionXML, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string isUncertain)
+        public static void SplitOtherInfoNoFind(string savePath, string document, SubjectInfo si, ArrayList questionXML, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string resolvedType)
         {
             string savePath1 = "";
             string txtUrl1 = "";
@@ -213,7 +213,7 @@ namespace QuaviZa
                 case "uncertainchoicequestion":
                     // Set before splitting so that a question of this type is reported as multiple
                     // choice unless a reference answer later turns cate into "1".
-                    isUncertain = "multiChoiceQuestion";
+                    resolvedType = "multiChoiceQuestion";
                     RulesOption.SplitOption(savePath + "/" + si.tPath + "/" + si.tCode, document, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
                     questionObj.savePath = savePath1;
                     questionObj.txtUrl = txtUrl1;
@@ -250,7 +250,7 @@ namespace QuaviZa
                     questionObj.cate = "8";
                     break;
                 case "choicewordcompletion": //Improper Vocabulary Selection
-                    isUncertain = "choicewordcompletion";
+                    resolvedType = "choicewordcompletion";
                     RulesTitle.SplitTitle(savePath + "/" + si.tPath + "/" + si.tCode, document, numberParten, si, ref savePath1, ref txtUrl1);
                     questionObj.savePath = savePath1;
                     questionObj.txtUrl = txtUrl1;
@@ -262,7 +262,7 @@ namespace QuaviZa
                     // SplitOption finds at least one option. With zero options it stays cate "3"
                     // and "answerQuestion".
                     questionObj.cate = "3";
-                    isUncertain = "answerQuestion";
+                    resolvedType = "answerQuestion";
                     RulesOption.SplitOption(savePath + "/" + si.tPath + "/" + si.tCode, document, numberParten, si, ref arylistOption, ref savePath1, ref txtUrl1, alias_code);
                     questionObj.savePath = savePath1;
                     questionObj.txtUrl = txtUrl1;
@@ -270,7 +270,7 @@ namespace QuaviZa
                     {
                         questionObj.alistOption = arylistOption;
                         questionObj.cate = "2";
-                        isUncertain = "multiChoiceQuestion";
+                        resolvedType = "multiChoiceQuestion";
                     }
                     break;
             }
@@ -310,21 +310,21 @@ namespace QuaviZa
                     {
                         if (questionObj.cate == "1")
                         {
-                            isUncertain = "singleChoiceQuestion";
+                            resolvedType = "singleChoiceQuestion";
                         }
                     }
                     if (si.tTopic.ToLower() == "uncertainchoicequestion")
                     {
                         if (questionObj.cate == "1")
                         {
-                            isUncertain = "singleChoiceQuestion";
+                            resolvedType = "singleChoiceQuestion";
                         }
                     }
                     if (si.tTopic.ToLower() == "choicequestion")
                     {
                         if (questionObj.cate == "1")
                         {
-                            isUncertain = "singleChoiceQuestion";
+                            resolvedType = "singleChoiceQuestion";
                         }
                     }
                     // The analysis file is looked up only when a reference answer was found.
@@ -366,14 +366,13 @@ namespace QuaviZa
         }
 
         //find "other" element information in the document, and split the all content
-        public static void SplitOtherInfo(string savePath, string document, int xDocxCount, ArrayList arylistOther, SubjectInfo si, ArrayList questionXML, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string isUncertain)
+        public static void SplitOtherInfo(string savePath, string document, int xDocxCount, ArrayList arylistOther, SubjectInfo si, ArrayList questionXML, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string resolvedType)
         {
             //array ascending
-            AscOtherInfo otherObj = new AscOtherInfo();
             // The slicing below assumes the entries are ordered by ascending tCount. Each part
             // runs from its own marker up to the next marker, so an unsorted list would give
             // negative or overlapping counts.
-            arylistOther.Sort(otherObj);
+            arylistOther.Sort(new AscOtherInfo());
 
             //check the file  has  key element  
             Boolean isAnswer = false;
@@ -412,7 +411,7 @@ namespace QuaviZa
                     questionObj.cate = "2";
                     // Starts as multiple choice. The check after the loop turns it into
                     // "singleChoiceQuestion" if cate ends up "1".
-                    isUncertain = "multiChoiceQuestion";
+                    resolvedType = "multiChoiceQuestion";
                     break;
                 case "judgmentquestion": //judgment question
                     //col is Judgment
@@ -437,7 +436,7 @@ namespace QuaviZa
                 case "otherquestion": //Other Question
                     // Stays an answer question unless the stem split below finds options.
                     questionObj.cate = "3";
-                    isUncertain = "answerQuestion";
+                    resolvedType = "answerQuestion";
                     break;
             }
 
@@ -445,8 +444,7 @@ namespace QuaviZa
             //Split other info and main content
             for (int i = 0; i < arylistOther.Count; i++)
             {
-                OtherInfo otherObj2 = new OtherInfo();
-                otherObj2 = arylistOther[i] as OtherInfo;
+                OtherInfo otherInfo = arylistOther[i] as OtherInfo;
                 if (!Directory.Exists(savePath + "/" + si.tPath + "/" + si.tCode))
                 {
                     Directory.CreateDirectory(savePath + "/" + si.tPath + "/" + si.tCode);
@@ -459,7 +457,7 @@ namespace QuaviZa
                     int iStart = 0;
                     // The stem is the elements before the first marker. A marker in the very first
                     // element (tCount 1) gives a count of 0.
-                    int iCount = otherObj2.tCount - 1;
+                    int iCount = otherInfo.tCount - 1;
                     List<Source> xSources = new List<Source>(){
                         new Source(new WmlDocument(document), iStart, iCount, true)
                     };
@@ -531,7 +529,7 @@ namespace QuaviZa
                             {
                                 questionObj.alistOption = arylistOption;
                                 questionObj.cate = "2";
-                                isUncertain = "multiChoiceQuestion";
+                                resolvedType = "multiChoiceQuestion";
                             }
                             break;
 
@@ -540,29 +538,28 @@ namespace QuaviZa
                     //other info
                     if (arylistOther.Count > 1)
                     {
-                        OtherInfo otherObj3 = new OtherInfo();
-                        otherObj3 = arylistOther[i + 1] as OtherInfo;
+                        OtherInfo nextOther = arylistOther[i + 1] as OtherInfo;
                         if (!Directory.Exists(savePath + "/" + si.tPath + "/" + si.tCode))
                         {
                             Directory.CreateDirectory(savePath + "/" + si.tPath + "/" + si.tCode);
                         }
-                        int iStart1 = otherObj2.tCount - 1;
+                        int iStart1 = otherInfo.tCount - 1;
                         // The count is the distance between the two markers' positions, so the
                         // part holds the marker element and everything up to, but not including,
                         // the next marker.
-                        int iCount1 = otherObj3.tCount - otherObj2.tCount;
+                        int iCount1 = nextOther.tCount - otherInfo.tCount;
                         List<Source> xSources1 = new List<Source>(){
                             new Source(new WmlDocument(document), iStart1, iCount1, true)
                         };
                         // Each part file is named after its kind. This is why only one entry per
                         // kind may exist: a second one would be written over the first.
-                        OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources1, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx");
-                        otherObj2.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx";
+                        OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources1, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx");
+                        otherInfo.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx";
 
                         //al questions include otherquestion,KNOWLEDGEBASE questions
                         XmlElement xResourceTree = si.tXml;
                         //the other info is Key, means medata, split information for "title"
-                        RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherObj2.tUrl, "<[" + otherObj2.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherObj2, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
+                        RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherInfo, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
                     }
                     else
                     {
@@ -570,75 +567,74 @@ namespace QuaviZa
                         {
                             Directory.CreateDirectory(savePath + "/" + si.tPath + "/" + si.tCode);
                         }
-                        int iStart2 = otherObj2.tCount - 1;
+                        int iStart2 = otherInfo.tCount - 1;
                         // With a single marker, that marker's part takes every remaining element,
                         // from its own index through xDocxCount - 1.
                         int iCount2 = xDocxCount - iStart2;
                         List<Source> xSources2 = new List<Source>(){
                             new Source(new WmlDocument(document), iStart2, iCount2, true)
                         };
-                        OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources2, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx");
-                        otherObj2.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx";
+                        OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources2, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx");
+                        otherInfo.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx";
 
                         //al questions include otherquestion,KNOWLEDGEBASE questions
                         XmlElement xResourceTree = si.tXml;
                         //the other info is Key, means medata, split information for "title"
-                        RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherObj2.tUrl, "<[" + otherObj2.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherObj2, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
+                        RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherInfo, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
                     }
 
                 }
                 else if (i == (arylistOther.Count - 1) && i != 0)
                 {
-                    int iStart2 = otherObj2.tCount - 1;
+                    int iStart2 = otherInfo.tCount - 1;
                     int iCount2 = xDocxCount - iStart2;
                     List<Source> xSources2 = new List<Source>(){
                         new Source(new WmlDocument(document), iStart2, iCount2, true)
                     };
-                    OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources2, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx");
-                    otherObj2.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx";
+                    OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources2, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx");
+                    otherInfo.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx";
 
                     //al questions include otherquestion,KNOWLEDGEBASE questions
                     XmlElement xResourceTree = si.tXml;
                     //the other info is Key, means medata, split information for "title"
-                    RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherObj2.tUrl, "<[" + otherObj2.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherObj2, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
+                    RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherInfo, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
                 }
                 else
                 {
                     // A middle marker: its part ends just before the next marker's element.
-                    OtherInfo otherObj3 = new OtherInfo();
-                    otherObj3 = arylistOther[i + 1] as OtherInfo;
-                    int iStart1 = otherObj2.tCount - 1;
-                    int iCount1 = otherObj3.tCount - otherObj2.tCount;
+                    OtherInfo nextOther = arylistOther[i + 1] as OtherInfo;
+                    int iStart1 = otherInfo.tCount - 1;
+                    int iCount1 = nextOther.tCount - otherInfo.tCount;
                     List<Source> xSources1 = new List<Source>(){
                         new Source(new WmlDocument(document), iStart1, iCount1, true)
                     };
-                    OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources1, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx");
-                    otherObj2.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherObj2.tCode + ".docx";
+                    OpenXmlPowerTools.DocumentBuilder.BuildDocument(xSources1, savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx");
+                    otherInfo.tUrl = savePath + "/" + si.tPath + "/" + si.tCode + "/" + otherInfo.tCode + ".docx";
 
                     //al questions include otherquestion,KNOWLEDGEBASE questions
                     XmlElement xResourceTree = si.tXml;
                     //the other info is Key, means medata, split information for "title"
-                    RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherObj2.tUrl, "<[" + otherObj2.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherObj2, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
+                    RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", xResourceTree, questionObj, otherInfo, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
                 }
 
                 //Check other info
                 //answer
-                if ((arylistOther[i] as OtherInfo).tCode == "answer")
+                if (otherInfo.tCode == "answer")
                 {
                     isAnswer = true;
                 }
                 //analysis
-                if ((arylistOther[i] as OtherInfo).tCode == "analysis")
+                if (otherInfo.tCode == "analysis")
                 {
                     isAnalysis = true;
                 }
                 //difficulty
-                if ((arylistOther[i] as OtherInfo).tCode == "difficulty")
+                if (otherInfo.tCode == "difficulty")
                 {
                     isDifficulty = true;
                 }
                 //characteristic
-                if ((arylistOther[i] as OtherInfo).tCode == "characteristic")
+                if (otherInfo.tCode == "characteristic")
                 {
                     isCharacteristic = true;
                 }
@@ -678,8 +674,7 @@ namespace QuaviZa
                     string referAnsFileName = ReferAnswer.CheckReferAnswer(si.tMark, referAnswer);
                     if (referAnsFileName != "")
                     {
-                        // This call spells out the same question-number pattern as numberParten.
-                        ReferAnswer.SplitAnswer(savePath + "/" + si.tPath + "/" + si.tCode, referAnsFileName, si, Config.xmldoc, questionObj, xResourceTree, "<[0-9]{1,3}[.|．|、|。]", si.tPath + "/" + si.tCode, 0);
+                        ReferAnswer.SplitAnswer(savePath + "/" + si.tPath + "/" + si.tCode, referAnsFileName, si, Config.xmldoc, questionObj, xResourceTree, numberParten, si.tPath + "/" + si.tCode, 0);
                     }
                     else
                     {
@@ -718,7 +713,7 @@ namespace QuaviZa
             //if the answer shows a single choice, mark the question as single choice
             if (questionObj.cate == "1")
             {
-                isUncertain = "singleChoiceQuestion";
+                resolvedType = "singleChoiceQuestion";
             }
 
 

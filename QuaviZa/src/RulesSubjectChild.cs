@@ -23,10 +23,10 @@ namespace QuaviZa
     public class RulesSubjectChild : RulesSubject
     {
         /// <summary>
-        /// isUncertain is passed by ref so the fallback paths can report back which type the block
+        /// resolvedType is passed by ref so the fallback paths can report back which type the block
         /// was actually treated as.
         /// </summary>
-        public static void SplitSubjectChild(string savePath, string document, SubjectInfo si, ArrayList questionXML, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string isUncertain)
+        public static void SplitSubjectChild(string savePath, string document, SubjectInfo si, ArrayList questionXML, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string resolvedType)
         {
             // Filled by FindSmallSubject with one SubjectInfo per sub-question marker, in document
             // order.
@@ -41,13 +41,13 @@ namespace QuaviZa
             {
                 // The sub-question list must stay in document order, because each slice length is
                 // computed as the next marker's position minus this one's.
-                SplitSmallSubject(savePath, document, xDocxCount, smsnArrayList, si, questionXML, alias_code, referAnswer, referAnswerAnalysis, ref  isUncertain);
+                SplitSmallSubject(savePath, document, xDocxCount, smsnArrayList, si, questionXML, alias_code, referAnswer, referAnswerAnalysis, ref  resolvedType);
             }
             else
             {
                 // With no markers, the whole block is handled as a single question split by answer
                 // and analysis keywords.
-                SplitSmallSubjectNoFind(savePath, document, si, questionXML, alias_code, referAnswer, referAnswerAnalysis, ref isUncertain);
+                SplitSmallSubjectNoFind(savePath, document, si, questionXML, alias_code, referAnswer, referAnswerAnalysis, ref resolvedType);
             }
         }
 
@@ -118,11 +118,11 @@ namespace QuaviZa
         /// <param name="document">当前文档路径</param>
         /// <param name="si">当前选择题题块信息</param>
         /// <param name="questionXML">当前返回的结果XML</param>
-        /// <param name="alias_code">当前的文档名称</param>
-        /// <param name="referAnswer">参考答案Informatic连接</param>
-        /// <param name="referAnswerAnalysis">参考解析Informatic连接</param>
-        /// <param name="isUncertain">对分割的题块真实性</param>
-        public static void SplitSmallSubjectNoFind(string savePath, string document, SubjectInfo si, ArrayList questionXML, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string isUncertain)
+        /// <param name="alias_code">题型名称(大题标记)</param>
+        /// <param name="referAnswer">参考答案docx文件列表</param>
+        /// <param name="referAnswerAnalysis">参考解析docx文件列表</param>
+        /// <param name="resolvedType">分割后确定的题型</param>
+        public static void SplitSmallSubjectNoFind(string savePath, string document, SubjectInfo si, ArrayList questionXML, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string resolvedType)
         {
             // For "otherquestion" no warning is written, since that block is not expected to
             // contain sub-questions.
@@ -151,7 +151,7 @@ namespace QuaviZa
             }
             // This marks the block as uncertain by recording its type. The fallback splitters
             // below may overwrite the value through the same ref.
-            isUncertain = si.tEnCode;
+            resolvedType = si.tEnCode;
             //应为没有找到小题，这一块的处理可能不是按照小题的处理方式
             ArrayList arylistOther = new ArrayList();
             int xOherDocxCount = 0;
@@ -160,11 +160,11 @@ namespace QuaviZa
             FindOtherKeyword(document, si, ref xOherDocxCount, ref arylistOther);
             if (arylistOther.Count > 0)
             {
-                SplitOtherInfo(savePath, document, xOherDocxCount, arylistOther, si, questionXML, alias_code, referAnswer, referAnswerAnalysis, ref  isUncertain);
+                SplitOtherInfo(savePath, document, xOherDocxCount, arylistOther, si, questionXML, alias_code, referAnswer, referAnswerAnalysis, ref  resolvedType);
             }
             else
             {
-                SplitOtherInfoNoFind(savePath, document, si, questionXML, alias_code, referAnswer, referAnswerAnalysis, ref  isUncertain);
+                SplitOtherInfoNoFind(savePath, document, si, questionXML, alias_code, referAnswer, referAnswerAnalysis, ref  resolvedType);
             }
         }
 
@@ -174,9 +174,9 @@ namespace QuaviZa
         /// <param name="document">文档路径</param>
         /// <param name="xDocxCount">一共多少条数据</param>
         /// <param name="arylistSubject">找到的小题位置数组</param>
-        /// <param name="si">当前小题对象</param>
-        /// <param name="questionXML">返回XML字符串</param>
-        public static void SplitSmallSubject(string savePath, string document, int xDocxCount, ArrayList arylistSubject, SubjectInfo si, ArrayList questionXML, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string isUncertain)
+        /// <param name="si">当前大题(题块)对象</param>
+        /// <param name="questionXML">返回的QuestionInfo列表</param>
+        public static void SplitSmallSubject(string savePath, string document, int xDocxCount, ArrayList arylistSubject, SubjectInfo si, ArrayList questionXML, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string resolvedType)
         {
             // All output for this block (title, sub-questions and warnings) is appended under the
             // caller's XML element.
@@ -194,9 +194,8 @@ namespace QuaviZa
             ArrayList alistChildren = new ArrayList();
             for (int i = 0; i < arylistSubject.Count; i++)
             {
-                SubjectInfo smsn = new SubjectInfo();
-                smsn = arylistSubject[i] as SubjectInfo;
-                // Each sub-question gets its own folder, savePath\tPath\tCode\smallsubjectN. Its
+                SubjectInfo smsn = arylistSubject[i] as SubjectInfo;
+                // Each sub-question gets its own folder, savePath/tPath/tCode/smallsubjectN. Its
                 // docx and split parts are written there.
                 if (!Directory.Exists(savePath + "/" + si.tPath + "/" + si.tCode + "/" + smsn.tCode))
                 {
@@ -260,7 +259,7 @@ namespace QuaviZa
                         if (si.tTopic.ToLower() == "otherquestion")
                         {
                             queinfo.cate = "3";
-                            isUncertain = "answerQuestion";
+                            resolvedType = "answerQuestion";
                         }
                         else
                         {
@@ -283,10 +282,9 @@ namespace QuaviZa
                     //大于1的涉及到要确定之间的关系，等于1的情况直接截取到最后即可
                     if (arylistSubject.Count > 1)
                     {
-                        SubjectInfo nextsmsn = new SubjectInfo();
                         // This reads i + 1, which is valid only because Count > 1 was just
                         // checked.
-                        nextsmsn = arylistSubject[i + 1] as SubjectInfo;
+                        SubjectInfo nextsmsn = arylistSubject[i + 1] as SubjectInfo;
                         int smsnStart = smsn.tCount - 1;
                         int smsnXMLCount = nextsmsn.tCount - smsn.tCount;
                         List<PtOpenXml.Source> smsnSources = new List<PtOpenXml.Source>
@@ -330,8 +328,7 @@ namespace QuaviZa
                 }
                 else
                 {
-                    SubjectInfo nextsmsn = new SubjectInfo();
-                    nextsmsn = arylistSubject[i + 1] as SubjectInfo;
+                    SubjectInfo nextsmsn = arylistSubject[i + 1] as SubjectInfo;
                     int soucesStart = smsn.tCount - 1;
                     int smsnXMLCount = nextsmsn.tCount - smsn.tCount;
                     List<PtOpenXml.Source> smsnSources = new List<PtOpenXml.Source>
@@ -372,8 +369,7 @@ namespace QuaviZa
                 bool isCharacteristic = false;
                 for (int i = 0; i < arylistOther.Count; i++)
                 {
-                    OtherInfo otherInfo = new OtherInfo();
-                    otherInfo = arylistOther[i] as OtherInfo;
+                    OtherInfo otherInfo = arylistOther[i] as OtherInfo;
                     // The first part's position ends the title. Example: a part found at element 6
                     // gives a title made of elements 0 to 4 (count 5).
                     if (i == 0)
@@ -396,10 +392,9 @@ namespace QuaviZa
                         //大于1的涉及到要确定之间的关系，等于1的情况直接截取到最后即可
                         if (arylistOther.Count > 1)
                         {
-                            OtherInfo nextsmsn = new OtherInfo();
-                            nextsmsn = arylistOther[i + 1] as OtherInfo;
+                            OtherInfo nextOther = arylistOther[i + 1] as OtherInfo;
                             int smsnStart = otherInfo.tCount - 1;
-                            int smsnXMLCount = nextsmsn.tCount - otherInfo.tCount;
+                            int smsnXMLCount = nextOther.tCount - otherInfo.tCount;
                             List<PtOpenXml.Source> smsnSources = new List<PtOpenXml.Source>
                             {
                                 new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), smsnStart, smsnXMLCount, true)
@@ -445,10 +440,9 @@ namespace QuaviZa
                     }
                     else
                     {
-                        OtherInfo nextsmsn = new OtherInfo();
-                        nextsmsn = arylistOther[i + 1] as OtherInfo;
+                        OtherInfo nextOther = arylistOther[i + 1] as OtherInfo;
                         int soucesStart = otherInfo.tCount - 1;
-                        int smsnXMLCount = nextsmsn.tCount - otherInfo.tCount;
+                        int smsnXMLCount = nextOther.tCount - otherInfo.tCount;
                         List<PtOpenXml.Source> smsnSources = new List<PtOpenXml.Source>
                         {
                             new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), soucesStart, smsnXMLCount, true)
@@ -460,11 +454,11 @@ namespace QuaviZa
                         RulesOther.SplitOther(savePath + "/" + si.tPath + "/" + si.tCode, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", refXmlElement, queinfo, otherInfo, "/" + si.tPath + "/" + si.tCode, si.tCnCode, si.tMark, si.tTopic, 0);
                     }
                     //判断提示部分是否存在难度系数或者题目特点的情况
-                    if ((arylistOther[i] as OtherInfo).tCode == "difficulty")
+                    if (otherInfo.tCode == "difficulty")
                     {
                         isDifficulty = true;
                     }
-                    if ((arylistOther[i] as OtherInfo).tCode == "characteristic")
+                    if (otherInfo.tCode == "characteristic")
                     {
                         isCharacteristic = true;
                     }
@@ -525,7 +519,7 @@ namespace QuaviZa
             //此处重新定为小题的小题对应的GUID
             string ssiGuid = "";
             //小题的标记
-            string isUncertain = ssi.tTopic;
+            string resolvedType = ssi.tTopic;
             //找到截取的关键字
             ArrayList arylistOther = new ArrayList();
             int xOherDocxCount = 0;
@@ -534,11 +528,11 @@ namespace QuaviZa
             RulesSubject.FindOtherKeyword(document, ssi, ref xOherDocxCount, ref arylistOther);
             if (arylistOther.Count > 0)
             {
-                SplitOtherInfo(savePath, document, xOherDocxCount, arylistOther, ssi, questionXML, siNumber, siGuid, ref ssiGuid, txtUrl, alias_code, referAnswer, referAnswerAnalysis, ref isUncertain);
+                SplitOtherInfo(savePath, document, xOherDocxCount, arylistOther, ssi, questionXML, siNumber, siGuid, ref ssiGuid, txtUrl, alias_code, referAnswer, referAnswerAnalysis, ref resolvedType);
             }
             else
             {
-                SplitOtherInfoNoFind(savePath, document, ssi, questionXML, siNumber, siGuid, ref ssiGuid, txtUrl, alias_code, referAnswer, referAnswerAnalysis, ref isUncertain);
+                SplitOtherInfoNoFind(savePath, document, ssi, questionXML, siNumber, siGuid, ref ssiGuid, txtUrl, alias_code, referAnswer, referAnswerAnalysis, ref resolvedType);
             }
 
             // This links the child to its parent by id. It must come after the split, because
@@ -560,11 +554,11 @@ namespace QuaviZa
         /// <param name="siGuid">当前小题的ID</param>
         /// <param name="ssiGuid">当前小题的下级小题</param>
         /// <param name="txtUrl">title--url</param>
-        /// <param name="alias_code">title标题</param>
-        /// <param name="referAnswer">参考答案Informatic链接</param>
-        /// <param name="referAnswerAnalysis">参考解析Informatic链接</param>
-        /// <param name="isUncertain">对分割的题块真实性</param>
-        public static void SplitOtherInfoNoFind(string savePath, string document, SubjectInfo si, ArrayList questionXML, int siNumber, string siGuid, ref string ssiGuid, string txtUrl, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string isUncertain)
+        /// <param name="alias_code">题型名称(大题标记)</param>
+        /// <param name="referAnswer">参考答案docx文件列表</param>
+        /// <param name="referAnswerAnalysis">参考解析docx文件列表</param>
+        /// <param name="resolvedType">分割后确定的题型</param>
+        public static void SplitOtherInfoNoFind(string savePath, string document, SubjectInfo si, ArrayList questionXML, int siNumber, string siGuid, ref string ssiGuid, string txtUrl, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string resolvedType)
         {
             // Sub-question items are numbered in brackets, full-width or ASCII, followed by a
             // separator. The parent stem uses bare numbers instead.
@@ -655,35 +649,35 @@ namespace QuaviZa
             XmlElement otherXmlElement = thischild;
             // An empty string means that no reference-answer entry matches this parent number and
             // sub-question mark.
-            string referAnswerSmsnCode = ReferAnswer.CheckReferAnswer(si.tCnCode, si.tMark, referAnswer);
-            if (referAnswerSmsnCode != "")
+            string referAnsFileName = ReferAnswer.CheckReferAnswer(si.tCnCode, si.tMark, referAnswer);
+            if (referAnsFileName != "")
             {
-                ReferAnswer.SplitAnswer(savePath, referAnswerSmsnCode, si, Config.xmldoc, queinfos, otherXmlElement, xsRegCondition, si.tPath + "/" + si.tEnCode + "/" + si.tCode, quetion_seq);
+                ReferAnswer.SplitAnswer(savePath, referAnsFileName, si, Config.xmldoc, queinfos, otherXmlElement, xsRegCondition, si.tPath + "/" + si.tEnCode + "/" + si.tCode, quetion_seq);
 
-                string referAnswerAnalysisSmsnCode = ReferAnswer.CheckReferAnalysis(si.tCnCode, si.tMark, referAnswerAnalysis);
-                if (referAnswerAnalysisSmsnCode != "")
+                string referAnswerAnalysisFileName = ReferAnswer.CheckReferAnalysis(si.tCnCode, si.tMark, referAnswerAnalysis);
+                if (referAnswerAnalysisFileName != "")
                 {
-                    ReferAnswer.SplitAnalysis(savePath, referAnswerAnalysisSmsnCode, si, Config.xmldoc, queinfos, otherXmlElement, "<[解析]{1,4}[.|．|:|：]", si.tPath + "/" + si.tEnCode + "/" + si.tCode);
+                    ReferAnswer.SplitAnalysis(savePath, referAnswerAnalysisFileName, si, Config.xmldoc, queinfos, otherXmlElement, "<[解析]{1,4}[.|．|:|：]", si.tPath + "/" + si.tEnCode + "/" + si.tCode);
                 }
                 else
                 {
-                    XmlElement thisXmlElement = Config.xmldoc.CreateElement("message");
-                    thisXmlElement.SetAttribute("statu", "-1");
+                    XmlElement messageElement = Config.xmldoc.CreateElement("message");
+                    messageElement.SetAttribute("statu", "-1");
                     // The message names the section, question and sub-question. alias_code is the
                     // section name here, and si.tCnCode and si.tMark hold the parent and child
                     // marks after the shift in FindSmallSubject.
-                    thisXmlElement.InnerText = "当前【" + alias_code + "】题型中的第【" + si.tCnCode + "】题的第【" + si.tMark + "】小题没有识别到分值、解析、难度系数、题目特点。";
-                    otherXmlElement.AppendChild(thisXmlElement);
+                    messageElement.InnerText = "当前【" + alias_code + "】题型中的第【" + si.tCnCode + "】题的第【" + si.tMark + "】小题没有识别到分值、解析、难度系数、题目特点。";
+                    otherXmlElement.AppendChild(messageElement);
                 }
             }
             else
             {
-                XmlElement thisXmlElement = Config.xmldoc.CreateElement("message");
+                XmlElement messageElement = Config.xmldoc.CreateElement("message");
                 // -2 is used because the answer is required. A missing analysis alone only gets
                 // -1.
-                thisXmlElement.SetAttribute("statu", "-2");
-                thisXmlElement.InnerText = "当前【" + alias_code + "】题型中的第【" + si.tCnCode + "】题的第【" + si.tMark + "】小题没有识别到分值、答案、解析、难度系数、题目特点。其中【答案】为必填项，请更正。";
-                otherXmlElement.AppendChild(thisXmlElement);
+                messageElement.SetAttribute("statu", "-2");
+                messageElement.InnerText = "当前【" + alias_code + "】题型中的第【" + si.tCnCode + "】题的第【" + si.tMark + "】小题没有识别到分值、答案、解析、难度系数、题目特点。其中【答案】为必填项，请更正。";
+                otherXmlElement.AppendChild(messageElement);
             }
             // This child is added before its parent, which is only added once all of the parent's
             // sub-questions are done.
@@ -703,11 +697,11 @@ namespace QuaviZa
         /// <param name="siGuid">当前大题对象的ID</param>
         /// <param name="ssiGuid">当前小题对象的ID</param>
         /// <param name="txtUrl">title--url</param>
-        /// <param name="alias_code">title标题</param>
-        /// <param name="referAnswer">参考答案的Informatic地址</param>
-        /// <param name="referAnswerAnalysis">参考解析的Informatic地址</param>
-        /// <param name="isUncertain">对分割的题块真实性</param>
-        public static void SplitOtherInfo(string savePath, string document, int xDocxCount, ArrayList arylistOther, SubjectInfo si, ArrayList questionXML, int siNumber, string siGuid, ref string ssiGuid, string txtUrl, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string isUncertain)
+        /// <param name="alias_code">题型名称(大题标记)</param>
+        /// <param name="referAnswer">参考答案docx文件列表</param>
+        /// <param name="referAnswerAnalysis">参考解析docx文件列表</param>
+        /// <param name="resolvedType">分割后确定的题型</param>
+        public static void SplitOtherInfo(string savePath, string document, int xDocxCount, ArrayList arylistOther, SubjectInfo si, ArrayList questionXML, int siNumber, string siGuid, ref string ssiGuid, string txtUrl, string alias_code, ArrayList referAnswer, ArrayList referAnswerAnalysis, ref string resolvedType)
         {
             AscOtherInfo ascOtherInfo = new AscOtherInfo();
             // The sort must put the parts in document order. Every slice length is the next part's
@@ -761,8 +755,7 @@ namespace QuaviZa
             int quesion_seq = 0;
             for (int i = 0; i < arylistOther.Count; i++)
             {
-                OtherInfo otherInfo = new OtherInfo();
-                otherInfo = arylistOther[i] as OtherInfo;
+                OtherInfo otherInfo = arylistOther[i] as OtherInfo;
                 // Everything before the first keyword part is the sub-question stem. Example: a
                 // first part at element 5 gives a stem of elements 0 to 3.
                 if (i == 0)
@@ -811,12 +804,11 @@ namespace QuaviZa
                     //大于1的涉及到要确定之间的关系，等于1的情况直接截取到最后即可
                     if (arylistOther.Count > 1)
                     {
-                        OtherInfo nextsmsn = new OtherInfo();
-                        nextsmsn = arylistOther[i + 1] as OtherInfo;
+                        OtherInfo nextOther = arylistOther[i + 1] as OtherInfo;
                         int smsnStart = otherInfo.tCount - 1;
                         // This part's slice ends right before the next part. Example: parts at 5
                         // and 8 give start 4 and count 3.
-                        int smsnCount = nextsmsn.tCount - otherInfo.tCount;
+                        int smsnCount = nextOther.tCount - otherInfo.tCount;
                         List<PtOpenXml.Source> smsnSources = new List<PtOpenXml.Source>
                         {
                             new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), smsnStart, smsnCount, true)
@@ -856,10 +848,9 @@ namespace QuaviZa
                 }
                 else
                 {
-                    OtherInfo nextsmsn = new OtherInfo();
-                    nextsmsn = arylistOther[i + 1] as OtherInfo;
+                    OtherInfo nextOther = arylistOther[i + 1] as OtherInfo;
                     int soucesStart = otherInfo.tCount - 1;
-                    int soucesCount = nextsmsn.tCount - otherInfo.tCount;
+                    int soucesCount = nextOther.tCount - otherInfo.tCount;
                     List<PtOpenXml.Source> mainSources = new List<PtOpenXml.Source>
                     {
                         new PtOpenXml.Source(new PtOpenXml.WmlDocument(document), soucesStart, soucesCount, true)
@@ -869,11 +860,11 @@ namespace QuaviZa
                     RulesOther.SplitOther(savePath, otherInfo.tUrl, "<[" + otherInfo.tMark + "]{1,4}[.|．|:|：]", thischild, queinfos, otherInfo, txtUrl, si.tCnCode, si.tMark, si.tTopic, quesion_seq);
                 }
                 //对当前的判断问题
-                if ((arylistOther[i] as OtherInfo).tCode == "answer")
+                if (otherInfo.tCode == "answer")
                 {
                     isOtherPortionAnswer = true;
                 }
-                if ((arylistOther[i] as OtherInfo).tCode == "analysis")
+                if (otherInfo.tCode == "analysis")
                 {
                     isOtherPortionAnalysis = true;
                 }
@@ -883,36 +874,36 @@ namespace QuaviZa
             {
                 //处理额外的信息
                 XmlElement otherXmlElement = thischild;
-                string referAnswerSmsnCode = ReferAnswer.CheckReferAnswer(si.tCnCode, si.tMark, referAnswer);
-                if (referAnswerSmsnCode != "")
+                string referAnsFileName = ReferAnswer.CheckReferAnswer(si.tCnCode, si.tMark, referAnswer);
+                if (referAnsFileName != "")
                 {
-                    ReferAnswer.SplitAnswer(savePath, referAnswerSmsnCode, si, Config.xmldoc, queinfos, otherXmlElement, xsRegCondition, si.tPath + "/" + si.tEnCode + "/" + si.tCode, quesion_seq);
+                    ReferAnswer.SplitAnswer(savePath, referAnsFileName, si, Config.xmldoc, queinfos, otherXmlElement, xsRegCondition, si.tPath + "/" + si.tEnCode + "/" + si.tCode, quesion_seq);
                 }
                 else
                 {
-                    XmlElement thisXmlElement = Config.xmldoc.CreateElement("message");
+                    XmlElement messageElement = Config.xmldoc.CreateElement("message");
                     // -2 is used because the answer is required. A missing analysis below only
                     // gets -1.
-                    thisXmlElement.SetAttribute("statu", "-2");
-                    thisXmlElement.InnerText = "当前【" + alias_code + "】题型中的第【" + si.tCnCode + "】题的第【" + si.tMark + "】小题没有识别到【答案】。【答案】为必填项，请更正。";
-                    otherXmlElement.AppendChild(thisXmlElement);
+                    messageElement.SetAttribute("statu", "-2");
+                    messageElement.InnerText = "当前【" + alias_code + "】题型中的第【" + si.tCnCode + "】题的第【" + si.tMark + "】小题没有识别到【答案】。【答案】为必填项，请更正。";
+                    otherXmlElement.AppendChild(messageElement);
                 }
             }
             if (!isOtherPortionAnalysis)
             {
                 //处理额外的信息
                 XmlElement otherXmlElement = thischild;
-                string referAnswerAnalysisSmsnCode = ReferAnswer.CheckReferAnalysis(si.tCnCode, si.tMark, referAnswerAnalysis);
-                if (referAnswerAnalysisSmsnCode != "")
+                string referAnswerAnalysisFileName = ReferAnswer.CheckReferAnalysis(si.tCnCode, si.tMark, referAnswerAnalysis);
+                if (referAnswerAnalysisFileName != "")
                 {
-                    ReferAnswer.SplitAnalysis(savePath, referAnswerAnalysisSmsnCode, si, Config.xmldoc, queinfos, otherXmlElement, "<[解析]{1,4}[.|．|:|：]", si.tPath + "/" + si.tEnCode + "/" + si.tCode);
+                    ReferAnswer.SplitAnalysis(savePath, referAnswerAnalysisFileName, si, Config.xmldoc, queinfos, otherXmlElement, "<[解析]{1,4}[.|．|:|：]", si.tPath + "/" + si.tEnCode + "/" + si.tCode);
                 }
                 else
                 {
-                    XmlElement thisXmlElement = Config.xmldoc.CreateElement("message");
-                    thisXmlElement.SetAttribute("statu", "-1");
-                    thisXmlElement.InnerText = "当前【" + alias_code + "】题型中的第【" + si.tCnCode + "】题的第【" + si.tMark + "】小题没有识别到【解析】。";
-                    otherXmlElement.AppendChild(thisXmlElement);
+                    XmlElement messageElement = Config.xmldoc.CreateElement("message");
+                    messageElement.SetAttribute("statu", "-1");
+                    messageElement.InnerText = "当前【" + alias_code + "】题型中的第【" + si.tCnCode + "】题的第【" + si.tMark + "】小题没有识别到【解析】。";
+                    otherXmlElement.AppendChild(messageElement);
                 }
             }
             // The child is added after its own parts have been split, and before its parent is

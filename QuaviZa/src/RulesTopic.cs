@@ -200,21 +200,18 @@ namespace QuaviZa
             if (alistTX.Count > 0)
             {
 
-                AscTopicInfo ascTX = new AscTopicInfo();
                 // Sort before slicing, because each section's length is taken from the next
                 // entry's tCount. The order comes from AscTopicInfo.
-                alistTX.Sort(ascTX);
+                alistTX.Sort(new AscTopicInfo());
                 for (int index = 0; index < alistTX.Count; index++)
                 {
                     if (index == 0)
                     {
-                        TopicInfo tx = new TopicInfo();
-                        tx = alistTX[index] as TopicInfo;
+                        TopicInfo tx = alistTX[index] as TopicInfo;
 
                         if (alistTX.Count > 1)
                         {
-                            TopicInfo tx1 = new TopicInfo();
-                            tx1 = alistTX[index + 1] as TopicInfo;
+                            TopicInfo tx1 = alistTX[index + 1] as TopicInfo;
 
                             // The folder name is tCode plus the position in the sorted list. Two
                             // sections of the same type therefore get separate folders, for
@@ -271,8 +268,7 @@ namespace QuaviZa
                     }
                     else if (index == alistTX.Count - 1 && index != 0)
                     {
-                        TopicInfo tx = new TopicInfo();
-                        tx = alistTX[index] as TopicInfo;
+                        TopicInfo tx = alistTX[index] as TopicInfo;
 
                         if (!Directory.Exists(savePath + "/" + tx.tCode + index.ToString()))
                         {
@@ -297,11 +293,9 @@ namespace QuaviZa
                     }
                     else
                     {
-                        TopicInfo tx = new TopicInfo();
-                        tx = alistTX[index] as TopicInfo;
+                        TopicInfo tx = alistTX[index] as TopicInfo;
 
-                        TopicInfo tx1 = new TopicInfo();
-                        tx1 = alistTX[index + 1] as TopicInfo;
+                        TopicInfo tx1 = alistTX[index + 1] as TopicInfo;
 
                         if (!Directory.Exists(savePath + "/" + tx.tCode + index.ToString()))
                         {
@@ -352,8 +346,7 @@ namespace QuaviZa
             {
                 ArrayList alistSJ = new ArrayList();
 
-                TopicInfo tx = new TopicInfo();
-                tx = alistTX[index] as TopicInfo;
+                TopicInfo tx = alistTX[index] as TopicInfo;
 
                 IEnumerable<XElement> paraCollectionListP;
                 int paraCountRets = 0;
@@ -439,8 +432,7 @@ namespace QuaviZa
                                 MonitorMsg("智能切题中...", subjectNum + sCoefficient);
                             }
                         }
-                        SubjectInfo sj = new SubjectInfo();
-                        sj = alistSJ[k] as SubjectInfo;
+                        SubjectInfo sj = alistSJ[k] as SubjectInfo;
 
                         if (!Directory.Exists(savePath + "/" + sj.tPath + "/" + sj.tCode))
                         {
@@ -451,8 +443,7 @@ namespace QuaviZa
                         {
                             if (alistSJ.Count > 1)
                             {
-                                SubjectInfo sj1 = new SubjectInfo();
-                                sj1 = alistSJ[k + 1] as SubjectInfo;
+                                SubjectInfo sj1 = alistSJ[k + 1] as SubjectInfo;
                                 int intStart = sj.tCount - 1;
                                 // The subject slice works like the section slice. With subject
                                 // headings at elements 2 and 6, intStart = 1 and intCount = 4.
@@ -490,8 +481,7 @@ namespace QuaviZa
                         }
                         else
                         {
-                            SubjectInfo sj1 = new SubjectInfo();
-                            sj1 = alistSJ[k + 1] as SubjectInfo;
+                            SubjectInfo sj1 = alistSJ[k + 1] as SubjectInfo;
                             int intStart = sj.tCount - 1;
                             int intCount = sj1.tCount - sj.tCount;
                             List<Source> sourceTX = new List<Source>
@@ -515,7 +505,7 @@ namespace QuaviZa
                         if (sj.tEnCode.ToLower() == "singlechoicequestion" || sj.tEnCode.ToLower() == "multichoicequestion" || sj.tEnCode.ToLower() == "completion" || sj.tEnCode.ToLower() == "judgmentquestion")
                         {
                             XmlElement aliasCode = xmldoc.CreateElement("alias_code");
-                            aliasCode.InnerText = AliasHelper.GetCodeByName(sj.tCnCode); ;   //设置题型的别名
+                            aliasCode.InnerText = AliasHelper.GetCodeByName(sj.tCnCode);   //设置题型的别名
                             subjQues.AppendChild(aliasCode);
 
                             string tType = sj.tEnCode;
@@ -583,10 +573,10 @@ namespace QuaviZa
                     // statu -1 marks a section in which no subject heading was found. The section
                     // node is kept, and its file stays on disk.
                     XmlElement parXml = tx.tXml;
-                    XmlElement subjQues = xmldoc.CreateElement("message");
-                    subjQues.SetAttribute("statu", "-1");
-                    subjQues.InnerText = "当前【" + tx.tMark + "】题型中没有识别到小题。";
-                    parXml.AppendChild(subjQues);
+                    XmlElement message = xmldoc.CreateElement("message");
+                    message.SetAttribute("statu", "-1");
+                    message.InnerText = "当前【" + tx.tMark + "】题型中没有识别到小题。";
+                    parXml.AppendChild(message);
                 }
             }
             // Reached only when the loop is not cancelled. The run ends at 99 and never reports
@@ -600,7 +590,7 @@ namespace QuaviZa
         /// <param name="aryList"></param>
         /// <param name="strCode"></param>
         /// <returns></returns>
-        public static bool FilterRepeatArrayList(ArrayList aryList, string strCode)
+        public static bool ContainsCode(ArrayList aryList, string strCode)
         {
             // Matching ignores case. continue does not stop the loop, so every item is still
             // visited. Every item must be an OtherInfo, or the foreach cast throws. An empty list
@@ -638,9 +628,8 @@ namespace QuaviZa
             ArrayList alistSJ = new ArrayList();
             IEnumerable<XElement> paraCollectionListP;
             int paraCountRets = 0;
-            string strOpenFileName = subjectFileUrl;
 
-            using (var wDoc = WordprocessingDocument.Open(strOpenFileName, false))
+            using (var wDoc = WordprocessingDocument.Open(subjectFileUrl, false))
             {
                 paraCollectionListP = wDoc.MainDocumentPart.GetXDocument().Root.Element(W.body).Elements();
                 paraCountRets = paraCollectionListP.Count();
@@ -649,7 +638,6 @@ namespace QuaviZa
             if (paraCountRets > 0)
             {
                 int index_sum = 1;
-                int index_aj = 1;
                 foreach (XElement paraItem in paraCollectionListP)
                 {
                     string paraInnerTextItem = paraItem.Value.Trim();
@@ -661,16 +649,15 @@ namespace QuaviZa
                         //查询到子题
                         SubjectInfo sj = new SubjectInfo();
                         sj.tCount = index_sum;
-                        sj.tCode = foldersub[1].ToString();
+                        sj.tCode = foldersub[1];
                         sj.tMark = subjectMatch.Value;
                         sj.tEnCode = subjectType;
                         // The English type code also stands in as the Chinese mark here, because
                         // this call has no section mark.
                         sj.tCnCode = subjectType;
-                        sj.tPath = foldersub[0].ToString();
+                        sj.tPath = foldersub[0];
                         sj.tTopic = subjectType;
                         alistSJ.Add(sj);
-                        index_aj++;
                         // Only the first subject heading is used, because the file is expected to
                         // hold one subject. Its 1-based position becomes tCount.
                         break;
@@ -683,10 +670,8 @@ namespace QuaviZa
             if (alistSJ.Count > 0)
             {
                 //查找到子题，进行子题处理
-                string sjFileUrl = subjectFileUrl;
 
-                SubjectInfo sj = new SubjectInfo();
-                sj = alistSJ[0] as SubjectInfo;
+                SubjectInfo sj = alistSJ[0] as SubjectInfo;
 
                 //记录xml文件
                 sj.tXml = child_sj;
@@ -698,25 +683,25 @@ namespace QuaviZa
                     string tType = sj.tEnCode;
                     // The answer lists are passed as null, so the split code must tolerate null
                     // for them on this path.
-                    RulesSubject.SplitSubject(savePath, sjFileUrl, sj, questionXML, sj.tCnCode, null, null, ref tType);
+                    RulesSubject.SplitSubject(savePath, subjectFileUrl, sj, questionXML, sj.tCnCode, null, null, ref tType);
                     return;
                 }
                 else if (subjectType.ToLower() == "choicequestion" || subjectType.ToLower() == "uncertainchoicequestion")
                 {
                     string tType = sj.tEnCode;
-                    RulesSubject.SplitSubject(savePath, sjFileUrl, sj, questionXML, sj.tCnCode, null, null, ref tType);
+                    RulesSubject.SplitSubject(savePath, subjectFileUrl, sj, questionXML, sj.tCnCode, null, null, ref tType);
                     return;
                 }
                 else if (subjectType.ToLower() == "answerquestion" || subjectType.ToLower() == "cloze" || subjectType.ToLower() == "readingcomprehension" || subjectType.ToLower() == "choicewordcompletion")
                 {
                     string tType = sj.tEnCode;
-                    RulesSubjectChild.SplitSubjectChild(savePath, sjFileUrl, sj, questionXML, sj.tCnCode, null, null, ref tType);
+                    RulesSubjectChild.SplitSubjectChild(savePath, subjectFileUrl, sj, questionXML, sj.tCnCode, null, null, ref tType);
                     return;
                 }
                 else
                 {
                     string tType = sj.tEnCode;
-                    RulesSubjectChild.SplitSubjectChild(savePath, sjFileUrl, sj, questionXML, sj.tCnCode, null, null, ref tType);
+                    RulesSubjectChild.SplitSubjectChild(savePath, subjectFileUrl, sj, questionXML, sj.tCnCode, null, null, ref tType);
                     return;
                 }
             }
@@ -729,7 +714,6 @@ namespace QuaviZa
         /// <returns></returns>
         public static int FindSubjectCount(string filePath)
         {
-            int rtn_i = 0;
             int countParaMt = 0;
             int index_sum = 0;
             IEnumerable<XElement> paraCollectionList;
@@ -761,8 +745,7 @@ namespace QuaviZa
                     }
                 }
             }
-            rtn_i = index_sum;
-            return rtn_i;
+            return index_sum;
         }
     }
 }
