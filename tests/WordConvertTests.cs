@@ -13,7 +13,7 @@ using PIC = DocumentFormat.OpenXml.Drawing.Pictures;
 
 namespace Tests
 {
-    // Word（替身，见stubs/WordRegister）须先登记：mono stubs/WordRegister/bin/Debug/net48/WordRegister.exe
+    // Word（替身，见stubs/WordRegister）须先登记：mono stubs/WordRegister/bin/Release/net48/WordRegister.exe
     public class WordConvertTests
     {
         static string Dir()

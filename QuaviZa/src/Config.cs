@@ -40,10 +40,10 @@ namespace QuaviZa
         public const string JUDGMENT_FALSE_CODE = @"(?<![a-z])f(alse)?(?![a-z])";
 
         public static dynamic wApp;                              //wApp是Word应用程序对象
-        public static XmlDocument xmldoc;                       //配置文件
+        public static XmlDocument xmldoc;                       //切题结果XML(写入word.xml)
         public static string paper_id;                          //试题试卷业务id
         public static string paper_name;                        //试题试卷名称
-        public static int splitSum =0;    //拆分试卷总数
+        public static int splitSum =0;    //拆分试题总数
         public static bool IsWPS                                //是否安装WPS
         {
             get
@@ -54,8 +54,8 @@ namespace QuaviZa
                 {
                     // The 32-bit view of HKEY_CLASSES_ROOT is read so the WPS class is found the
                     // same way from 32- and 64-bit processes.
-                    Microsoft.Win32.RegistryKey regVersion = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.ClassesRoot, Microsoft.Win32.RegistryView.Registry32);
-                    Microsoft.Win32.RegistryKey wps = regVersion.OpenSubKey("KWPS.Application");
+                    Microsoft.Win32.RegistryKey classesRoot = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.ClassesRoot, Microsoft.Win32.RegistryView.Registry32);
+                    Microsoft.Win32.RegistryKey wps = classesRoot.OpenSubKey("KWPS.Application");
 
                     if (wps == null)
                     {
@@ -181,8 +181,6 @@ namespace QuaviZa
             if (isClient)
             {
                 MessageArgs e = new MessageArgs(message, currcount);
-                e.txtMessage = message;
-                e.currCount = currcount;
 
                 //调用事件
                 PartEvent?.Invoke(null, e);
@@ -196,11 +194,6 @@ namespace QuaviZa
         public static void MonitorEditSingle(string docurl, string spname, string doctype, string wordxmlpath, string aliascode)
         {
             EditSingleArgs e = new EditSingleArgs(docurl, spname, doctype, wordxmlpath, aliascode);
-            e.docUrl = docurl;
-            e.spName = spname;
-            e.docType = doctype;
-            e.wordXmlPath = wordxmlpath;
-            e.aliasCode = aliascode;
 
             //触发事件
             if (PartEventEdit != null)

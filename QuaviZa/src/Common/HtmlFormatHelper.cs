@@ -41,11 +41,10 @@ namespace QuaviZa.Common
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
                 foreach (char c in str)
                 {
-                    int i = (int)c;
+                    int i = c;
                     // Control characters 0-8, 11-12 and 14-31, and the space itself, become a
-                    // single space. Tab, LF and CR are kept. The format string has no placeholder,
-                    // so i is never written.
-                    if ((i >= 0 && i <= 8) || (i >= 11 && i <= 12) || (i >= 14 && i <= 32)) sb.AppendFormat(" ", i);
+                    // single space. Tab, LF and CR are kept.
+                    if ((i >= 0 && i <= 8) || (i >= 11 && i <= 12) || (i >= 14 && i <= 32)) sb.Append(' ');
                     else sb.Append(c);
                 }
                 str = sb.ToString();
@@ -76,7 +75,6 @@ namespace QuaviZa.Common
                     MatchCollection msHtml1 = pHtml1.Matches(str1);
                     foreach (Match mHtml1 in msHtml1)
                     {
-                        string strHtml1 = mHtml1.Value;
                         // string.Replace changes every identical copy of this tag at once. A tag
                         // with both indent and centring gets both classes.
                         str = str.Replace(str1, "<q class='textcenter textindent'>");
@@ -101,7 +99,6 @@ namespace QuaviZa.Common
                     MatchCollection msHtml1 = pHtml1.Matches(str1);
                     foreach (Match mHtml1 in msHtml1)
                     {
-                        string strHtml1 = mHtml1.Value;
                         str = str.Replace(str1, "<q class='textcenter textindent'>");
                         flag = false;
                     }
@@ -210,20 +207,20 @@ namespace QuaviZa.Common
         {
             // Line breaks are dropped only for this check, so a property split across lines is
             // still detected.
-            String a = sHtmlText.Replace("\r\n", "");
-            if (a.Contains("font-emphasize:dot"))
+            String htmlNoLineBreaks = sHtmlText.Replace("\r\n", "");
+            if (htmlNoLineBreaks.Contains("font-emphasize:dot"))
             {
                 //如果段落中没有style标签，则把样式写入头部
-                String p = " .fontemphasizedot { position: relative;text-indent:0;} .fontemphasizedot:before { content: \".\";position: absolute;bottom: -30%;left: 40%;}</style>";
+                String styleReplacement = " .fontemphasizedot { position: relative;text-indent:0;} .fontemphasizedot:before { content: \".\";position: absolute;bottom: -30%;left: 40%;}</style>";
                 string pattern = "</style>";
                 // The style rules go into every existing </style>. If there is none, a new style
                 // block is put before </head>; with neither, no style is added.
                 if (!sHtmlText.Contains("</style>"))
                 {
                     pattern = "</head>";
-                    p = "<style> .fontemphasizedot { position: relative;text-indent:0;} .fontemphasizedot:before { content: \".\";position: absolute;bottom: -30%;left: 40%;}</style></head>";
+                    styleReplacement = "<style> .fontemphasizedot { position: relative;text-indent:0;} .fontemphasizedot:before { content: \".\";position: absolute;bottom: -30%;left: 40%;}</style></head>";
                 }
-                sHtmlText = System.Text.RegularExpressions.Regex.Replace(sHtmlText, pattern, p, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                sHtmlText = System.Text.RegularExpressions.Regex.Replace(sHtmlText, pattern, styleReplacement, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
 
                 //除去font标签
@@ -244,9 +241,8 @@ namespace QuaviZa.Common
                     // so later duplicates are skipped here.
                     if (sHtmlText.Contains(value))
                     {
-                        String doubleByteString = "";
                         //转换关键字
-                        doubleByteString = System.Text.RegularExpressions.Regex.Replace(value, "<span[^>]+>", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                        String doubleByteString = System.Text.RegularExpressions.Regex.Replace(value, "<span[^>]+>", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                         doubleByteString = doubleByteString.Replace("</span>", "");
                         String newDoubleByteString = "";
                         // Every character gets its own element. For example, a two-character span

@@ -21,9 +21,9 @@ namespace QuaviZa.Common
         //格式化为指定格式的图片页面链接
         public static string UrlConvertForClient(string url)
         {
-            string projectUrl = System.IO.Directory.GetCurrentDirectory();
+            string workDir = System.IO.Directory.GetCurrentDirectory();
             // The path becomes relative to the working directory, not the application base.
-            string str = url.Replace(projectUrl + Path.DirectorySeparatorChar, "");
+            string str = url.Replace(workDir + Path.DirectorySeparatorChar, "");
             str = str.Replace(@"\", @"/");
             str = str.Replace(@"WordTst/", "");
             // Only the folder for the current year and month (yyyyMM, invariant culture) is
@@ -35,7 +35,7 @@ namespace QuaviZa.Common
         //格式化为指定格式的图片页面链接
         public static string UrlConvertForWeb(string url)
         {
-            string path = AppDomain.CurrentDomain.BaseDirectory.ToString();
+            string path = AppDomain.CurrentDomain.BaseDirectory;
             // The base directory prefix is removed, and then backslashes become URL slashes.
             string str = url.Replace(path, "");
             str = str.Replace(@"\", @"/");

@@ -28,22 +28,22 @@ namespace QuaviZa.Common
             if (IsOffice)
             {
                 object ofilename = path;
-                object one = false;
+                object addToRecentFiles = false;
 
                 // wdReplaceOne replaces only the first match per Execute call, so each pattern
                 // removes at most one occurrence.
-                object neworigStr = WdReplace.wdReplaceOne;
+                object replaceOne = WdReplace.wdReplaceOne;
 
                 #region Word转Docx文件
-                dynamic oDoc = wApp;
+                dynamic wordApp = wApp;
 
-                oDoc.Visible = false;
+                wordApp.Visible = false;
                 //关闭警告
-                oDoc.DisplayAlerts = WdAlertLevel.wdAlertsNone;
+                wordApp.DisplayAlerts = WdAlertLevel.wdAlertsNone;
 
                 // Documents.Add treats the file as a template, so the new document is unnamed
                 // until SaveAs2 writes it back to path.
-                Document myDoc = oDoc.Documents.Add(ofilename);
+                Document myDoc = wordApp.Documents.Add(ofilename);
 
                 #endregion
 
@@ -59,17 +59,17 @@ namespace QuaviZa.Common
                     #region 2019-7-25 添加文件标号的处理，不采用改变字体的方式
                     // True here is passed in the MatchWildcards position, so findtxt is read as a
                     // Word wildcard pattern, not literal text.
-                    object objReplaceStr = true;
-                    object filereplace = "";
+                    object matchWildcards = true;
+                    object replaceWith = "";
                     if (findtxt == "<[a-zA-Z][.|．|、|。]")
                     {
 
                         // With this pattern, text up to a tab that is followed by a letter marker
                         // such as "A." is removed once before the general replace runs; the
                         // replacement string is empty in both calls.
-                        object repfile = "(*\t)<[a-zA-Z][.|．|、|。]";
-                        myDoc.Content.Find.Execute(ref repfile, ref Nothing, ref Nothing, ref objReplaceStr, ref Nothing,
-                                                               ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref filereplace, ref neworigStr, ref Nothing,
+                        object tabMarkerPattern = "(*\t)<[a-zA-Z][.|．|、|。]";
+                        myDoc.Content.Find.Execute(ref tabMarkerPattern, ref Nothing, ref Nothing, ref matchWildcards, ref Nothing,
+                                                               ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref replaceWith, ref replaceOne, ref Nothing,
                                                                ref Nothing, ref Nothing, ref Nothing);
 
 
@@ -78,16 +78,16 @@ namespace QuaviZa.Common
                     #endregion 2019-7-25
 
                     //录入信息 
-                    object pagesres = findtxt;
+                    object findText = findtxt;
                     //查找替换内容 
-                    myDoc.Content.Find.Execute(ref pagesres, ref Nothing, ref Nothing, ref objReplaceStr, ref Nothing,
-                                                           ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref filereplace, ref neworigStr, ref Nothing,
+                    myDoc.Content.Find.Execute(ref findText, ref Nothing, ref Nothing, ref matchWildcards, ref Nothing,
+                                                           ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref replaceWith, ref replaceOne, ref Nothing,
                                                            ref Nothing, ref Nothing, ref Nothing);
                 }
 
                 // Writing back to path first makes the replacements persist in the source file
                 // before the RTF and HTML copies are made.
-                myDoc.SaveAs2(ref ofilename, WdSaveFormat.wdFormatDocumentDefault, Nothing, Nothing, one, Nothing, Nothing,
+                myDoc.SaveAs2(ref ofilename, WdSaveFormat.wdFormatDocumentDefault, Nothing, Nothing, addToRecentFiles, Nothing, Nothing,
                                Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing);
 
                 #region 保存成.rtf转换为html ，保留图片
@@ -97,7 +97,7 @@ namespace QuaviZa.Common
                 try
                 {
 
-                    myDoc.SaveAs2(ref tfilename, WdSaveFormat.wdFormatRTF, Nothing, Nothing, one, Nothing, Nothing,
+                    myDoc.SaveAs2(ref tfilename, WdSaveFormat.wdFormatRTF, Nothing, Nothing, addToRecentFiles, Nothing, Nothing,
                               Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing);
 
                 }
@@ -121,7 +121,7 @@ namespace QuaviZa.Common
                 #region 将docx转换成Html文档
                 // Opened as a new document from the RTF (or fallback DOCX) so the HTML is exported
                 // from the replaced content.
-                Document docWord = oDoc.Documents.Add(tfilename);
+                Document docWord = wordApp.Documents.Add(tfilename);
 
 
                 docWord.SpellingChecked = false;
@@ -130,7 +130,7 @@ namespace QuaviZa.Common
                 object htmlfilename = Path.ChangeExtension(path, ".htm");
                 // Filtered HTML drops Office-specific markup; the returned string is this .htm
                 // path even though images go to a side folder Word creates.
-                docWord.SaveAs2(ref htmlfilename, WdSaveFormat.wdFormatFilteredHTML, Nothing, Nothing, one, Nothing, Nothing,
+                docWord.SaveAs2(ref htmlfilename, WdSaveFormat.wdFormatFilteredHTML, Nothing, Nothing, addToRecentFiles, Nothing, Nothing,
                                    Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing);
 
                 docWord.Close(ref wdDoNotSaveChanges, ref wdWordDocument, ref Nothing);
@@ -145,8 +145,8 @@ namespace QuaviZa.Common
                 //使用传入的应用对象
                 object ofilename = path;
                 object readOnly = false;
-                object one = false;
-                object neworigStr = Microsoft.Office.Interop.Word.WdReplace.wdReplaceOne;
+                object addToRecentFiles = false;
+                object replaceOne = Microsoft.Office.Interop.Word.WdReplace.wdReplaceOne;
 
                 dynamic wordApp = wApp;
                 wordApp.Visible = false;
@@ -167,17 +167,17 @@ namespace QuaviZa.Common
                 if (findtxt != "")
                 {
                     //录入信息 
-                    object pagesres = findtxt;
+                    object findText = findtxt;
                     object replacements = "";
                     //查找替换内容 
-                    object objReplaceStr = true;
-                    wordDocument.Content.Find.Execute(ref pagesres, Type.Missing, Type.Missing, ref objReplaceStr, Type.Missing,
-                                                           Type.Missing, Type.Missing, Type.Missing, Type.Missing, ref replacements, ref neworigStr, Type.Missing,
+                    object matchWildcards = true;
+                    wordDocument.Content.Find.Execute(ref findText, Type.Missing, Type.Missing, ref matchWildcards, Type.Missing,
+                                                           Type.Missing, Type.Missing, Type.Missing, Type.Missing, ref replacements, ref replaceOne, Type.Missing,
                                                            Type.Missing, Type.Missing, Type.Missing);
                 }
 
                 // No format is given, so the document is saved in its current format.
-                wordDocument.SaveAs2(ref ofilename, ref Nothing, ref Nothing, ref Nothing, ref one, ref Nothing, ref Nothing,
+                wordDocument.SaveAs2(ref ofilename, ref Nothing, ref Nothing, ref Nothing, ref addToRecentFiles, ref Nothing, ref Nothing,
                                    ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing, ref Nothing);
 
 
@@ -185,7 +185,7 @@ namespace QuaviZa.Common
                 object tfilename = Path.ChangeExtension(path, ".rtf");
                 try
                 {
-                    wordDocument.SaveAs2(ref tfilename, WdSaveFormat.wdFormatRTF, Nothing, Nothing, one, Nothing, Nothing,
+                    wordDocument.SaveAs2(ref tfilename, WdSaveFormat.wdFormatRTF, Nothing, Nothing, addToRecentFiles, Nothing, Nothing,
                               Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing);
                 }
                 catch
@@ -213,7 +213,7 @@ namespace QuaviZa.Common
                 docWord.ShowSpellingErrors = false;
 
                 object htmlfilename = Path.ChangeExtension(path, ".htm");
-                docWord.SaveAs2(ref htmlfilename, WdSaveFormat.wdFormatFilteredHTML, Nothing, Nothing, one, Nothing, Nothing,
+                docWord.SaveAs2(ref htmlfilename, WdSaveFormat.wdFormatFilteredHTML, Nothing, Nothing, addToRecentFiles, Nothing, Nothing,
                                    Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing, Nothing);
 
                 docWord.Close(ref wdDoNotSaveChanges, ref wdWordDocument, ref Nothing);
@@ -234,7 +234,6 @@ namespace QuaviZa.Common
         {
             if (IsOffice)
             {
-                object oMissing = System.Reflection.Missing.Value;
                 // A fresh Word instance is started for each call and must be quit on every path,
                 // or a hidden WINWORD process is left running.
                 _Application oAppWord = new Microsoft.Office.Interop.Word.Application();
@@ -246,7 +245,7 @@ namespace QuaviZa.Common
                 {
                     object objWordName = wordName;
 
-                    oAppWord.Documents.Add(ref objWordName, ref oMissing, ref oMissing, ref oMissing);
+                    oAppWord.Documents.Add(ref objWordName, ref Nothing, ref Nothing, ref Nothing);
                     // ActiveDocument is the one just added, because this instance was created here
                     // and holds no other documents.
                     oDoc = oAppWord.ActiveDocument;
@@ -263,7 +262,7 @@ namespace QuaviZa.Common
                    true,                          //DocStructureTags
                    true,                          //BitmapMissingFonts
                    false,                         //UseISO19005_1
-                   ref oMissing
+                   ref Nothing
                );
 
                     object objfilename = docxName;
@@ -272,13 +271,13 @@ namespace QuaviZa.Common
 
                     //关闭
                     oDoc.Close(ref wdDoNotSaveChanges, ref wdWordDocument, ref Nothing);
-                    oAppWord.Quit(ref wdDoNotSaveChanges, ref oMissing, ref oMissing);
+                    oAppWord.Quit(ref wdDoNotSaveChanges, ref Nothing, ref Nothing);
                 }
                 catch (Exception ex)
                 {
                     // Quit without saving before rethrowing; throw ex resets the stack trace to
                     // this line.
-                    oAppWord.Quit(ref wdDoNotSaveChanges, ref oMissing, ref oMissing);
+                    oAppWord.Quit(ref wdDoNotSaveChanges, ref Nothing, ref Nothing);
                     throw ex;
                 }
 
