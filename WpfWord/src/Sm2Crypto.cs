@@ -3,7 +3,7 @@ using System;
 namespace WpfWord.SM2
 {
     /// <summary>
-    /// 代替客户端的SM2解密（LoginInfo中加密的阿里云设置）：按项目所有者的规定不解密任何内容
+    /// 客户端SM2解密的占位（用于LoginInfo中加密的阿里云设置）：不解密，Decrypt 总是抛出 NotSupportedException
     /// </summary>
     public class Sm2Crypto
     {
