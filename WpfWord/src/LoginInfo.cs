@@ -87,13 +87,13 @@ namespace WpfWord
         {
             get
             {
-                if (word != "")
-                    return word;
-                word = ConfigurationManager.AppSettings["wordDownload"];
-                return word;
+                if (wordDownloadUrl != "")
+                    return wordDownloadUrl;
+                wordDownloadUrl = ConfigurationManager.AppSettings["wordDownload"];
+                return wordDownloadUrl;
             }
         }
-        private static string word = "";//看看是否已经读出来了  
+        private static string wordDownloadUrl = "";//看看是否已经读出来了  
 
 
         public static string Aliyunregionid
@@ -116,8 +116,7 @@ namespace WpfWord
                     return aliyunaccesskeyid;
                 string str = ConfigurationManager.AppSettings["aliyunaccesskeyid"];
                 string strKey = "<SM2_PRIVATE_KEY>";
-                string des = new Sm2Crypto(Sm2Crypto.Mode.C1C2C3).Decrypt(str, strKey);
-                aliyunaccesskeyid = des;
+                aliyunaccesskeyid = new Sm2Crypto(Sm2Crypto.Mode.C1C2C3).Decrypt(str, strKey);
                 return aliyunaccesskeyid;
 
             }
@@ -131,8 +130,7 @@ namespace WpfWord
                     return aliyunaccesskeysecre;
                 string str = ConfigurationManager.AppSettings["aliyunaccesskeysecre"];
                 string strKey = "<SM2_PRIVATE_KEY>";
-                string des = new Sm2Crypto(Sm2Crypto.Mode.C1C2C3).Decrypt(str, strKey);
-                aliyunaccesskeysecre = des;
+                aliyunaccesskeysecre = new Sm2Crypto(Sm2Crypto.Mode.C1C2C3).Decrypt(str, strKey);
                 return aliyunaccesskeysecre;
             }
         }

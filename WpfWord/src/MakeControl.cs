@@ -757,22 +757,22 @@ namespace WpfWord
                     }
 
                     //创建题目解析
-                    XmlNode analysisl = item.SelectSingleNode("analysis");
-                    string filePathl = "";
+                    XmlNode analysis = item.SelectSingleNode("analysis");
+                    string analysisPath = "";
                     try
                     {
                         // An analysis is optional: none is not flagged, and an empty analysis box
                         // is shown.
-                        if (analysisl != null)
+                        if (analysis != null)
                         {
-                            filePathl = analysisl.Attributes["htm"].Value;
-                            filePathl = filePathl.Replace(".htm", ".txt");
+                            analysisPath = analysis.Attributes["htm"].Value;
+                            analysisPath = analysisPath.Replace(".htm", ".txt");
                         }
                     }
                     catch
                     {
                     }
-                    spAnswer.Children.Add(CreateAnalysis(filePathl));
+                    spAnswer.Children.Add(CreateAnalysis(analysisPath));
 
                     wpMain.Children.Add(spAnswer);
                     spSubject.Children.Add(wpMain);
@@ -880,20 +880,20 @@ namespace WpfWord
                     }
 
                     //创建题目解析
-                    XmlNode analysisl = subject.SelectSingleNode("analysis");
-                    string filePathl = "";
+                    XmlNode analysis = subject.SelectSingleNode("analysis");
+                    string analysisPath = "";
                     try
                     {
-                        if (analysisl != null)
+                        if (analysis != null)
                         {
-                            filePathl = analysisl.Attributes["htm"].Value;
-                            filePathl = filePathl.Replace(".htm", ".txt");
+                            analysisPath = analysis.Attributes["htm"].Value;
+                            analysisPath = analysisPath.Replace(".htm", ".txt");
                         }
                     }
                     catch
                     {
                     }
-                    spSpace.Children.Add(CreateAnalysis(filePathl));
+                    spSpace.Children.Add(CreateAnalysis(analysisPath));
                 }
                 spSubject.Children.Add(spSpace);
             }
@@ -1132,20 +1132,20 @@ namespace WpfWord
                 }
                 spSpace.Children.Add(CreateAnswer(filePath));
             }
-            XmlNode analysisl = subject.SelectSingleNode("analysis");
-            string filePathl = "";
+            XmlNode analysis = subject.SelectSingleNode("analysis");
+            string analysisPath = "";
             try
             {
-                if (analysisl != null)
+                if (analysis != null)
                 {
-                    filePathl = analysisl.Attributes["htm"].Value;
-                    filePathl = filePathl.Replace(".htm", ".txt");
+                    analysisPath = analysis.Attributes["htm"].Value;
+                    analysisPath = analysisPath.Replace(".htm", ".txt");
                 }
             }
             catch
             {
             }
-            spSpace.Children.Add(CreateAnalysis(filePathl));
+            spSpace.Children.Add(CreateAnalysis(analysisPath));
 
             spSubject.Children.Add(spSpace);
 
@@ -1234,14 +1234,14 @@ namespace WpfWord
         /// <summary>
         /// 创建选项
         /// </summary>
-        private Grid CreateOption(string filePath, string optContent)
+        private Grid CreateOption(string filePath, string optAssort)
         {
             Grid gd = new Grid();
             gd.Margin = new Thickness(20, 5, 20, 0);
 
             TextBlock lb1 = new TextBlock();
             lb1.Foreground = new SolidColorBrush(Colors.Black);
-            lb1.Inlines.Add(optContent + ".");
+            lb1.Inlines.Add(optAssort + ".");
 
             RichTextBox txt = new RichTextBox();
             txt.Margin = new Thickness(20, 0, 0, 0);
@@ -1282,7 +1282,7 @@ namespace WpfWord
             btn.Margin = new Thickness(0, 10, 14, 0);
             btn.Tag = "sp" + sjCount.ToString();
 
-            btn.Click += ItemDing_MouseLeftButtonDown;
+            btn.Click += ItemDing_Click;
             if (rightflg == 2)
             {
                 btn.Style = (Style)btn.FindResource("Btn_topic_red");
@@ -1307,9 +1307,9 @@ namespace WpfWord
 
             Grid gd = new Grid();
 
-            Border rtg = new Border();
-            rtg.BorderThickness = new Thickness(0, 0, 0, 1);
-            rtg.BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#E8E8E8"));
+            Border bdLine = new Border();
+            bdLine.BorderThickness = new Thickness(0, 0, 0, 1);
+            bdLine.BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#E8E8E8"));
 
             Label lb1 = new Label();
             lb1.Margin = new Thickness(20, 0, 0, 0);
@@ -1348,10 +1348,10 @@ namespace WpfWord
             itemparse.Add("wordXmlPath", LoginInfo.fileToUpload);
             itemparse.Add("aliasCode", subject.SelectSingleNode("alias_code").InnerText);
             btn.Tag = itemparse;
-            btn.Click += ItemEdit_MouseLeftButtonDown;
+            btn.Click += ItemEdit_Click;
             btn.ToolTip = "编辑单题";
 
-            gd.Children.Add(rtg);
+            gd.Children.Add(bdLine);
             gd.Children.Add(lb1);
             //img右侧设置图标
             gd.Children.Add(btn);
@@ -1363,7 +1363,7 @@ namespace WpfWord
         /// <summary>
         /// 编辑单题按钮点击事件
         /// </summary>
-        public void ItemEdit_MouseLeftButtonDown(object sender, RoutedEventArgs e)
+        public void ItemEdit_Click(object sender, RoutedEventArgs e)
         {
             Button button = sender as Button;
             // Tag is always the Hashtable built in CreateTitle. Values are read with "as string",
@@ -1382,7 +1382,7 @@ namespace WpfWord
         /// <summary>
         /// 右侧题号点击事件
         /// </summary>
-        public void ItemDing_MouseLeftButtonDown(object sender, RoutedEventArgs e)
+        public void ItemDing_Click(object sender, RoutedEventArgs e)
         {
 
             Button btn = sender as Button;
@@ -1429,21 +1429,21 @@ namespace WpfWord
                 return;
             }
 
-            string strRtfContent = "";
+            string strHtmlContent;
 
             // Read-only access with read sharing lets the file be shown while another reader has
             // it open.
             FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read);
             using (StreamReader sr = new StreamReader(fs, Encoding.UTF8))
             {
-                strRtfContent = sr.ReadToEnd();
+                strHtmlContent = sr.ReadToEnd();
                 sr.Close();
             }
             fs.Close();
 
-            // The .txt file holds HTML. It is converted to XAML and parsed, and only a
-            // FlowDocument root replaces the document.
-            string xaml = HTMLConverter.HtmlToXamlConverter.ConvertHtmlToXaml(strRtfContent, true);
+            // The .txt file holds HTML. It is converted to FlowDocument XAML (asFlowDocument = true),
+            // parsed, and the result is assigned to the box's document.
+            string xaml = HTMLConverter.HtmlToXamlConverter.ConvertHtmlToXaml(strHtmlContent, true);
             using (MemoryStream stream = new MemoryStream(new UTF8Encoding().GetBytes(xaml)))
             {
                 rtb.Document = XamlReader.Load(stream) as FlowDocument;

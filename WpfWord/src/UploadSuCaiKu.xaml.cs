@@ -28,12 +28,12 @@ namespace WpfWord
             long salt = (long)ts1.TotalMilliseconds;
             string str_salt = salt.ToString();
 
-            string single_str = gradeId + subjectId + userId + str_salt + @"<API_SIGN_SECRET>";
+            string addSecret = gradeId + subjectId + userId + str_salt + @"<API_SIGN_SECRET>";
 
             MD5 md5 = new MD5CryptoServiceProvider();
-            byte[] buffer = md5.ComputeHash(Encoding.UTF8.GetBytes(single_str));
-            string single_str_signWith = BitConverter.ToString(buffer).Replace("-", "").ToLower();
-            string urlStr = "gradeCode=" + gradeId + "&subjectCode=" + subjectId + "&userId=" + userId + "&salt=" + str_salt + "&key=" + single_str_signWith;
+            byte[] buffer = md5.ComputeHash(Encoding.UTF8.GetBytes(addSecret));
+            string secret = BitConverter.ToString(buffer).Replace("-", "").ToLower();
+            string urlStr = "gradeCode=" + gradeId + "&subjectCode=" + subjectId + "&userId=" + userId + "&salt=" + str_salt + "&key=" + secret;
 
             string responseStrFrJava = "";
             try
@@ -82,26 +82,26 @@ namespace WpfWord
 
             return plist;
         }
-        private void GetTreeList(List<materialList_obj> listAll, materialList_obj tagList)
+        private void GetTreeList(List<materialList_obj> listAll, materialList_obj parent)
         {
             if (listAll.Count > 0)
             {
                 for (int i = 0; i < listAll.Count; i++)
                 {
-                    if (tagList.codeId == listAll[i].parentCode)
+                    if (parent.codeId == listAll[i].parentCode)
                     {
-                        tagList.Children.Add(listAll[i]);
+                        parent.Children.Add(listAll[i]);
                     }
                 }
-                if (tagList.Children != null)
+                if (parent.Children != null)
                 {
-                    for (int i = 0; i < tagList.Children.Count; i++)
+                    for (int i = 0; i < parent.Children.Count; i++)
                     {
-                        listAll.Remove(tagList.Children[i]);
+                        listAll.Remove(parent.Children[i]);
                     }
-                    for (int j = 0; j < tagList.Children.Count; j++)
+                    for (int j = 0; j < parent.Children.Count; j++)
                     {
-                        GetTreeList(listAll, tagList.Children[j]);
+                        GetTreeList(listAll, parent.Children[j]);
                     }
                 }
             }
@@ -127,14 +127,14 @@ namespace WpfWord
                     long salt = (long)ts1.TotalMilliseconds;
                     string str_salt = salt.ToString();
 
-                    string single_str = folderId + gradeId + nodeCode + GUID + subjectID + LoginInfo.wordFileName + "2"
+                    string addSecret = folderId + gradeId + nodeCode + GUID + subjectID + LoginInfo.wordFileName + "2"
                                         + LoginInfo.unitId + userId + str_salt + @"<API_SIGN_SECRET>";
 
                     MD5 md5 = MD5.Create();
-                    byte[] buffer = md5.ComputeHash(Encoding.UTF8.GetBytes(single_str));
-                    string single_str_signWith = BitConverter.ToString(buffer).Replace("-", "").ToLower();
+                    byte[] buffer = md5.ComputeHash(Encoding.UTF8.GetBytes(addSecret));
+                    string secret = BitConverter.ToString(buffer).Replace("-", "").ToLower();
                     string urlStr = "dirId=" + "" + "&folderId=" + folderId + "&gradeCode=" + gradeId + "&nodeCode=" + nodeCode + "&paperId=" + GUID + "&subjectCode=" + subjectID +
-                                    "&tagId="+ "" + "&title=" + Uri.EscapeDataString(LoginInfo.wordFileName) + "&type=2" + "&unitId=" + LoginInfo.unitId + "&userId=" + userId + "&salt=" + str_salt + "&key=" + single_str_signWith;
+                                    "&tagId="+ "" + "&title=" + Uri.EscapeDataString(LoginInfo.wordFileName) + "&type=2" + "&unitId=" + LoginInfo.unitId + "&userId=" + userId + "&salt=" + str_salt + "&key=" + secret;
 
                     string prepareResult = Common.UrlPost(urlStr, LoginInfo.URL_xmlAccessForExerciseAndMaterial);
                     JsonData resultTran = JsonMapper.ToObject(prepareResult);
@@ -160,20 +160,18 @@ namespace WpfWord
                     long salt = (long)ts1.TotalMilliseconds;
                     string str_salt = salt.ToString();
 
-                    string single_str = gradeId + nodeCode + GUID + questionXmlUrl + subjectID + userId + str_salt + @"<API_SIGN_SECRET>";
+                    string addSecret = gradeId + nodeCode + GUID + questionXmlUrl + subjectID + userId + str_salt + @"<API_SIGN_SECRET>";
 
                     MD5 md5 = MD5.Create();
-                    byte[] buffer = md5.ComputeHash(Encoding.UTF8.GetBytes(single_str));
-                    string single_str_signWith = BitConverter.ToString(buffer).Replace("-", "").ToLower();
+                    byte[] buffer = md5.ComputeHash(Encoding.UTF8.GetBytes(addSecret));
+                    string secret = BitConverter.ToString(buffer).Replace("-", "").ToLower();
                     string urlStr = "gradeCode=" + gradeId + "&nodeCode=" + nodeCode + "&paperId=" + GUID + "&questionXmlUrl=" + questionXmlUrl + "&subjectCode=" + subjectID +
-                                    "&userId=" + userId + "&salt=" + str_salt + "&key=" + single_str_signWith;
-
-                    string storeResult = "";
+                                    "&userId=" + userId + "&salt=" + str_salt + "&key=" + secret;
 
                     try
                     {
 
-                        storeResult = Common.UrlPost(urlStr, LoginInfo.URL_xmlAccessForMaterial);
+                        string storeResult = Common.UrlPost(urlStr, LoginInfo.URL_xmlAccessForMaterial);
                         if (JsonMapper.ToObject(storeResult)["code"].ToString() == "20000")
                         {
                             return "入库接口：faild";

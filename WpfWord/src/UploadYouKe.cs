@@ -54,8 +54,7 @@ namespace WpfWord
                 System.Windows.MessageBox.Show("读取我参与的课程目录失败：" + jd["msg"].ToString(), "Read Failed", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Information, System.Windows.MessageBoxResult.OK);
                 return null;
             }
-            List<courseList_obj> lst = Common.ConvertJsonToYouKe(jd["data"]);
-            return lst;
+            return Common.ConvertJsonToYouKe(jd["data"]);
         }
 
         /// <summary>
@@ -71,11 +70,11 @@ namespace WpfWord
             string data = "i=" + dirId + "&salt=" + tt + "&key=" + secret;
 
             string result = Common.UrlPost(data, LoginInfo.URL_courseCatalog);
-            tagList_obj emp = new tagList_obj();
-            // GetTree fills emp.Children. If the reply is empty or cannot be read, this returns
-            // emp's default Children.
-            GetTree(result, emp);
-            return emp.Children;
+            tagList_obj root = new tagList_obj();
+            // GetTree fills root.Children. If the reply is empty or cannot be read, this returns
+            // root's default Children.
+            GetTree(result, root);
+            return root.Children;
         }
 
         /// <summary>
@@ -90,8 +89,8 @@ namespace WpfWord
                 return;
             try
             {
-                courseCatalog emp = LitJson.JsonMapper.ToObject<courseCatalog>(result);
-                List<tagList_obj> lst = emp.data;
+                courseCatalog catalog = LitJson.JsonMapper.ToObject<courseCatalog>(result);
+                List<tagList_obj> lst = catalog.data;
 
                 List<tagList_obj> rootNode = new List<tagList_obj>();
 
@@ -99,7 +98,7 @@ namespace WpfWord
                 {
                     // Only four-character codes are roots. A longer code with no matching parent
                     // is never attached and silently drops out of the tree.
-                    if (lst[i].nodeCode.ToString().Length == 4)
+                    if (lst[i].nodeCode.Length == 4)
                     {
                         rootNode.Add(lst[i]);
                     }
@@ -125,7 +124,7 @@ namespace WpfWord
             }
         }
 
-        private void GetTreeList(List<tagList_obj> listAll, tagList_obj tagList)
+        private void GetTreeList(List<tagList_obj> listAll, tagList_obj parent)
         {
             if (listAll.Count > 0)
             {
@@ -134,24 +133,24 @@ namespace WpfWord
                     // A child's code is its parent's code plus exactly four more characters:
                     // "01020003" belongs under "0102". Codes shorter than four characters make
                     // Substring throw, which GetTree reports as a read failure.
-                    if (tagList.nodeCode == listAll[i].nodeCode.Substring(0, listAll[i].nodeCode.Length - 4))
+                    if (parent.nodeCode == listAll[i].nodeCode.Substring(0, listAll[i].nodeCode.Length - 4))
                     {
-                        tagList.Children.Add(listAll[i]);
+                        parent.Children.Add(listAll[i]);
                     }
                 }
 
                 // Matched children leave the shared pool before the recursion, so each node is
                 // attached under at most one parent and later scans get shorter.
-                if (tagList.Children != null)
+                if (parent.Children != null)
                 {
-                    for (int j = 0; j < tagList.Children.Count; j++)
+                    for (int j = 0; j < parent.Children.Count; j++)
                     {
-                        listAll.Remove(tagList.Children[j]);
+                        listAll.Remove(parent.Children[j]);
                     }
 
-                    for (int k = 0; k < tagList.Children.Count; k++)
+                    for (int k = 0; k < parent.Children.Count; k++)
                     {
-                        GetTreeList(listAll, tagList.Children[k]);
+                        GetTreeList(listAll, parent.Children[k]);
                     }
                 }
             }
@@ -161,11 +160,11 @@ namespace WpfWord
         /// 上传有课资源
         /// </summary>
         /// <param name="xnList"></param>
-        /// <param name="emp"></param>
+        /// <param name="folder"></param>
         /// <param name="item"></param>
         /// <param name="fileToUpload"></param>
         /// <returns>返回成功标记及异常信息</returns>
-        public string UploadFilesKCB(XmlNodeList xnList, tagList_obj emp, courseList_obj item, string fileToUpload)
+        public string UploadFilesKCB(XmlNodeList xnList, tagList_obj folder, courseList_obj item, string fileToUpload)
         {
             string up_result = "success";
 
@@ -189,15 +188,15 @@ namespace WpfWord
                     longts = (long)ts.TotalSeconds;//js new Date().getTime()/1000;
                     string shortTS = longts.ToString();
                     //使用md5生成key
-                    string t_addSecret = item.uuid + emp.nodeCode + LoginInfo.GUID + emp.tagId + LoginInfo.wordFileName + "1" + LoginInfo.userId + LoginInfo.unitId + shortTS + SecuritySecret;
+                    string t_addSecret = item.uuid + folder.nodeCode + LoginInfo.GUID + folder.tagId + LoginInfo.wordFileName + "1" + LoginInfo.userId + LoginInfo.unitId + shortTS + SecuritySecret;
                     MD5 md = MD5.Create();
                     byte[] bt = md.ComputeHash(Encoding.UTF8.GetBytes(t_addSecret));
                     string t_secret = BitConverter.ToString(bt).Replace("-", "").ToLower();
                     string t_data = @"dirId=" + item.uuid + "&gradeCode="
-                                    + "&nodeCode=" + emp.nodeCode
+                                    + "&nodeCode=" + folder.nodeCode
                                     + "&paperId=" + LoginInfo.GUID
                                     + "&subjectCode="
-                                    + "&tagId=" + emp.tagId
+                                    + "&tagId=" + folder.tagId
                                     + "&title=" + Uri.EscapeDataString(LoginInfo.wordFileName)
                                     + "&type=1" //习题
                                     + "&userId=" + LoginInfo.userId
@@ -225,7 +224,7 @@ namespace WpfWord
                 {
                     //将内容附带路径拿到
 
-                    string templete = "fennevex_question_cutting/" + childnode.InnerText;
+                    string questionXmlUrl = "fennevex_question_cutting/" + childnode.InnerText;
 
                     //生成key
                     longts = (long)(DateTime.Now - DateTime.Parse("1970-1-1")).TotalMilliseconds;//js new Date().getTime();
@@ -234,7 +233,7 @@ namespace WpfWord
 
                     // The hash takes questionXmlUrl in its posted position and leaves out title,
                     // type and unitId, which this request does not send.
-                    string addSecret = item.uuid + emp.nodeCode + LoginInfo.GUID + templete + emp.tagId + LoginInfo.userId + tts + SecuritySecret;
+                    string addSecret = item.uuid + folder.nodeCode + LoginInfo.GUID + questionXmlUrl + folder.tagId + LoginInfo.userId + tts + SecuritySecret;
 
                     MD5 temd = new MD5CryptoServiceProvider();
 
@@ -242,7 +241,7 @@ namespace WpfWord
 
                     string secret = BitConverter.ToString(tebt).Replace("-", "").ToLower();
 
-                    string data = "dirId=" + item.uuid + "&nodeCode=" + emp.nodeCode + "&paperId=" + LoginInfo.GUID + "&questionXmlUrl=" + templete + "&tagId=" + emp.tagId + "&userId=" + LoginInfo.userId + "&salt=" + tts + "&key=" + secret;
+                    string data = "dirId=" + item.uuid + "&nodeCode=" + folder.nodeCode + "&paperId=" + LoginInfo.GUID + "&questionXmlUrl=" + questionXmlUrl + "&tagId=" + folder.tagId + "&userId=" + LoginInfo.userId + "&salt=" + tts + "&key=" + secret;
                     try
                     {
                         string result = Common.UrlPost(data, LoginInfo.URL_xmlAccess);

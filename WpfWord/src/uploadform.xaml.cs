@@ -23,7 +23,7 @@ namespace WpfWord
         private UploadYouKe uyk;
 
         //声明一个委托。
-        public delegate string UploadKCBEventHandler(XmlNodeList xnList, tagList_obj emp, courseList_obj item, string fileToUpload);
+        public delegate string UploadKCBEventHandler(XmlNodeList xnList, tagList_obj folder, courseList_obj item, string fileToUpload);
         /// <summary>
         /// The delegates are kept in fields because each callback must call EndInvoke on the same
         /// delegate instance that started the call.
@@ -52,18 +52,18 @@ namespace WpfWord
             }
             // Numbers the courses for display, padded to two digits: 1 becomes "01", 9 becomes
             // "09", 10 stays "10" and 123 stays "123".
-            int flag = 1;
+            int courseNo = 1;
             foreach (courseList_obj item in courseList)
             {
-                if (flag < 10)
+                if (courseNo < 10)
                 {
-                    item.num = "0" + flag.ToString();
+                    item.num = "0" + courseNo.ToString();
                 }
                 else
                 {
-                    item.num = flag.ToString();
+                    item.num = courseNo.ToString();
                 }
-                flag++;
+                courseNo++;
             }
             listCourseName.ItemsSource = courseList;
             // Selecting the first item raises kc_SelectionChanged, which loads that course's
@@ -97,7 +97,6 @@ namespace WpfWord
          */
         private void kcml_Selected(object sender, RoutedEventArgs e)
         {
-            tagList_obj tgitem = (treeTagName).SelectedItem as tagList_obj;
         }
 
         /**
@@ -106,8 +105,8 @@ namespace WpfWord
         private void Button_Click_Upload(object sender, RoutedEventArgs e)
         {
             //课程目录
-            tagList_obj emp = treeTagName.SelectedItem as tagList_obj;
-            if (emp == null)
+            tagList_obj folder = treeTagName.SelectedItem as tagList_obj;
+            if (folder == null)
             {
                 MyMessageBox dlog = new MyMessageBox("提示",
                     "请选择课程目录后上传", 0);
@@ -143,7 +142,7 @@ namespace WpfWord
                 //定义一个AsyncCallback代理,当异步操作完成时,调用此代理  
                 AsyncCallback myCallBack = new AsyncCallback(AsyncCallbackImplKCB);
                 //开始异步调用  
-                myKCBDelegate.BeginInvoke(xnList, emp, item, LoginInfo.fileToUpload, myCallBack, null);
+                myKCBDelegate.BeginInvoke(xnList, folder, item, LoginInfo.fileToUpload, myCallBack, null);
             }
             else
             {
@@ -225,8 +224,8 @@ namespace WpfWord
                 dlog.ShowDialog();
                 return;
             }
-            materialList_obj emp = treeMaterial.SelectedItem as materialList_obj;
-            if (emp == null)
+            materialList_obj folder = treeMaterial.SelectedItem as materialList_obj;
+            if (folder == null)
             {
                 MyMessageBox dlog = new MyMessageBox("提示",
                     "请选择素材库目录后上传", 0);
@@ -236,9 +235,9 @@ namespace WpfWord
             }
             // A library node without a folderId is uploaded with an empty folder id.
             string folderID = "";
-            if (emp.folderId != null)
+            if (folder.folderId != null)
             {
-                folderID = emp.folderId.ToString();
+                folderID = folder.folderId;
             }
             XmlDocument doc = new XmlDocument();
             doc.Load(LoginInfo.fileToUpload + "/word.xml");
@@ -329,17 +328,17 @@ namespace WpfWord
         /// </summary>
         private void StartCloseTimer()
         {
-            DispatcherTimer closeKeyboard = new System.Windows.Threading.DispatcherTimer();
-            closeKeyboard.Interval = TimeSpan.FromSeconds(3.0);
-            closeKeyboard.Tick += new EventHandler(TimerTick);
-            closeKeyboard.Start();
+            DispatcherTimer closeTimer = new System.Windows.Threading.DispatcherTimer();
+            closeTimer.Interval = TimeSpan.FromSeconds(3.0);
+            closeTimer.Tick += new EventHandler(TimerTick);
+            closeTimer.Start();
         }
         private void TimerTick(object sender, EventArgs e)
         {
             // Stopping the timer and unhooking the handler makes it fire only once.
-            DispatcherTimer closeKeyboard = (DispatcherTimer)sender;
-            closeKeyboard.Stop();
-            closeKeyboard.Tick -= new EventHandler(TimerTick);
+            DispatcherTimer closeTimer = (DispatcherTimer)sender;
+            closeTimer.Stop();
+            closeTimer.Tick -= new EventHandler(TimerTick);
             Close();
         }
         #endregion
