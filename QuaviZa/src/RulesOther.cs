@@ -396,9 +396,8 @@ namespace QuaviZa
                     // answer alongside the per-letter answerN.txt files. The XML elements and the
                     // list point only at the per-letter files.
                     string docUrl = WordConvertHelper.SaveHtml(document, wApp, @"<[" + otheri.tMark + "]{1,4}[.|．|:|：]");
-                    string docStr = "";
                     StreamReader oRead = new StreamReader(docUrl, Encoding.Default);
-                    docStr = oRead.ReadToEnd();
+                    string docStr = oRead.ReadToEnd();
                     oRead.Close();
                     Regex rb = new Regex(@"(?is)<body[^>]*>(?<body>.*?)</body>", RegexOptions.IgnoreCase);
                     string Body = rb.Match(docStr).Groups["body"].Value;
